@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no state or behaviour; both Unity callbacks are empty.
+/// </summary>
+public class NetworkHaltPrevention : MonoBehaviour {
+    void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

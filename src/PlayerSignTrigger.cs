@@ -1,0 +1,60 @@
+using UnityEngine;
+
+public class PlayerSignTrigger : MonoBehaviour
+{
+    private float minDegree = 0;
+    private float maxDegree = 0;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Searching parents means a hit on any child collider reports the owning car, so a car
+        // with several colliders can fire once per collider. Colliders with no car above them are
+        // ignored.
+        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (bUSSIDTrafficCar != null && OnCarTriggerEnter != null)
+        {
+            OnCarTriggerEnter(bUSSIDTrafficCar);
+        }
+    }
+
+    /// <summary>
+    /// Unity calls this every physics step while overlapping.
+    /// </summary>
+    public void OnTriggerStay(Collider other)
+    {
+        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (bUSSIDTrafficCar != null && OnCarTriggerStay != null)
+        {
+            OnCarTriggerStay(bUSSIDTrafficCar);
+        }
+    }
+
+    public void OnTriggerExit(Collider other)
+    {
+        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (bUSSIDTrafficCar != null && OnCarTriggerExit != null)
+        {
+            OnCarTriggerExit(bUSSIDTrafficCar);
+        }
+    }
+
+    /// <summary>
+    /// A null handler means the event is skipped.
+    /// </summary>
+    public delegate void _OnCarTriggerred(BUSSIDTrafficCar car);
+    public _OnCarTriggerred OnCarTriggerEnter = null;
+    public _OnCarTriggerred OnCarTriggerStay = null;
+    public _OnCarTriggerred OnCarTriggerExit = null;
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+public class TestSceneLoadingController : MonoBehaviour
+{
+    public Text SceneName;
+
+    private void Start()
+    {
+        // Kept across scene loads so the handler can go on showing each newly loaded scene's name.
+        DontDestroyOnLoad(this.gameObject);
+        SceneManager.sceneLoaded += SceneManager_sceneLoaded;
+    }
+
+    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    {
+        SceneName.text = arg0.name;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    public void GCCollect()
+    {
+        System.GC.Collect();
+    }//GCCollect
+
+    public void UnloadUnusedAssets()
+    {
+        Resources.UnloadUnusedAssets();
+    }//UnloadUnusedAssets
+
+    public void DoCameraFadeOut()
+    {
+        // Fade target 1 is used for fading out and 0 for fading in; both call CameraFadeAdd first.
+        CameraFade.Instance.CameraFadeAdd();
+        CameraFade.Instance.CameraFadeTo(1);
+    }//DoCameraFadeOut
+
+    public void DoCameraFadeIn()
+    {
+        CameraFade.Instance.CameraFadeAdd();
+        CameraFade.Instance.CameraFadeTo(0);
+    }//DoCameraFadeIn
+
+}
