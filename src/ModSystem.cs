@@ -177,7 +177,7 @@ public class ModSystem : ScriptableObject
             {
                 ByteFile.ReadFile(vehicleFile, false, false, (result, header, hd, cd) =>
                 {
-                    if (result == ByteFile.ReadResult.OK)
+                    if (result == ByteFile.ReadResult.Success)
                     {
                         I.installedVehicles.Add(new InstalledVehicle()
                         {

@@ -86,12 +86,14 @@ namespace ModelFile
             var go = new GameObject(dgo.name);
             go.transform.position = dgo.position.AsVector3();
             go.transform.rotation = dgo.rotation.AsQuaternion();
-            go.transform.localScale = dgo.localScale.AsVector3();
 
             if (parent != null)
             {
                 go.transform.parent = parent.transform;
             }
+
+            // The saved scale is the local one, so it is set once the parent is in place.
+            go.transform.localScale = dgo.localScale.AsVector3();
 
             if (dgo.meshId != 0)
             {
