@@ -45,7 +45,9 @@ public class ModSystem : ScriptableObject
     public static GameObject LoadVehicle(string id, bool forGameplay = false)
     {
         string fileName = id.Replace("MOD_", string.Empty);
-        string path = Path.Combine(GetInstalledModsFolderName(), fileName + ".bussidvehicle");
+        // The installed list includes sub-folders, so the file is looked up there too.
+        string path = Directory.GetFiles(GetInstalledModsFolderName(), fileName + ".bussidvehicle", SearchOption.AllDirectories).FirstOrDefault()
+            ?? Path.Combine(GetInstalledModsFolderName(), fileName + ".bussidvehicle");
 
         MonoBehaviour.print("Loading mod vehicle: " + path);
 

@@ -240,14 +240,16 @@ namespace UnityEngine
         [NonSerialized] MaterialPropertyBlock block;
         [NonSerialized] bool ownsMaterials;
         public bool enabled { get; set; } = true;
-        public Material[] sharedMaterials { get; set; } = new Material[0];
-        public Material sharedMaterial { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; } }
+        Material[] shared = new Material[0];
+        // As the engine, the arrays handed out are copies: a change shows only when assigned back.
+        public Material[] sharedMaterials { get => (Material[])shared.Clone(); set => shared = value == null ? new Material[0] : (Material[])value.Clone(); }
+        public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { if (shared.Length == 0) shared = new Material[1]; shared[0] = value; } }
         public Material[] materials
         {
-            get { if (!ownsMaterials) { sharedMaterials = sharedMaterials.Select(m => m != null ? (Material)Instantiate(m) : null).ToArray(); ownsMaterials = true; } return sharedMaterials; }
+            get { if (!ownsMaterials) { shared = shared.Select(m => m != null ? (Material)Instantiate(m) : null).ToArray(); ownsMaterials = true; } return (Material[])shared.Clone(); }
             set { sharedMaterials = value; ownsMaterials = true; }
         }
-        public Material material { get => materials.Length > 0 ? materials[0] : null; set { ownsMaterials = true; sharedMaterial = value; } }
+        public Material material { get { var m = materials; return m.Length > 0 ? m[0] : null; } set { ownsMaterials = true; sharedMaterial = value; } }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public bool isVisible => enabled && gameObject.activeInHierarchy;

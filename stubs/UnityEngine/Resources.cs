@@ -35,6 +35,10 @@ namespace UnityEngine
                 var prefab = Engine.GetPrefab(path);
                 if (prefab != null) return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }
+            // An untyped load of a settings asset finds its class by the asset's name, as the assets here are named after their class.
+            if (type == typeof(Object) && FindFile(path, ".json", ".asset") != null)
+                type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
+                    .FirstOrDefault(t => typeof(ScriptableObject).IsAssignableFrom(t) && t.Name == Path.GetFileName(path)) ?? type;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 var f = FindFile(path, ".json", ".asset");
