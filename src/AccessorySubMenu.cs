@@ -5,15 +5,13 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
-using UnityEngine.Assertions;
 using BusSimulator;
 using BusSimulator.GarageMode;
 using BusSimulator.Core;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Events;
-using UIEvent;
+using static UIEvent;
 
 /// <summary>
 /// Garage tab that lists accessories whose type is in AccessoryTypes. Each accessory gets one item

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using BusSimulator;
 using BusSimulator.Core;
-using GarageMode;
+using BusSimulator.GarageMode;
 
 public class BusSelectionSubMenu : GarageSubMenu
 {

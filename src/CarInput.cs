@@ -1,7 +1,10 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ControlFreak2;
 using BusSimulator.CustomEVP;
+using BusSimulator.Vehicle;
 
 public class CarInput : MonoBehaviour
 {
@@ -26,11 +29,29 @@ public class CarInput : MonoBehaviour
     [Header("Touch Controls")]
     public GameObject dynamicController;
     public TouchSteeringWheel touchSteeringWheel;
+    [Header("Float Unit")]
+    public Button floatUnitButton;
+    public string floatUnitName = "HUDFloat";
     // Private Variables    
     protected bool gearState = true;
     private int gasAxisId;
+    private HUDState hudState = HUDState.NORMAL;
+    // The HUD's parts that INVISIBLE hid, for NORMAL to show again.
+    private readonly List<GameObject> hiddenParts = new List<GameObject>();
 
     // Unity Functions
+    private void Awake()
+    {
+        EventManager.AddListener<GameplayEvent.HUDChanged>(OnHUDChanged);
+        EventManager.AddListener<GameplayEvent.VehicleCameraChanged>(OnVehicleCameraChanged);
+    }
+
+    private void OnDestroy()
+    {
+        EventManager.RemoveListener<GameplayEvent.HUDChanged>(OnHUDChanged);
+        EventManager.RemoveListener<GameplayEvent.VehicleCameraChanged>(OnVehicleCameraChanged);
+    }
+
     private void OnEnable()
     {
         // Every enable resets to forward gear, so the panel sprite and bus axes match each time.
@@ -38,6 +59,81 @@ public class CarInput : MonoBehaviour
     }
 
     // Public
+
+    /// <summary>
+    /// INVISIBLE hides the HUD's parts (the objects under it); NORMAL shows again those it hid.
+    /// </summary>
+    public void SetState(HUDState state)
+    {
+        if (state == hudState)
+        {
+            return;
+        }
+
+        hudState = state;
+        if (state == HUDState.INVISIBLE)
+        {
+            foreach (Transform part in transform)
+            {
+                if (part.gameObject.activeSelf)
+                {
+                    part.gameObject.SetActive(false);
+                    hiddenParts.Add(part.gameObject);
+                }
+            }
+        }
+        else
+        {
+            foreach (GameObject part in hiddenParts)
+            {
+                if (part != null)
+                {
+                    part.SetActive(true);
+                }
+            }
+            hiddenParts.Clear();
+        }
+    }
+
+    /// <summary>
+    /// Shows the floating ad button while its GreedyGame unit has an ad (pressing it opens the ad),
+    /// or hides it.
+    /// </summary>
+    public void EnableHUDFloatUnit(bool enable)
+    {
+        GreedyManager greedyManager = GameController.Instance.greedyManager;
+        if (enable)
+        {
+            greedyManager.RegisterFloatUnit(
+                floatUnitButton,
+                greedyManager.getUnitID(floatUnitName),
+                () =>
+                {
+                    floatUnitButton.gameObject.SetActive(true);
+                },
+                () =>
+                {
+                    floatUnitButton.gameObject.SetActive(false);
+                },
+                null);
+        }
+        else
+        {
+            greedyManager.UnregisterFloatUnit(floatUnitButton);
+            floatUnitButton.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// After the ads are refreshed the floating ad button stays hidden for delay seconds, then shows
+    /// the new campaign's unit.
+    /// </summary>
+    public IEnumerator WaitHideFloat(float delay)
+    {
+        EnableHUDFloatUnit(false);
+        yield return new WaitForSeconds(delay);
+        EnableHUDFloatUnit(true);
+    }
 
     public void SyncHeadlamp(int state)
     {
@@ -124,5 +220,26 @@ public class CarInput : MonoBehaviour
                 busController.brakeAxis = "Fire2";
             }
         }
+    }
+
+    // Private
+
+    /// <summary>
+    /// The controlled bus changed a state: the headlamp, signal and gear buttons show it.
+    /// </summary>
+    private void OnHUDChanged(GameplayEvent.HUDChanged e)
+    {
+        MachineController machine = e.machine;
+        SyncHeadlamp((int)machine.headlamp);
+        SyncCarSignals(machine.signalStates == VehicleState.SIGNAL_LEFT,
+            machine.signalStates == VehicleState.SIGNAL_RIGHT,
+            machine.signalStates == VehicleState.SIGNAL_HAZARD);
+        gearState = machine.gearStateForward;
+        SyncGearAnimator();
+    }
+
+    private void OnVehicleCameraChanged(GameplayEvent.VehicleCameraChanged e)
+    {
+        SetCameraState((int)e.mode);
     }
 }

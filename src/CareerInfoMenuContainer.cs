@@ -1,5 +1,5 @@
 using System.Globalization;
-using UIEvent;
+using static UIEvent;
 using UnityEngine;
 using UnityEngine.UI;
 using BusSimulator;

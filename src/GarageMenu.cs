@@ -7,7 +7,6 @@ using UnityEngine;
 using BusSimulator.Shop;
 using UnityEngine.UI;
 using PlayFab.ClientModels;
-using Opencoding.CommandHandlerSystem;
 
 /// <summary>
 /// Garage screen. It loads the shop, shows the player's buses in the chooser, and saves the chosen

@@ -380,6 +380,6 @@ public class JsonDatabase : MonoBehaviour
     public void ConvertLinkDataToJson(bool PrettyPrint)
     {
         ExternalLinkData data = new ExternalLinkData(externalLinks);
-        JsonData = JsonWrapper.SerializeObject(externalLinks);
+        JsonData = JsonWrapper.SerializeObject(data);
     }
 }

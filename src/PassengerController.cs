@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BusSimulator.CustomEVP;
-using BusSimulator.UI;
 using BusSimulator.Core;
 using BusSimulator.Vehicle;
 using BusSimulator.Modules;
-using TeamUtility.IO;
 using Tapdaq;
 
 public class PassengerController : MonoBehaviour
@@ -159,9 +157,8 @@ public class PassengerController : MonoBehaviour
 		string trackID = _gc.sceneController.TrackIndex + _gc.sceneController.CurrentScene.Name;
 		UpdateSpawnerState(trackID, e.owner, e.passenger);
 		tripInfo.RecordPassengerData(e.passenger);
-		// A terminal pickup ends only once that spawner has no passengers left. Roadside pickups
-		// do not end the event here.
-		if(e.passenger.passSpawner.spawnLocation == PassengerSpawnLocation.Terminal && e.owner.passengerList.Count<=0) // if empty, return
+		// A pickup, at the terminal or at the roadside, ends once that spawner has no passengers left.
+		if(e.owner.passengerList.Count<=0) // if empty, return
 			ReturnToNormalState (); 
 	}
 

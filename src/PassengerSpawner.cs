@@ -49,10 +49,10 @@ public class PassengerSpawner : MonoBehaviour
 
             //Check if such request is possible
             string destCity = GetDestinationCity(srcCity);
-            // Ends the whole call, including the state saving below, once no destination from
-            // srcCity has quota left.
+            // Stops spawning once no destination from srcCity has quota left; the passengers
+            // already placed are still saved below.
             if (string.IsNullOrEmpty(destCity))
-                return;
+                break;
 
             //Prepare passenger
             int randomIndex = Random.Range(0, passengerPrefabs.Length);
@@ -73,6 +73,9 @@ public class PassengerSpawner : MonoBehaviour
         }
 
         //Passenger spawn state is persisted
+        if (passengerSpawnerInfo == null)
+            return;
+
         List<PassengerSpawnerInfo> passengerSpawnerList = null;
         // The key is the track index followed by the scene name, e.g. index 3 and scene name N
         // give "3N". SetupSpawners builds the same key to find this state again.

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 using BusSimulator.Core;
+using static MapMenu;
 
 /// <summary>
 /// On each scene load in career mode, this picks the spawners for the last visited gate and either

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VacuumShaders.TerrainToMesh;
 
 /// <summary>
 /// Unity messages on this component also run in edit mode.

@@ -7,7 +7,9 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => true;
         public static ILogger unityLogger { get; } = new Logger();
-        static void Write(string kind, object message) => Console.WriteLine(kind + (message ?? "Null"));
+        public static ILogger logger => unityLogger;
+        // As the engine: with the logger switched off, nothing is written.
+        static void Write(string kind, object message) { if (unityLogger.logEnabled) Console.WriteLine(kind + (message ?? "Null")); }
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);

@@ -52,6 +52,7 @@ namespace UnityEngine
             activeScene = NewScene("Untitled", -1);
             activeScene.loaded = true; dontDestroy.loaded = true;
             Time.ResetClock();
+            Debug.unityLogger.logEnabled = true;
             GUI.pendingClick = null; GUI.drawnLabels.Clear();
             Input.ResetAll();
             SceneManager.ClearEvents();

@@ -318,6 +318,7 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public DepthTextureMode depthTextureMode { get; set; }
+        public Matrix4x4 projectionMatrix { get; set; } = Matrix4x4.identity;
         public float[] layerCullDistances { get; set; } = new float[32];
         public bool layerCullSpherical { get; set; }
         /// <summary>Counts renders: nothing is drawn.</summary>

@@ -6,6 +6,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using Photon;
+using PlayFab.Json;
 
 
 
@@ -423,6 +424,202 @@ namespace BusSimulator.Modules
         /// Saving in base.Exit uses the fields already captured, so scene objects can be torn down
         /// afterwards.
         /// </summary>
+        public override void Exit()
+        {
+            base.Exit();
+            GameController.Instance.ClearGameResidue();
+        }
+    }
+
+    /// <summary>
+    /// Career has its own save keys, also for the passengers on board, and pays for every service. A
+    /// new career starts through the back end's PlayCareer along the chosen route; a continued one
+    /// fetches its session again. Either way the session's token and passenger destinations are kept
+    /// in LastPassengerData.
+    /// </summary>
+    public class CareerMode : GameMode
+    {
+        protected string _passengerKey;
+
+        public CareerMode() : base()
+        {
+            this._routeKey = "cRoute";
+            this._stateKey = "cState";
+            this._fuelKey = "cFuelSecure";
+            this._rainKey = "cRain";
+            this._passengerKey = "cPassenger";
+            this.fabricKey = "CareerMode";
+            this.popupNotice = "warning_contCareer";
+        }
+
+        public override void LoadGameplayState()
+        {
+            base.LoadGameplayState();
+
+            if (ObscuredPrefs.HasKey(_passengerKey))
+            {
+                _lastPassengerData = JsonWrapper.DeserializeObject<JsonDatabase.PassengerData>(ObscuredPrefs.GetString(_passengerKey));
+            }
+        }
+
+        /// <summary>
+        /// Also takes the passengers on board, the spawners' and terminals' state and the drops made.
+        /// </summary>
+        public override void SetState(RouteSceneController sceneControl, GameObject bus, DayNightController tod, PassengerController passengerController)
+        {
+            base.SetState(sceneControl, bus, tod, passengerController);
+
+            if (passengerController == null)
+            {
+                return;
+            }
+
+            _lastPassengerData.passengerStates.Clear();
+            foreach (PassengerAI passenger in passengerController.passengerOnBus)
+            {
+                JsonDatabase.PassengerState state = new JsonDatabase.PassengerState();
+                state.passengerName = passenger.name;
+                state.sourceCity = passenger.SourceCity;
+                state.destinationCity = passenger.DestinationCity;
+                _lastPassengerData.passengerStates.Add(state);
+            }
+
+            _lastPassengerData.passengerSpawnerStates.Clear();
+            foreach (KeyValuePair<string, List<PassengerSpawnerInfo>> pair in passengerController.passengerSpawnerState)
+            {
+                JsonDatabase.PassengerSpawnerState spawnerState = new JsonDatabase.PassengerSpawnerState();
+                spawnerState.trackID = pair.Key;
+                spawnerState.spawnerInfo.AddRange(pair.Value);
+                _lastPassengerData.passengerSpawnerStates.Add(spawnerState);
+            }
+
+            _lastPassengerData.passengerDroppedPerCity = new Dictionary<string, string>(passengerController.passengerDroppedInfo);
+            _lastPassengerData.visitedCityTerminals = new List<string>(passengerController.visitedCityTerminals);
+        }
+
+        protected override void Save(string key)
+        {
+            base.Save(key);
+
+            if (key == _passengerKey)
+            {
+                ObscuredPrefs.SetString(key, JsonWrapper.SerializeObject(_lastPassengerData));
+            }
+        }
+
+        public override void SaveState()
+        {
+            base.SaveState();
+            Save(_passengerKey);
+        }
+
+        public override void ResetState()
+        {
+            base.ResetState();
+            ObscuredPrefs.DeleteKey(_passengerKey);
+            _lastPassengerData.Reset();
+        }
+
+        public override void StartGame(bool isContinue = false, System.Action onStart = null, System.Action onError = null)
+        {
+            System.Action failed = () =>
+            {
+                if (onError != null)
+                {
+                    onError();
+                }
+            };
+
+            if (isContinue)
+            {
+                EventManager.TriggerEvent(new BackendEvent.GetCareerSession(session =>
+                {
+                    _lastPassengerData.careerToken = session.token;
+                    _lastPassengerData.passengerDestination = session.passenger;
+                    Save(_passengerKey);
+                    Started(true, onStart);
+                }, failed));
+            }
+            else
+            {
+                string[] cityPath = GameController.Instance.shortestPath.ToArray();
+                EventManager.TriggerEvent(new BackendEvent.PlayCareer(cityPath, result =>
+                {
+                    if (result.success)
+                    {
+                        _lastPassengerData.Reset();
+                        _lastPassengerData.careerToken = result.careerSession.token;
+                        _lastPassengerData.passengerDestination = result.careerSession.passenger;
+                        Save(_passengerKey);
+                        Started(false, onStart);
+                    }
+                    else
+                    {
+                        failed();
+                    }
+                }, failed));
+            }
+        }
+
+        private void Started(bool isContinue, System.Action onStart)
+        {
+            if (onStart != null)
+            {
+                onStart();
+            }
+
+            TitleScreenController.Instance.StartGamev2(isContinue);
+        }
+
+        /// <summary>
+        /// As in free mode, the scene objects are torn down after saving.
+        /// </summary>
+        public override void Exit()
+        {
+            base.Exit();
+            GameController.Instance.ClearGameResidue();
+        }
+    }
+
+    /// <summary>
+    /// Multiplayer has its own save keys. mode is the kind of trip (a convoy or carrying lodgers),
+    /// which decides the fee the route charges; IsContinue tells the route whether this session
+    /// continues the saved one.
+    /// </summary>
+    public class MultiplayerMode : GameMode
+    {
+        public enum MultiplayerGameMode
+        {
+            HAPPY_CONVOY,
+            LODGER
+        }
+
+        public MultiplayerGameMode mode;
+
+        public bool IsContinue { get; set; }
+
+        public MultiplayerMode() : base()
+        {
+            this._routeKey = "mRoute";
+            this._stateKey = "mState";
+            this._fuelKey = "mFuelSecure";
+            this._rainKey = "mRain";
+            this.fabricKey = "MultiplayerMode";
+            this.popupNotice = "warning_contMultiplayer";
+        }
+
+        public override void StartGame(bool isContinue = false, System.Action onStart = null, System.Action onError = null)
+        {
+            IsContinue = isContinue;
+
+            if (onStart != null)
+            {
+                onStart();
+            }
+
+            TitleScreenController.Instance.StartGamev2(isContinue);
+        }
+
         public override void Exit()
         {
             base.Exit();

@@ -4,14 +4,14 @@ using System.Linq;
 using BusSimulator.Core;
 using BusSimulator.CustomEVP;
 using BusSimulator.Vehicle;
-using MapMenu;
+using BusSimulator.Online;
+using static MapMenu;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static BusSimulator.Core.LoadSceneController;
 using UnityEngine.UI;
 using System;
 using GreedyGame.Runtime;
-using JsonDatabase;
+using static JsonDatabase;
 using Tapdaq;
 
 namespace BusSimulator.Modules

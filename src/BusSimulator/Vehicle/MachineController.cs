@@ -10,8 +10,6 @@ using BusSimulator.Modules;
 using BusSimulator.CustomEVP;
 
 using ControlFreak2;
-using DevionGames;
-using GreedyGame.Commons;
 #if FACEBOOK_ENABLE
 using Facebook.Unity;
 #endif

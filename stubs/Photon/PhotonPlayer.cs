@@ -1,0 +1,34 @@
+// Stand-in for PUN 1's PhotonPlayer: a player of the room (actor number, user id) with its custom properties.
+using ExitGames.Client.Photon;
+
+public class PhotonPlayer
+{
+    public PhotonPlayer(bool isLocal, int actorID, string userId)
+    {
+        IsLocal = isLocal;
+        ID = actorID;
+        UserId = userId;
+    }
+
+    /// <summary>Actor number in the room (join order), -1 outside a room.</summary>
+    public int ID { get; internal set; }
+    public string UserId { get; }
+    public bool IsLocal { get; }
+    public bool IsMasterClient => PhotonNetwork.room != null && PhotonNetwork.room.MasterClientId == ID;
+    public Hashtable CustomProperties { get; } = new Hashtable();
+
+    /// <summary>Merges the properties (a null value removes one); the local player's change applies at once.</summary>
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        foreach (var kv in propertiesToSet)
+        {
+            if (kv.Value == null) CustomProperties.Remove(kv.Key);
+            else CustomProperties[kv.Key] = kv.Value;
+        }
+    }
+
+    /// <summary>The player with this actor number in the current room, or null.</summary>
+    public static PhotonPlayer Find(int ID) => PhotonNetwork.inRoom ? PhotonNetwork.networkingPeer.CurrentRoom.Find(ID) : null;
+
+    public override string ToString() => "#" + ID + " '" + UserId + "'";
+}

@@ -1,0 +1,29 @@
+// Stands in for PlayFab.Json.JsonWrapper (PlayFab client SDK's JSON helper): hands on to Newtonsoft.Json.
+using System;
+using Newtonsoft.Json;
+
+namespace PlayFab.Json
+{
+    public static class JsonWrapper
+    {
+        public static string SerializeObject(object json)
+        {
+            return JsonConvert.SerializeObject(json);
+        }
+
+        public static T DeserializeObject<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        public static object DeserializeObject(string json)
+        {
+            return JsonConvert.DeserializeObject(json);
+        }
+
+        public static object DeserializeObject(string json, Type type)
+        {
+            return JsonConvert.DeserializeObject(json, type);
+        }
+    }
+}
