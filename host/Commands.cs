@@ -26,8 +26,11 @@ namespace Host
                         Engine.Frames(parts.Length > 2 ? int.Parse(parts[2]) : 1);
                         break;
                     case "axis":
-                        Input.SetAxis(parts[1], F(parts[2]), parts.Length > 3 ? int.Parse(parts[3]) : 0);
-                        Engine.Frames(parts.Length > 3 ? int.Parse(parts[3]) : 1);
+                        // An axis name may hold spaces ("Mouse X"): the value and the frame count are read from the end.
+                        int n = parts.Length > 3 && int.TryParse(parts[parts.Length - 1], out int frames) && float.TryParse(parts[parts.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? frames : 0;
+                        int valueAt = parts.Length - 1 - (n > 0 ? 1 : 0);
+                        Input.SetAxis(string.Join(" ", parts, 1, valueAt - 1), F(parts[valueAt]), n);
+                        Engine.Frames(Math.Max(n, 1));
                         break;
                     case "click": Ui.Click(rest); Engine.Step(); break;
                     case "slider":

@@ -473,7 +473,7 @@ public class GameController : MonoBehaviour
             if (ModSystem.IsModVehicleId(player.selectedBusID))
             {
                 print("Loading mod vehicle");
-                playerBus = ModSystem.LoadVehicle(player.selectedBusID);
+                playerBus = ModSystem.LoadVehicle(player.selectedBusID, true);
             }
             else
             {

@@ -215,15 +215,16 @@ public class PassengerController : MonoBehaviour
 			// first request.
 			tripRecords = new Dictionary<TripDetail, int>(infoLookup); // the variable that pass to FarePayment request
 			CalculateFares(tripRecords);
-			// Dropped passengers are only queued for removal here. They leave passengerOnBus only
-			// after a payment callback with result >= 0, so a failed payment keeps them aboard for
-			// the retry.
+			// Dropped passengers are queued to step out and for removal here. They leave
+			// passengerOnBus only after a payment callback with result >= 0, so a failed payment
+			// keeps them aboard for the retry.
 			for (int i = passengerOnBus.Count - 1; i >= 0; i--)
 			{
 				if(passengerOnBus[i].DestinationCity == _gc.sceneController.CurrentScene.Name)
 				{
 					passengerOnBus[i].transform.SetParent(e.triggerObject.transform.parent);
 					passengerToRemove.Add(passengerOnBus[i]);
+					dropOffQueue.Enqueue(passengerOnBus[i]);
 				}
 			}
 

@@ -18,7 +18,8 @@ namespace UnityEngine
         public float drag { get => m_Drag; set => m_Drag = Mathf.Max(value, 0f); }
         public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = Mathf.Max(value, 0f); }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
-        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+        // As the engine: a body made kinematic keeps no velocity.
+        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; if (value) { velocity = Vector3.zero; angularVelocity = Vector3.zero; } } }
         public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }

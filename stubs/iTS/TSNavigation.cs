@@ -4,7 +4,7 @@
 // on sensorLayers, triggers ignored). Where its lane allows, it overtakes a slower vehicle on the lane beside
 // when that is clear ahead (overTaking while it passes), and it pulls over to the roadside when told (Melipir),
 // stops, and comes back once nothing is coming behind it in its lane. A car that reaches its lane's end starts
-// again at the lane's first point, as the spawner recycles it.
+// again at the lane's first point once there is room there, as the spawner recycles it.
 using UnityEngine;
 
 public class TSNavigation : MonoBehaviour
@@ -42,7 +42,7 @@ public class TSNavigation : MonoBehaviour
     public float pullOverSpeed = 20f;
     /// <summary>Seconds a pulled-over car stands at least, and how far behind it its lane must be clear to come back.</summary>
     public float melipirStopTime = 2f;
-    public float melipirClearDistance = 40f;
+    public float melipirClearDistance = 80f;
 
     [System.NonSerialized] TSSimpleCar _car;
     [System.NonSerialized] State _state;
@@ -175,11 +175,22 @@ public class TSNavigation : MonoBehaviour
         float length = _lengths[_lengths.Length - 1];
         if (laneDistance >= length)
         {
-            laneDistance -= length;
-            _state = State.Driving;
-            overTaking = false;
-            _passing = null;
-            _manoeuvre = _manoeuvreTarget = 0f;
+            // Back to the lane's start once there is room there; until then it waits at the end.
+            Vector3 start, startDirection;
+            PointAt(lane, 0f, out start, out startDirection);
+            if (Sense(start, startDirection, sensorLength, out _))
+            {
+                laneDistance = length;
+                _car.currentSpeed = 0f;
+            }
+            else
+            {
+                laneDistance -= length;
+                _state = State.Driving;
+                overTaking = false;
+                _passing = null;
+                _manoeuvre = _manoeuvreTarget = 0f;
+            }
         }
         Place();
     }

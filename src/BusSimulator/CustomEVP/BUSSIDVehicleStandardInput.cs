@@ -26,12 +26,13 @@ namespace BusSimulator.CustomEVP
         private bool m_isControllable = true;
 
         /// <summary>
-        /// Whether the player drives this bus: the input is enabled and the bus is not someone
-        /// else's (a network opponent's bus is set not controllable).
+        /// Whether this is the bus the player drives (a network opponent's bus is set not
+        /// controllable). It stays true while the input is disabled for a moment (as while
+        /// passengers get off), so the bus's controls still answer then.
         /// </summary>
         public bool IsControllable
         {
-            get { return enabled && m_isControllable; }
+            get { return m_isControllable; }
             set { m_isControllable = value; }
         }
 
