@@ -417,6 +417,11 @@ namespace Host
             {
                 sb.AppendLine("bus lamps lit: " + LitLamps(effects));
             }
+            var mod = bus.GetComponent<NORLANIAVehicle>();
+            if (mod != null)
+            {
+                ShowModVehicle(sb, mod);
+            }
             if (analyzer != null)
             {
                 sb.AppendLine(string.Format(inv, "bus trip: average {0:0.0} km/h, top {1:0.0} km/h", analyzer.AverageSpeed, analyzer.MaxSpeed));
@@ -428,6 +433,50 @@ namespace Host
                 sb.AppendLine(string.Format(inv, "camera: {0} at {1:0.0} {2:0.0} {3:0.0}, heading {4:0}, pitch {5:0}",
                     cam.mode, c.x, c.y, c.z, cam.transform.eulerAngles.y, Mathf.DeltaAngle(0f, cam.transform.eulerAngles.x)));
             }
+        }
+
+        /// <summary>A mod bus's own parts: engine and gauges, gearbox, steering wheel, lamps, lights, doors, wipers, mirrors and sound.</summary>
+        static void ShowModVehicle(StringBuilder sb, NORLANIAVehicle v)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            var gearbox = v.IsManualTransmission ? v.manualTransmission : v.autoTransmission;
+            var rpmArrow = FindPart(v, VehiclePart.PartType.Arrow_RPM);
+            var wheel = v.GetComponentInChildren<VehicleSteeringWheel>();
+            sb.AppendLine(string.Format(inv, "mod engine: {0}, rpm {1:0}, rpm gauge {2:0.00}, gear {3} ({4}{5}), steering wheel {6:0}",
+                v.engine.isStarterRunning ? "starter" : v.engine.isEngineRunning ? "running" : "off", v.engine.RPM,
+                rpmArrow != null && rpmArrow.GetDeltaFunc != null ? rpmArrow.GetDeltaFunc() : 0f, gearbox.currentGearName,
+                v.IsManualTransmission ? "manual" : "automatic", gearbox.isShifting ? ", shifting" : "",
+                wheel != null ? Quaternion.Angle(Quaternion.identity, wheel.transform.localRotation) : 0f));
+            var on = v.lamps.isOn;
+            var lit = new System.Collections.Generic.List<string>();
+            if (on.headlightNear) lit.Add("near");
+            if (on.headlightFar) lit.Add("far");
+            if (on.dim) lit.Add("dim");
+            if (on.leftSignal || on.alarm) lit.Add(v.lamps.TurnRelayIsOn ? "left signal (lit)" : "left signal (dark)");
+            if (on.rightSignal || on.alarm) lit.Add(v.lamps.TurnRelayIsOn ? "right signal (lit)" : "right signal (dark)");
+            if (on.alarm) lit.Add("hazard");
+            var mirrors = new System.Collections.Generic.List<string>();
+            foreach (var m in v.mirrors.mirrors)
+            {
+                if (m.camera != null && m.camera.enabled) mirrors.Add(m.type.ToString());
+            }
+            var sound = v.sounds.GetComponentInChildren<RealisticEngineSound>();
+            var rain = v.wipers._rainDropMaterialCopy;
+            sb.AppendLine(string.Format(inv, "mod lamps: {0}; headlights near {1}, far {2}; doors {3}; wipers {4} (speed {5:0.##}, pause {6:0.##}), rain {7}, swept {8:0.00}-{9:0.00}; mirror cameras rendering: {10}; sound {11}",
+                lit.Count == 0 ? "none" : string.Join(", ", lit), v.lights.near.enabled ? "on" : "off", v.lights.far.enabled ? "on" : "off",
+                v.doors.isFullOpened ? "open" : v.doors.opened ? "opening" : "closed", v.wipers.isOn ? "on" : "off", v.wipers.speed, v.wipers.pause,
+                v.wipers.rainIsOn ? "on" : "off", rain != null ? rain.GetFloat("_RWiperFrom") : 0f, rain != null ? rain.GetFloat("_RWiperTo") : 0f,
+                mirrors.Count == 0 ? "none" : string.Join(", ", mirrors),
+                sound != null ? string.Format(inv, "{0:0} rpm", sound.engineCurrentRPM) : "silent"));
+        }
+
+        static TransformAnimator FindPart(NORLANIAVehicle v, VehiclePart.PartType type)
+        {
+            foreach (var part in v.GetComponentsInChildren<VehiclePart>(true))
+            {
+                if (part.partType == type) return part.GetComponent<TransformAnimator>();
+            }
+            return null;
         }
 
         // An input as shown: 0 for none (never "-0").

@@ -1,10 +1,13 @@
 // The garage in the start program: the garage menu under the title screen of scene Main (bus chooser, tabs, the
 // livery tab, the accessory tabs with their cart) and the in-game file browser; the bus display that
-// TitleScreenController.LoadBus names, with the garage camera; the accessory prefabs and the stock liveries the
-// garage loads; and the mounting spots (AddAccessorySpots) that the stock bus prefabs carry.
+// TitleScreenController.LoadBus names, with the garage camera; the stock buses' display models (Bus.prefab,
+// "BusModel/<id>"), the accessory prefabs and the stock liveries the garage loads; and the mounting spots
+// (AddAccessorySpots) that the display models and the stock bus prefabs carry.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using BusSimulator.GarageMode;
 using BusSimulator.Menu;
 using DeadMosquito.AndroidGoodies;
@@ -19,7 +22,8 @@ namespace Host
         /// <summary>The accessory types (Accessory.type, AccessoryContainer.type, AccessorySubMenu.AccessoryTypes).</summary>
         public const int AccessoryHorn = 0, AccessoryStrobe = 1, AccessorySign = 2, AccessoryInterior = 3;
 
-        /// <summary>The stock buses whose stock livery (Bus.defaultLivery, "Livery/&lt;id&gt;") is registered here.</summary>
+        /// <summary>The stock buses whose display model (Bus.prefab, "BusModel/&lt;id&gt;") and stock livery (Bus.defaultLivery,
+        /// "Livery/&lt;id&gt;") are registered here.</summary>
         public static readonly string[] GarageLiveryBuses = { "CityBus", "Coach" };
 
         static partial void RegisterGarage()
@@ -33,7 +37,32 @@ namespace Host
             Engine.RegisterPrefab("Accessory/DestinationSign", SignPrefab);
             Engine.RegisterPrefab("Accessory/SeatCover", SeatCoverPrefab);
             foreach (string bus in GarageLiveryBuses)
-                Engine.RegisterAsset("Livery/" + bus, () => new Texture2D(4, 4));
+            {
+                string id = bus;
+                Engine.RegisterAsset("Livery/" + id, () => new Texture2D(4, 4));
+                Engine.RegisterPrefab("BusModel/" + id, () => BusModelPrefab(id));
+            }
+        }
+
+        /// <summary>
+        /// The display model of a stock bus (what LoadBusModel shows in the garage): the body with the livery and glass
+        /// materials BusTexture swaps, and the mounting spots; nothing that drives, lights or sounds.
+        /// </summary>
+        static GameObject BusModelPrefab(string id)
+        {
+            var root = new GameObject("BusModel_" + id);
+            var body = Child(root, "Body");
+            var livery = new Material(Shader.Find("Standard")) { name = "Livery" };
+            var glass = new Material(Shader.Find("Standard")) { name = "Glass" };
+            body.AddComponent<MeshFilter>();
+            body.AddComponent<MeshRenderer>().sharedMaterials = new[] { livery, glass };
+            var texture = body.AddComponent<BusTexture>();
+            texture.liveryMaterial = livery;
+            texture.glassMaterial = glass;
+            texture.plainGlassColor = new Color(0.1f, 0.1f, 0.1f, 1f);
+            texture.decalGlassColor = Color.white;
+            AddAccessorySpots(root);
+            return root;
         }
 
         static partial void AddGarageMenu(GameObject titleScreen, ref MenuController garageMenu)
@@ -44,6 +73,42 @@ namespace Host
         static partial void AddLoadBus(TitleScreenController title)
         {
             title.LoadBus = BuildGarageStage();
+        }
+
+        /// <summary>
+        /// What `show` tells of the garage while its bus display is up: the shown model and its livery, the garage
+        /// camera, what each mounting spot holds (colour, text, strobe colours) and the player's horn.
+        /// </summary>
+        public static void ShowGarage(StringBuilder sb)
+        {
+            var title = TitleScreenController.Instance;
+            if (title == null || title.LoadBus == null || !title.LoadBus.gameObject.activeInHierarchy) return;
+            Transform model = null;
+            foreach (Transform t in title.LoadBus.transform)
+                if (t.gameObject.activeSelf && t.name != "LookAt") model = t;
+            if (model == null) return;
+            var inv = CultureInfo.InvariantCulture;
+            Func<Color, string> rgb = c => string.Format(inv, "({0:0.##} {1:0.##} {2:0.##})", c.r, c.g, c.b);
+            var body = model.GetComponentInChildren<MeshRenderer>(true);
+            var livery = body != null && body.sharedMaterial != null ? body.sharedMaterial.mainTexture : null;
+            var camera = title.LoadBus.GetComponentInParent<GarageCameraEnabler>();
+            sb.Append("garage: model " + model.name + ", livery " + (livery != null ? livery.name : "none")
+                + ", camera " + (camera != null && camera.garageCamera.activeSelf ? "on" : "off"));
+            foreach (var container in model.GetComponentsInChildren<AccessoryContainer>(true))
+            {
+                sb.Append("; " + container.ID + ": ");
+                var fitted = container.spawnedAccessoryObject;
+                if (fitted == null) { sb.Append("-"); continue; }
+                sb.Append(fitted.name);
+                var renderer = fitted.GetComponentInChildren<MeshRenderer>(true);
+                if (renderer != null && renderer.sharedMaterial != null) sb.Append(" " + rgb(renderer.sharedMaterial.color));
+                var text = fitted.GetComponentInChildren<TMP_Text>(true);
+                if (text != null) sb.Append(" '" + text.text + "' " + rgb(text.color));
+                var strobe = fitted.GetComponent<Strobe>();
+                if (strobe != null) sb.Append(" lamps " + string.Join(" ", Array.ConvertAll(strobe.lights, l => rgb(l.color))));
+            }
+            var horn = GameController.Instance != null ? GameController.Instance.PlayerAudio.horn : null;
+            sb.AppendLine("; player's horn " + (horn != null ? horn.name : "none"));
         }
 
         // ---- the bus's mounting spots -----------------------------------------------------------

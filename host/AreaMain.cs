@@ -36,6 +36,7 @@ namespace Host
             greedy.units = new[]
             {
                 new GreedyManager.Unit { name = "CareerFloat", id = "float-career" },
+                new GreedyManager.Unit { name = "HUDFloat", id = "float-hud" },
                 new GreedyManager.Unit { name = "SectionNative", id = "native-section", native = true }
             };
             gc.greedyManager = greedy;
@@ -54,6 +55,7 @@ namespace Host
             var header = Child(titleObject, "Header");
             holder.navigatorButton = MainButton(header, "Back", "popup_back");
             holder.navigatorButton.gameObject.SetActive(false);
+            AddDisplayPicture(header);
 
             var titleMenu = Child<MenuController>(titleObject, "TitleMenu");
             titleMenu.MenuId = "Title";
@@ -86,6 +88,7 @@ namespace Host
             var titleUiObject = new GameObject("TitleUI");
             titleUiObject.AddComponent<Canvas>();
             BuildPanels(titleUiObject.AddComponent<UIController>());
+            AddToolsToMain(gcObject, titleUiObject);
         }
 
         static GameObject BuildUIController()
@@ -154,6 +157,8 @@ namespace Host
         // Hooks for the other parts, each implemented (if at all) in its own Area file:
         /// <summary>The back end's listener and other components of the GameController object.</summary>
         static partial void AddToGameController(GameController gc);
+        /// <summary>The notification bar, the frame-rate overlay and the test tools of scene Main.</summary>
+        static partial void AddToolsToMain(GameObject gameController, GameObject titleUi);
         /// <summary>The map screen's MapMenu and its content, on the map menu's object.</summary>
         static partial void AddMapMenu(GameObject mapMenuObject);
         /// <summary>The garage menu (a MenuController) under the title screen; a blank one stands when none.</summary>

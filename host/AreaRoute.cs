@@ -67,6 +67,7 @@ namespace Host
             spawner.tag = "Spawner";
 
             AddGameplayCamera();
+            AddToolsToGameplay();
 
             // The interface of the route: minimap and the two loading screens.
             var canvasObject = new GameObject("RouteCanvas", typeof(RectTransform));
@@ -126,6 +127,8 @@ namespace Host
 
         /// <summary>The main camera that follows the player's bus in the gameplay scene (the driving part puts it in).</summary>
         static partial void AddGameplayCamera();
+        /// <summary>The test tools of the Gameplay scene (the trees switch).</summary>
+        static partial void AddToolsToGameplay();
 
         // ---- route sections ----------------------------------------------------------------------
 
@@ -171,6 +174,8 @@ namespace Host
             SpawnPoints(root, data, 30f);
             AddCareerStops(root, city, gateIds.ToArray());
             AddSectionParts(root);
+            // The city's fuel station on the lane, 120 m on from the station gate.
+            AddFuelStation(root, new Vector3(LaneX, 0f, 150f));
         }
 
         /// <summary>A section between two cities: the gate towards the road's first city at z 0, towards its second at the end.</summary>

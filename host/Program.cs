@@ -13,8 +13,7 @@ namespace Host
         {
             Settings.Apply(args);
             Registry.RegisterAll();
-            Engine.LoadNow(Registry.FirstScene, UnityEngine.SceneManagement.LoadSceneMode.Single);
-            Engine.Step();
+            Boot();
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {
@@ -22,6 +21,16 @@ namespace Host
             }
             Engine.Quit();
             return 0;
+        }
+
+        /// <summary>Loads the first scene as the engine starts a game: focus and resume reach its objects before their first frame.</summary>
+        public static void Boot()
+        {
+            Ui.HookGui();
+            Engine.LoadNow(Registry.FirstScene, UnityEngine.SceneManagement.LoadSceneMode.Single);
+            Engine.Broadcast("OnApplicationFocus", true);
+            Engine.Broadcast("OnApplicationPause", false);
+            Engine.Step();
         }
     }
 
@@ -48,6 +57,7 @@ namespace Host
             StorageFolder = Path.GetFullPath(storage);
             DeadMosquito.AndroidGoodies.AGEnvironment.StoragePath = StorageFolder;
             Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(StorageFolder);
             PlayerPrefs.Reload();
         }
     }

@@ -13,6 +13,7 @@ namespace Host
             sb.AppendLine("state: " + (gc.GameState == null ? "none" : gc.GameState.GetType().Name) + ", mode: " + (gc.gameMode == null ? "none" : gc.gameMode.GetType().Name)
                 + ", selected bus: " + gc.player.selectedBusID + ", cash: " + gc.player.cash);
             Registry.ShowDriving(sb);
+            Registry.ShowGarage(sb);
             if (gc.todController != null)
             {
                 var rain = gc.todController.rainManager;

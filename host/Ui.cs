@@ -11,8 +11,6 @@ namespace Host
 {
     public static partial class Ui
     {
-        static bool guiHooked;
-
         /// <summary>Finds an active object by its path of names from a root, or by its name alone.</summary>
         public static GameObject Find(string path)
         {
@@ -52,19 +50,14 @@ namespace Host
         /// <summary>Presses an OnGUI button by its label during the next frame.</summary>
         public static void PressGui(string label)
         {
-            HookGui();
             GUI.pendingClick = label;
             Engine.Step();
             if (GUI.pendingClick != null) Console.WriteLine("no gui button " + label);
             GUI.pendingClick = null;
         }
 
-        public static void HookGui()
-        {
-            if (guiHooked) return;
-            guiHooked = true;
-            Engine.AfterFrame += () => { GUI.drawnLabels.Clear(); Engine.Broadcast("OnGUI"); };
-        }
+        /// <summary>Runs the OnGUI pass after each frame, as the engine draws its immediate-mode interface.</summary>
+        public static void HookGui() => Engine.AfterFrame += () => { GUI.drawnLabels.Clear(); Engine.Broadcast("OnGUI"); };
 
         /// <summary>The active interface: scenes, texts, buttons, toggles, sliders, gui labels, then each part's own state.</summary>
         public static string Show()

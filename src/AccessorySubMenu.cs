@@ -301,7 +301,7 @@ public class AccessorySubMenu : GarageSubMenu
                         continue;
                     }
 
-                    if (bus.IsDefault(itemViews[i].associatedAccessory.id))
+                    if (bus.IsDefault(itemViews[i].associatedAccessory.id + '-' + e.pin.container.ID))
                     {
                         itemViews[i].gameObject.SetActive(false);
                         continue;

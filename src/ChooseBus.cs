@@ -172,7 +172,7 @@ public class ChooseBus : MonoBehaviour
         busData = Database.GetBus(selectedBusId);
         if (BusIdText != null)
         {
-            BusIdText.text = busData.model;
+            BusIdText.text = busData != null ? busData.model : selectedBusId.Replace("MOD_", string.Empty);
         }
 
         // A saved custom livery takes precedence. Without one, the bus gets its default livery.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BusSimulator.Modules;
 using BusSimulator.Vehicle;
 using UnityEngine;
 
@@ -6,12 +7,15 @@ using UnityEngine;
 /// The fuel station (SPBU): a trigger area. When the player's bus drives in, the bus is marked as
 /// in the station and the fuel menu opens (it pauses the game) with the bus's tank capacity and
 /// fuel level; a refill sets the bus's fuel, and closing the menu lets the game go on. The menu is
-/// the FuelMenu under the UI controller. Leaving the area clears the mark.
+/// the FuelMenu under the UI controller. Leaving the area clears the mark. A bus that a loading
+/// section puts in the area (a continued session) gets the menu once the game runs, so the menu's
+/// pause comes after the loading's and its close returns to the running game.
 /// </summary>
 public class FuelStationTrigger : MonoBehaviour
 {
     private MachineController _machine;
     private FuelMenu _fuelMenu;
+    private bool _menuPending;
 
     /// <summary>
     /// The bus's solid colliders inside the area; the bus is in the station while any is.
@@ -29,6 +33,22 @@ public class FuelStationTrigger : MonoBehaviour
         {
             machine.inSPBU = true;
             _machine = machine;
+            _menuPending = true;
+        }
+        TryOpenMenu();
+    }
+
+    void OnTriggerStay(Collider other)
+    {
+        if (_inside.Contains(other))
+            TryOpenMenu();
+    }
+
+    void TryOpenMenu()
+    {
+        if (_menuPending && GameController.Instance.GameState == GameState.ON_GOING)
+        {
+            _menuPending = false;
             OpenMenu();
         }
     }
@@ -42,6 +62,7 @@ public class FuelStationTrigger : MonoBehaviour
         {
             _machine.inSPBU = false;
             _machine = null;
+            _menuPending = false;
         }
     }
 

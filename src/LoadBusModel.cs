@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The bus shown on the title screen and in the garage (TitleScreenController.LoadBus). Each bus's
 /// model is made once, kept as a child of this object and shown again when that bus is chosen: a
-/// stock bus from the prefab "Bus/&lt;id&gt;", a mod bus from ModSystem's preview. It also sets the
+/// stock bus from its display prefab (Bus.prefab), a mod bus from ModSystem's preview. It also sets the
 /// liveries and accessories of the models and picks the livery and horn the next drive uses.
 /// </summary>
 public class LoadBusModel : MonoBehaviour
@@ -43,7 +43,7 @@ public class LoadBusModel : MonoBehaviour
             }
             else
             {
-                model = Instantiate(Resources.Load("Bus/" + busID)) as GameObject;
+                model = Instantiate(Database.GetBus(busID).prefab);
             }
 
             model.transform.SetParent(transform, false);

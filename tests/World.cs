@@ -10,14 +10,23 @@ using Xunit;
 public static class World
 {
     /// <summary>Resets the engine, points saves and storage at new folders, registers everything and loads the first scene.</summary>
-    public static string Start(string firstScene = null, string folder = null)
+    /// <summary>
+    /// Resets the engine, points saves and storage at new folders (or the given one), registers everything and
+    /// starts the program: with the expansion file in storage (unless told not to), that is on to scene Main.
+    /// </summary>
+    public static string Start(string folder = null, bool expansionFile = true)
     {
         folder = folder ?? Path.Combine(Path.GetTempPath(), "bus-test-" + Guid.NewGuid().ToString("N"));
         Engine.Reset();
         Settings.Use(Path.Combine(folder, "save"), Path.Combine(folder, "storage"));
+        if (expansionFile)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Registry.ExpansionFile(Settings.StorageFolder)));
+            File.WriteAllText(Registry.ExpansionFile(Settings.StorageFolder), "expansion");
+        }
         Registry.RegisterAll();
-        Engine.LoadNow(firstScene ?? Registry.FirstScene, UnityEngine.SceneManagement.LoadSceneMode.Single);
-        Engine.Step();
+        Program.Boot();
+        Engine.Frames(2);
         return folder;
     }
 

@@ -140,7 +140,7 @@ namespace UnityEngine
         {
             var g = target is Component c ? c.gameObject : target as GameObject;
             if (g == null) return;
-            g = g.transform.root.gameObject;
+            if (g.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
             RemoveRoot(g);
             g.sceneRef = new Scene(dontDestroy.handle);
             dontDestroy.roots.Add(g);

@@ -12,14 +12,15 @@ namespace UnityEngine
         [SerializeField] RigidbodyInterpolation m_Interpolate;
         Vector3 m_Velocity, m_AngularVelocity;
 
-        public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public Vector3 angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
+        // As the engine: a kinematic body's velocity is not set (it moves only by its pose).
+        public Vector3 velocity { get => m_Velocity; set { if (!m_IsKinematic) m_Velocity = value; } }
+        public Vector3 angularVelocity { get => m_AngularVelocity; set { if (!m_IsKinematic) m_AngularVelocity = value; } }
         public float mass { get => m_Mass; set => m_Mass = Mathf.Max(value, 1e-7f); }
         public float drag { get => m_Drag; set => m_Drag = Mathf.Max(value, 0f); }
         public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = Mathf.Max(value, 0f); }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         // As the engine: a body made kinematic keeps no velocity.
-        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; if (value) { velocity = Vector3.zero; angularVelocity = Vector3.zero; } } }
+        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; if (value) { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; } } }
         public RigidbodyInterpolation interpolation { get => m_Interpolate; set => m_Interpolate = value; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }

@@ -160,8 +160,6 @@ namespace BusSimulator.Modules
 
             if (_gc.gameMode != GameMode.MULTIPLAYER_MODE)
             {
-                BOMultiplayerAuth.Instance.OnPDisconnectedFromPhoton += OnPDisconnectedFromPhoton;
-
                 // A saved session resumes only if it has a non-zero world position and a set track
                 // index.
                 if (_gameplayState.worldPosition != Vector3.zero && _gameplayRoute.trackIndex != GameplayData.EMPTY_INT)
@@ -184,6 +182,8 @@ namespace BusSimulator.Modules
             }
             else if (_gc.gameMode == GameMode.MULTIPLAYER_MODE)
             {
+                BOMultiplayerAuth.Instance.OnPDisconnectedFromPhoton += OnPDisconnectedFromPhoton;
+
                 if (GameMode.MULTIPLAYER_MODE.IsContinue)
                 {
                     if (_gameplayState.worldPosition != Vector3.zero && _gameplayRoute.trackIndex != GameplayData.EMPTY_INT)
