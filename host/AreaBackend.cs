@@ -1,8 +1,9 @@
 // The back end in the start program: the BackendListener that answers the back end's requests, on the
 // GameController object of scene Main (with CloudscriptTest, the back end's inspector switches), the fuel
-// station prefab a route section puts beside its road (AddFuelStation) and the fuel menu of the driving
-// interface (AddFuelMenu). The back end itself is the PlayFab stand-in's in-process server; its settings:
-// BUS_BACKEND_OFFLINE=1 switches it off, BUS_FB_USER / BUS_FB_ID name the local Facebook user.
+// station prefab a city section puts on its lane (AddFuelStation), the fuel menu of the driving interface
+// (AddFuelMenu) and the profile picture in the title screen's header (AddDisplayPicture). The back end itself
+// is the PlayFab stand-in's in-process server; its settings: BUS_BACKEND_OFFLINE=1 switches it off,
+// BUS_FB_USER / BUS_FB_ID name the local Facebook user.
 using UnityEngine;
 using UnityEngine.UI;
 

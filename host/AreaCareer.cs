@@ -1,9 +1,12 @@
 // Career in the start program: the passenger prefab the spawners place (Resources "Passenger/<name>"),
 // the pickup spot a street passenger puts beside the road, the stops that a route section holds
 // (AddCareerStops: passenger spawners, a city's terminal with its pickup and drop spots) and the
-// career popups of the interface (AddCareerInfoMenu).
+// career popups of the interface (AddCareerInfoMenu). ShowCareer tells the passengers and the stops.
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -181,6 +184,29 @@ namespace Host
             var g = Child(parent, name);
             g.AddComponent<Image>();
             return g.AddComponent<Button>();
+        }
+
+        /// <summary>What `show` tells of a career: the passengers on board by destination, each spawner's waiting passengers and the stops' spots.</summary>
+        public static void ShowCareer(StringBuilder sb)
+        {
+            var pc = GameController.Instance != null ? GameController.Instance.passengerController : null;
+            if (pc == null) return;
+            var inv = CultureInfo.InvariantCulture;
+            string Group(IEnumerable<string> cities) => string.Join(", ", cities.GroupBy(c => c).Select(g => g.Key + " x" + g.Count()));
+            sb.AppendLine("career: route " + string.Join(" > ", pc.cities) + ", on board " + pc.passengerOnBus.Count
+                + (pc.passengerOnBus.Count > 0 ? " (" + Group(pc.passengerOnBus.Select(p => p.DestinationCity)) + ")" : "")
+                + ", dropped " + string.Join(", ", pc.passengerDroppedInfo.Select(d => d.Key + " " + d.Value)));
+            foreach (var s in Object.FindObjectsOfType<PassengerSpawner>())
+            {
+                var pickup = s.GetComponentsInChildren<PickupAreaTrigger>().FirstOrDefault();
+                sb.AppendLine(string.Format(inv, "career spawner {0} ({1}): waiting {2}{3}{4}", s.name, s.spawnLocation, s.passengerList.Count,
+                    s.passengerList.Count > 0 ? " (" + Group(s.passengerList.Select(p => p.DestinationCity)) + ")" : "",
+                    pickup != null ? string.Format(inv, ", pickup spot at {0:0} {1:0}", pickup.transform.position.x, pickup.transform.position.z) : ""));
+            }
+            foreach (var d in Object.FindObjectsOfType<DropAreaTrigger>())
+            {
+                sb.AppendLine(string.Format(inv, "career drop spot {0} at {1:0} {2:0}", d.transform.parent.parent.parent.name, d.transform.position.x, d.transform.position.z));
+            }
         }
 
         /// <summary>Sets an inspector field (public or [SerializeField]) of a component by name.</summary>

@@ -88,7 +88,10 @@ namespace Host
             root.AddComponent<TriggerMonitor>().enabled = false;
             root.AddComponent<BUSSIDPlayerReservePoints>();
             root.AddComponent<BUSSIDPlayerFinder>();
+            AddPlayerSign(root, box.size.z);
             AddNativeAdTrigger(root);
+            // Multiplayer: ghosting of a bus that keeps pushing (PlayerNetworkCar marks the local player's).
+            root.AddComponent<NetworkCollisionPenalty>();
 
             // The livery: the body's renderer with the livery and glass materials BusTexture swaps.
             var bodyModel = Child(root, "Body");
@@ -275,6 +278,8 @@ namespace Host
         static partial void AddModVehicleDriving(GameObject root)
         {
             var vehicle = root.GetComponent<NORLANIAVehicle>();
+            // The brakes of a 12 t bus, as the stock bus's (a mod's own parameters may set others).
+            vehicle.controller.maxBrakeForce = 48000f;
             var view = root.AddComponent<EVP.VehicleViewConfig>();
             view.driverView = vehicle.driverViewPoint;
 
@@ -430,8 +435,18 @@ namespace Host
             if (cam != null)
             {
                 var c = cam.transform.position;
-                sb.AppendLine(string.Format(inv, "camera: {0} at {1:0.0} {2:0.0} {3:0.0}, heading {4:0}, pitch {5:0}",
-                    cam.mode, c.x, c.y, c.z, cam.transform.eulerAngles.y, Mathf.DeltaAngle(0f, cam.transform.eulerAngles.x)));
+                var lod = bus.GetComponent<VehicleLODController>();
+                var detail = new System.Collections.Generic.List<string>();
+                if (lod != null)
+                {
+                    foreach (var item in lod.items)
+                    {
+                        if (item.Object != null && item.Object.gameObject.activeSelf) detail.Add(item.Object.name);
+                    }
+                }
+                sb.AppendLine(string.Format(inv, "camera: {0} at {1:0.0} {2:0.0} {3:0.0}, heading {4:0}, pitch {5:0}{6}",
+                    cam.mode, c.x, c.y, c.z, cam.transform.eulerAngles.y, Mathf.DeltaAngle(0f, cam.transform.eulerAngles.x),
+                    lod != null ? ", detail: " + string.Join(", ", detail) : ""));
             }
         }
 

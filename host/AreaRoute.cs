@@ -4,6 +4,9 @@
 // tagged SceneData with the gates, its career stops, its traffic lanes and street lights), the objects a
 // section loads beside it (SceneObjects/<section>/<name>), the day / night prefab and the map screen's content.
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
 using BusSimulator.Modules;
 using UnityEngine;
 using UnityEngine.UI;
@@ -174,6 +177,7 @@ namespace Host
             SpawnPoints(root, data, 30f);
             AddCareerStops(root, city, gateIds.ToArray());
             AddSectionParts(root);
+            AddTraffic(root);
             // The city's fuel station on the lane, 120 m on from the station gate.
             AddFuelStation(root, new Vector3(LaneX, 0f, 150f));
         }
@@ -189,6 +193,7 @@ namespace Host
             SpawnPoints(root, data, 20f);
             AddCareerStops(root, null, road.from, road.to);
             AddSectionParts(root);
+            AddTraffic(root);
         }
 
         /// <summary>
@@ -248,7 +253,7 @@ namespace Host
         static TSLaneInfo Lane(float x, float fromZ, float toZ)
         {
             var points = new List<TSPoints>();
-            float step = toZ > fromZ ? 50f : -50f;
+            float step = toZ > fromZ ? 5f : -5f;
             for (float z = fromZ; step > 0 ? z <= toZ : z >= toZ; z += step)
             {
                 points.Add(new TSPoints { point = new Vector3(x, 0f, z) });
@@ -329,13 +334,20 @@ namespace Host
         /// </summary>
         static partial void AddMapMenu(GameObject mapMenuObject)
         {
-            mapMenuObject.AddComponent<RectTransform>();
+            // A screen-space map: it covers the screen (its centre at the screen's); its content, twice the
+            // screen's size, counts the markers' positions from its bottom-left corner (its pivot) and is
+            // scrolled to show that corner.
+            var mapRect = mapMenuObject.AddComponent<RectTransform>();
+            mapRect.sizeDelta = new Vector2(Screen.width, Screen.height);
+            mapRect.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             mapMenuObject.AddComponent<Canvas>();
             var scroll = mapMenuObject.AddComponent<ScrollRect>();
 
             var content = Child(mapMenuObject, "Content");
             var contentRect = content.AddComponent<RectTransform>();
-            contentRect.sizeDelta = new Vector2(2000f, 1000f);
+            contentRect.sizeDelta = new Vector2(2f * Screen.width, 2f * Screen.height);
+            contentRect.pivot = Vector2.zero;
+            contentRect.anchoredPosition = mapRect.rect.min;
             scroll.content = contentRect;
 
             var map = mapMenuObject.AddComponent<MapMenu>();
@@ -358,5 +370,49 @@ namespace Host
             Database db = routeDatabase;
             newCity.newCity = db != null && db.cities.Length > 0 ? db.cities[db.cities.Length - 1].name : string.Empty;
         }
+
+        // ---- show ----------------------------------------------------------------------------------
+
+        /// <summary>
+        /// The route for the start program's show: on the map screen its scroll; while driving the route's
+        /// sections (the current one in brackets), the minimap with the player's place on it, the licence
+        /// plates' cities, the gates entered and left and the current section's closed ones, the batched flares.
+        /// </summary>
+        public static void ShowRoute(StringBuilder sb)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            var map = Object.FindObjectOfType<MapMenu>();
+            var scroll = map != null ? map.GetComponent<ScrollRect>() : null;
+            if (scroll != null)
+            {
+                sb.AppendLine(string.Format(inv, "map: scrolled to {0:0.00} {1:0.00}", scroll.normalizedPosition.x, scroll.normalizedPosition.y));
+            }
+
+            var route = Object.FindObjectOfType<RouteSceneController>();
+            if (route == null || route.CurrentTracks == null) return;
+            sb.AppendLine("route: " + string.Join(" > ", route.CurrentTracks.Select((t, i) => i == route.TrackIndex ? "[" + t.Label + "]" : t.Label))
+                + (route.IsLoading ? " (loading)" : ""));
+            var minimap = route.MinimapCameraUI;
+            var plates = route.licensePlateSetter;
+            if (minimap != null && plates != null)
+            {
+                sb.AppendLine(string.Format(inv, "minimap {0} (player at {1:0.00} {2:0.00}), plates: previous {3}, here {4}, next {5}",
+                    minimap.MinimapId ?? "none", minimap.PlayerPosition.x, minimap.PlayerPosition.y,
+                    Or(plates.prevCity), Or(plates.currentCity), Or(plates.nextCity)));
+            }
+            var data = route.CurrentSceneData;
+            var closed = data == null ? new string[0] : data.gates.Where(g => g.portal != null && g.portal.GetComponentsInChildren<Collider>(true).Any(c => !c.isTrigger)).Select(g => g.id).ToArray();
+            sb.AppendLine("gates entered: " + Or(string.Join(", ", route.GateVisited.GetEnterGateArray())) + "; left: " + Or(string.Join(", ", route.GateVisited.GetExitGateArray()))
+                + "; closed here: " + Or(string.Join(", ", closed)));
+            var flares = Object.FindObjectOfType<TurboFlares>();
+            var chunks = flares != null ? flares.transform.Find("Chunks") : null;
+            if (chunks != null)
+            {
+                int quads = chunks.GetComponentsInChildren<MeshFilter>().Sum(f => f.sharedMesh != null ? f.sharedMesh.vertexCount / 4 : 0);
+                sb.AppendLine("flares: " + quads + " batched in " + chunks.childCount + " chunk(s)");
+            }
+        }
+
+        static string Or(string s) => string.IsNullOrEmpty(s) ? "-" : s;
     }
 }

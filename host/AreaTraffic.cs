@@ -3,7 +3,10 @@
 // which the section builders call) and the parts of the player's bus that join it to the traffic (AddPlayerSign,
 // which the bus's builder calls).
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 
 namespace Host
@@ -108,15 +111,13 @@ namespace Host
             (lane.points[lane.points.Length - 1].point - lane.points[0].point).normalized;
 
         /// <summary>
-        /// The parts of the player's bus that join it to the traffic: BUSSIDPlayerFinder (by which the cars tell
-        /// the lane the bus is in), the sign zone in front of the bus (PlayerSignTrigger on a trigger box on
-        /// "Ignore Raycast", so the cars' rays pass through it) and PlayerSign with the bus's own horn. The cars
-        /// find the bus by its root tagged "Player" and its colliders on the "Player" layer.
+        /// The parts of the player's bus that join it to the traffic: the sign zone in front of the bus
+        /// (PlayerSignTrigger on a trigger box on "Ignore Raycast", so the cars' rays pass through it) and
+        /// PlayerSign with the bus's own horn. The cars find the bus by its root tagged "Player", its colliders on
+        /// the "Player" layer and its BUSSIDPlayerFinder (which the bus's builder adds).
         /// </summary>
         public static PlayerSign AddPlayerSign(GameObject bus, float busLength = 12f)
         {
-            bus.AddComponent<BUSSIDPlayerFinder>();
-
             var zone = Child(bus, "SignZone");
             zone.layer = LayerMask.NameToLayer("Ignore Raycast");
             var box = zone.AddComponent<BoxCollider>();
@@ -242,6 +243,44 @@ namespace Host
                 Child(lamp, "Flare").SetActive(false);
             }
             return renderer;
+        }
+
+        /// <summary>
+        /// The traffic for the start program's show: the player's lane and horn, then each car: its lane, place,
+        /// speed, throttle, the lights it reports lit (GetLightStatus), the side repeaters lit, its horn and siren.
+        /// </summary>
+        public static void ShowTraffic(StringBuilder sb)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            var finder = UnityEngine.Object.FindObjectOfType<BUSSIDPlayerFinder>();
+            var sign = finder != null ? finder.GetComponent<PlayerSign>() : null;
+            if (finder != null)
+            {
+                sb.AppendLine("player lane " + finder.laneFound + (sign != null && sign.hornAudio.isPlaying ? ", horn sounding" : ""));
+            }
+            foreach (BUSSIDTrafficCar car in UnityEngine.Object.FindObjectsOfType<BUSSIDTrafficCar>())
+            {
+                var nav = car.GetComponent<TSNavigation>();
+                var sc = car.GetComponent<TSSimpleCar>();
+                var lit = new List<string>();
+                foreach (BUSSIDTrafficCar.LightType t in Enum.GetValues(typeof(BUSSIDTrafficCar.LightType)))
+                {
+                    if ((t != BUSSIDTrafficCar.LightType.Siren || car.sirenLight != null) && car.GetLightStatus(t)) lit.Add(t.ToString());
+                }
+                foreach (AdditionalSignal repeater in car.GetComponentsInChildren<AdditionalSignal>())
+                {
+                    if (repeater.GetComponent<Renderer>().materials[0].GetColor("_EmissionColor") == car.signalOn) lit.Add(repeater.name);
+                }
+                var p = car.transform.position;
+                var klaxon = car.transform.Find("Klaxon").GetComponent<AudioSource>();
+                var siren = car.sirenLight != null ? car.sirenLight.GetComponent<AudioSource>() : null;
+                sb.AppendLine(string.Format(inv, "traffic {0}: lane {1} at {2:0.0} m ({3:0.0} {4:0.0}), {5:0.0} km/h{6}{7}{8}{9}, players ahead {10}; lit: {11}{12}{13}",
+                    car.name, nav.currentLane, nav.laneDistance, p.x, p.z, sc.currentSpeed,
+                    sc.isForcedThrottle ? string.Format(inv, ", forced throttle {0:0.##}", sc.forcedThrottle) : "",
+                    sc.braking ? ", braking" : "", nav.LateralOffset != 0f ? string.Format(inv, ", aside {0:0.0} m", nav.LateralOffset) : "",
+                    nav.overTaking ? ", overtaking" : "", car.GetComponent<BUSSIDTrafficAI>().Players.Count,
+                    lit.Count == 0 ? "none" : string.Join(", ", lit), klaxon.isPlaying ? "; horn sounding" : "", siren != null && siren.isPlaying ? "; siren sounding" : ""));
+            }
         }
 
         /// <summary>Sets an inspector field (public or [SerializeField]) of a component by name.</summary>

@@ -13,7 +13,10 @@ namespace Host
             sb.AppendLine("state: " + (gc.GameState == null ? "none" : gc.GameState.GetType().Name) + ", mode: " + (gc.gameMode == null ? "none" : gc.gameMode.GetType().Name)
                 + ", selected bus: " + gc.player.selectedBusID + ", cash: " + gc.player.cash);
             Registry.ShowDriving(sb);
+            Registry.ShowRoute(sb);
+            Registry.ShowTraffic(sb);
             Registry.ShowGarage(sb);
+            Registry.ShowCareer(sb);
             if (gc.todController != null)
             {
                 var rain = gc.todController.rainManager;

@@ -129,7 +129,9 @@ public class BUSSIDTrafficCar : MonoBehaviour
 
 	private GameObject[] flares;
 
-	private bool blinking;
+	private bool[] blinking = new bool[6];
+
+	private bool overtaking;
 
 	private int lastSpeed;
 
@@ -260,8 +262,6 @@ public class BUSSIDTrafficCar : MonoBehaviour
 				this.CheckMeetPlayerRoutine = base.StartCoroutine(this.IECheckMeetPlayer());
 			}
 		}
-		// This always sets or releases the forced throttle, so running it last makes it decide
-		// this frame's throttle.
 		this.DetectOvertaking();
 		// Speed is truncated to int, so anything under 1 counts as stopped. lastSpeed only changes
 		// on a crossing, so the legs swap once per stop and once per start.
@@ -289,10 +289,11 @@ public class BUSSIDTrafficCar : MonoBehaviour
 			// Throttle, max acceleration and max speed all become 10000 while overtaking.
 			this.SetForcedThrottle(10000f);
 		}
-		else
+		else if (this.overtaking)
 		{
 			this.ReleaseForcedThrottle();
 		}
+		this.overtaking = this.itsNavigation.overTaking;
 	}
 
 	internal void StopEngineAudio()
@@ -400,10 +401,6 @@ public class BUSSIDTrafficCar : MonoBehaviour
 			{
 				this.SetForcedThrottle(this.AsideForcedThrottle);
 			}
-		}
-		else
-		{
-			this.ReleaseForcedThrottle();
 		}
 	}
 
@@ -649,8 +646,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each call starts another blink coroutine. The one blinking flag stops every blink, including
-	/// the other side's.
+	/// Each call starts another blink coroutine; turning a side off stops that side's blink.
 	/// </summary>
 	internal void TurnLeftSignal(bool on)
 	{
@@ -660,7 +656,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		else
 		{
-			this.blinking = false;
+			this.blinking[(int)BUSSIDTrafficCar.LightType.LeftSignal] = false;
 			this.TurnVehicleLight(BUSSIDTrafficCar.LightType.LeftSignal, false);
 		}
 	}
@@ -673,7 +669,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		else
 		{
-			this.blinking = false;
+			this.blinking[(int)BUSSIDTrafficCar.LightType.RightSignal] = false;
 			this.TurnVehicleLight(BUSSIDTrafficCar.LightType.RightSignal, false);
 		}
 	}
@@ -681,8 +677,8 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	private IEnumerator LightBlinking(BUSSIDTrafficCar.LightType light, int materialIndex = 0)
 	{
 		bool current = false;
-		this.blinking = true;
-		while (this.blinking)
+		this.blinking[(int)light] = true;
+		while (this.blinking[(int)light])
 		{
 			current = !current;
 			this.TurnVehicleLight(light, current);
@@ -828,8 +824,8 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A light is "on" only when material 0's emission exactly equals its on colour. Head compares
-	/// with brakeOn because that is the colour it is turned on with.
+	/// A light is "on" only when material 0's emission exactly equals its on colour. Head and Siren
+	/// compare with brakeOn because that is the colour they are turned on with.
 	/// </summary>
 	public bool GetLightStatus(BUSSIDTrafficCar.LightType tipe)
 	{
@@ -856,6 +852,12 @@ public class BUSSIDTrafficCar : MonoBehaviour
 			break;
 		case BUSSIDTrafficCar.LightType.RightSignal:
 			if (this.rightSignal.materials[0].GetColor("_EmissionColor") == this.signalOn)
+			{
+				return true;
+			}
+			break;
+		case BUSSIDTrafficCar.LightType.Siren:
+			if (this.sirenLight.materials[0].GetColor("_EmissionColor") == this.brakeOn)
 			{
 				return true;
 			}

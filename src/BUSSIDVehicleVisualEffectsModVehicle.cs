@@ -131,6 +131,12 @@ public class BUSSIDVehicleVisualEffectsModVehicle : BusSimulator.CustomEVP.BUSSI
         {   
 	       m_audio.DoSignalsAudio(on);
         }
+        // The reverse gear has no turn lamp here (VehicleLamps lights the reverse lamps from the
+        // throttle), so it leaves the turn lamps as they are.
+        if (state == BusSimulator.Vehicle.VehicleState.SIGNAL_REVERSE)
+        {
+            return;
+        }
         // All three lamps are set on every call, so at most one is lit, and on = false turns all
         // of them off.
         vehicle.lamps.isOn.leftSignal = state == BusSimulator.Vehicle.VehicleState.SIGNAL_LEFT && on;

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using ControlFreak2;
 using BusSimulator.CustomEVP;
 using BusSimulator.Vehicle;
+using Tapdaq;
 
 public class CarInput : MonoBehaviour
 {
@@ -38,18 +39,25 @@ public class CarInput : MonoBehaviour
     private HUDState hudState = HUDState.NORMAL;
     // The HUD's parts that INVISIBLE hid, for NORMAL to show again.
     private readonly List<GameObject> hiddenParts = new List<GameObject>();
+    // The fuel run-out that the rewarded ad is shown for.
+    private GameplayEvent.FuelRunOut fuelRunOut;
 
     // Unity Functions
     private void Awake()
     {
         EventManager.AddListener<GameplayEvent.HUDChanged>(OnHUDChanged);
         EventManager.AddListener<GameplayEvent.VehicleCameraChanged>(OnVehicleCameraChanged);
+        EventManager.AddListener<GameplayEvent.FuelRunOut>(OnFuelRunOut);
+        EventManager.AddListener<GameplayEvent.GameOver>(OnGameOver);
     }
 
     private void OnDestroy()
     {
         EventManager.RemoveListener<GameplayEvent.HUDChanged>(OnHUDChanged);
         EventManager.RemoveListener<GameplayEvent.VehicleCameraChanged>(OnVehicleCameraChanged);
+        EventManager.RemoveListener<GameplayEvent.FuelRunOut>(OnFuelRunOut);
+        EventManager.RemoveListener<GameplayEvent.GameOver>(OnGameOver);
+        RemoveFuelAdDelegates();
     }
 
     private void OnEnable()
@@ -241,5 +249,53 @@ public class CarInput : MonoBehaviour
     private void OnVehicleCameraChanged(GameplayEvent.VehicleCameraChanged e)
     {
         SetCameraState((int)e.mode);
+    }
+
+    /// <summary>
+    /// The run-out popup's ad (career mode): a rewarded video, then the back end resets the career
+    /// fuel. The event's callbacks answer the popup; an ad not ready or failing is its error.
+    /// </summary>
+    private void OnFuelRunOut(GameplayEvent.FuelRunOut e)
+    {
+        fuelRunOut = e;
+        RemoveFuelAdDelegates();
+        TapdaqController.OnRewarded += OnFuelAdRewarded;
+        TapdaqController.OnError += OnFuelAdFailed;
+        if (TapdaqController.IsRewardedVideoReady(string.Empty))
+        {
+            TapdaqController.ShowAd(TDAdType.REWARDED_VIDEO, string.Empty);
+        }
+        else
+        {
+            OnFuelAdFailed();
+        }
+    }
+
+    private void OnFuelAdRewarded()
+    {
+        GameplayEvent.FuelRunOut e = fuelRunOut;
+        RemoveFuelAdDelegates();
+        EventManager.TriggerEvent(new BackendEvent.ResetUserFuel(fuel => e.OnComplete(), e.OnError));
+    }
+
+    private void OnFuelAdFailed()
+    {
+        GameplayEvent.FuelRunOut e = fuelRunOut;
+        RemoveFuelAdDelegates();
+        e.OnError();
+    }
+
+    private void RemoveFuelAdDelegates()
+    {
+        TapdaqController.OnRewarded -= OnFuelAdRewarded;
+        TapdaqController.OnError -= OnFuelAdFailed;
+    }
+
+    /// <summary>
+    /// Leaving from the run-out popup: the session ends and the title screen comes back.
+    /// </summary>
+    private void OnGameOver(GameplayEvent.GameOver e)
+    {
+        GameController.Instance.uiController.ExitGame();
     }
 }

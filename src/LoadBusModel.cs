@@ -13,9 +13,22 @@ using UnityEngine;
 public class LoadBusModel : MonoBehaviour
 {
     /// <summary>
-    /// The accessory controller of the shown model; null for a model without mounting spots.
+    /// The accessory controller of the player's selected bus (its model, shown or not: the garage's
+    /// accessory tabs work on the selected bus); null for a model without mounting spots or before
+    /// that bus has been shown.
     /// </summary>
-    public VehicleAccessoryController _accessoryController;
+    public VehicleAccessoryController _accessoryController
+    {
+        get
+        {
+            GameObject model;
+
+            if (_modelByBusID.TryGetValue(GameController.Instance.player.selectedBusID, out model) && model != null)
+                return model.GetComponentInChildren<VehicleAccessoryController>(true);
+
+            return null;
+        }
+    }
 
     /// <summary>
     /// For each bus shown so far: its container IDs by accessory type. A bus without mounting spots
@@ -61,7 +74,6 @@ public class LoadBusModel : MonoBehaviour
 
         model.SetActive(true);
         _shownModel = model;
-        _accessoryController = model.GetComponentInChildren<VehicleAccessoryController>(true);
 
         if (setLiveryAndAccessories)
         {
@@ -82,16 +94,21 @@ public class LoadBusModel : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the image file as the livery of the bus's model. With setActive it is also the
-    /// livery the next drive puts on the bus.
+    /// Shows the image file as the livery of the bus's model (the stock livery when the file is
+    /// gone). With setActive it is also the livery the next drive puts on the bus.
     /// </summary>
     public void SetLivery(string busID, string liveryName, string liveryFile, bool setActive)
     {
-        GetBusTexture(busID).SetLiveryTexture(LoadLiveryTexture(liveryName, liveryFile));
+        Texture2D texture = LoadLiveryTexture(liveryName, liveryFile);
+
+        if (texture != null)
+            GetBusTexture(busID).SetLiveryTexture(texture);
+        else
+            SetDefaultLivery(busID);
 
         if (setActive)
         {
-            GameController.Instance.CurrentActiveTexture = LoadLiveryTexture(liveryName, liveryFile);
+            SetActiveLivery(busID);
         }
     }
 
@@ -106,17 +123,18 @@ public class LoadBusModel : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes the bus's livery (its custom one, else its stock one) the livery the next drive puts
-    /// on the bus (GameController.CurrentActiveTexture).
+    /// Makes the bus's livery (its custom one while its file is there, else its stock one) the
+    /// livery the next drive puts on the bus (GameController.CurrentActiveTexture).
     /// </summary>
     public void SetActiveLivery(string busID)
     {
         BusLiveryModel busLiveryModel = GameController.Instance.player.settings.customLivery.GetLivery(busID);
+        Texture2D texture = null;
 
         if (busLiveryModel != null)
-            GameController.Instance.CurrentActiveTexture = LoadLiveryTexture(busLiveryModel.liveryName, busLiveryModel.liveryFile);
-        else
-            GameController.Instance.CurrentActiveTexture = GetDefaultLiveryTexture(busID);
+            texture = LoadLiveryTexture(busLiveryModel.liveryName, busLiveryModel.liveryFile);
+
+        GameController.Instance.CurrentActiveTexture = texture != null ? texture : GetDefaultLiveryTexture(busID);
     }
 
     /// <summary>
@@ -212,8 +230,14 @@ public class LoadBusModel : MonoBehaviour
         return Resources.Load<Texture2D>(Database.GetBus(busID).defaultLivery);
     }
 
+    /// <summary>
+    /// The image file as a texture; null when the file is gone (deleted or moved).
+    /// </summary>
     private Texture2D LoadLiveryTexture(string liveryName, string liveryFile)
     {
+        if (!File.Exists(liveryFile))
+            return null;
+
         Texture2D texture = new Texture2D(2, 2);
         texture.LoadImage(File.ReadAllBytes(liveryFile));
         texture.name = liveryName;

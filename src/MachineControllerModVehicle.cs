@@ -83,6 +83,7 @@ public class MachineControllerModVehicle : BusSimulator.Vehicle.MachineControlle
 		}
 
 		vehicle.engine.isEgnitionOn = true;
+		StartFuelCalculation();
 	}
 
 	public override void StopEngine()

@@ -56,8 +56,7 @@ public class VehicleTransmission : VehiclePart
 
     const float gearShiftTime = 0.2f;
     /// <summary>
-    /// Starts at gearShiftTime on a gear change, but it is never decremented in this class, so
-    /// isShifting stays true after the first change.
+    /// Starts at gearShiftTime on a gear change and counts down to 0 each frame.
     /// </summary>
     float gearShifting = 0.0f;
     
@@ -66,6 +65,8 @@ public class VehicleTransmission : VehiclePart
 
     void Update()
     {
+        gearShifting = Mathf.Max(0f, gearShifting - Time.deltaTime);
+
         if (automatic)
             UpdateAutomatic();
         else

@@ -45,7 +45,7 @@ public class ModVehicleTests
             var p = VehiclePart.AddPartComponentMatchedType(new GameObject(kv.Key), kv.Value);
             p.partType = kv.Value;
             p.lodType = VehiclePart.LODType.ExteriorHiRes;
-            if (p is WheelVehiclePart w) { w.steer = kv.Key.Contains("_F"); w.drive = !w.steer; }
+            if (p is WheelVehiclePart w) { w.steer = kv.Key.Contains("_F"); w.drive = w.handbrake = !w.steer; }
             if (p is DoorVehiclePart d) d.RotationShift = new Vector3(0, 90, 0);
             if (p is IndicatorArrowVehiclePart a) a.RotationShift = new Vector3(0, 0, -180);
             if (p is WiperVehiclePart wp) wp.RotationShift = new Vector3(0, 0, 80);

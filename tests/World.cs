@@ -18,6 +18,11 @@ public static class World
     {
         folder = folder ?? Path.Combine(Path.GetTempPath(), "bus-test-" + Guid.NewGuid().ToString("N"));
         Engine.Reset();
+        // A new process: the game's static state starts anew.
+        GameController.Instance = null;
+        BusSimulator.Modules.GameMode.FREE_MODE = new BusSimulator.Modules.FreeMode();
+        BusSimulator.Modules.GameMode.CAREER_MODE = new BusSimulator.Modules.CareerMode();
+        BusSimulator.Modules.GameMode.MULTIPLAYER_MODE = new BusSimulator.Modules.MultiplayerMode();
         Settings.Use(Path.Combine(folder, "save"), Path.Combine(folder, "storage"));
         if (expansionFile)
         {

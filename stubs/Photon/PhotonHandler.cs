@@ -19,4 +19,12 @@ public class PhotonHandler : MonoBehaviour
     {
         PhotonNetwork.networkingPeer.Service();
     }
+
+    // Gone only with the engine (a fresh engine in the tests): the connection goes with it, without callbacks.
+    void OnDestroy()
+    {
+        if (instance != this) return;
+        instance = null;
+        PhotonNetwork.networkingPeer.Drop();
+    }
 }

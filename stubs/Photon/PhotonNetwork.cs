@@ -190,6 +190,17 @@ public class NetworkingPeer
         });
     }
 
+    /// <summary>Forgets the connection at once (the client is gone): out of the server's room, nothing pending.</summary>
+    internal void Drop()
+    {
+        pending.Clear();
+        if (CurrentRoom != null) PhotonServer.Leave(CurrentRoom, LocalPlayer);
+        CurrentRoom = null;
+        instantiated.Clear();
+        State = ClientState.PeerCreated;
+        LocalPlayer = new PhotonPlayer(true, -1, null);
+    }
+
     void LeftRoomCleanup()
     {
         if (CurrentRoom != null) PhotonServer.Leave(CurrentRoom, LocalPlayer);

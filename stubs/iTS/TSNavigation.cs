@@ -175,10 +175,10 @@ public class TSNavigation : MonoBehaviour
         float length = _lengths[_lengths.Length - 1];
         if (laneDistance >= length)
         {
-            // Back to the lane's start once there is room there; until then it waits at the end.
+            // Back to the lane's start once there is room there (its length and safeDistance); until then it waits at the end.
             Vector3 start, startDirection;
             PointAt(lane, 0f, out start, out startDirection);
-            if (Sense(start, startDirection, sensorLength, out _))
+            if (Sense(start, startDirection, 2f * halfLength + safeDistance, out _))
             {
                 laneDistance = length;
                 _car.currentSpeed = 0f;

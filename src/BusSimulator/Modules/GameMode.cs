@@ -6,6 +6,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using Photon;
+using BusSimulator.Online;
 using PlayFab.Json;
 
 
@@ -36,6 +37,7 @@ namespace BusSimulator.Modules
         protected ObscuredFloat _lastFuel;
         protected JsonDatabase.RainData _lastRainData;
         protected JsonDatabase.PassengerData _lastPassengerData; 
+        private float _lastStateSaveTime;
 
         /// <summary>
         /// Fuel starts at the EMPTY_FLOAT value, which the rest of this class treats as "nothing
@@ -175,9 +177,12 @@ namespace BusSimulator.Modules
             _lastState.cycleTime = tod.currentCycleTime;
             _lastState.fullDayDelta = tod.fullDayDelta;
             _lastFuel = machine.FuelLevel;
-            // Travel time accumulates across saves. For example, a stored 120 plus a
-            // timeSinceLevelLoad of 300 gives 420.
-            _lastState.travelDur = _lastState.travelDur == JsonDatabase.GameplayData.EMPTY_FLOAT ? Time.timeSinceLevelLoad :  _lastState.travelDur + Time.timeSinceLevelLoad;
+            // Travel time accumulates across saves: each save adds the time since the previous one, at
+            // most the time since the level loaded. For example, a stored 120 and a save 30 seconds
+            // after the last one give 150.
+            float sinceLastSave = Mathf.Min(Time.time - _lastStateSaveTime, Time.timeSinceLevelLoad);
+            _lastStateSaveTime = Time.time;
+            _lastState.travelDur = _lastState.travelDur == JsonDatabase.GameplayData.EMPTY_FLOAT ? Time.timeSinceLevelLoad :  _lastState.travelDur + sinceLastSave;
             // Keeps the highest top speed seen across sessions.
             _lastState.maxSpeed = speedAnalysis.MaxSpeed > _lastState.maxSpeed ? speedAnalysis.MaxSpeed : _lastState.maxSpeed;
 
@@ -612,18 +617,23 @@ namespace BusSimulator.Modules
         {
             IsContinue = isContinue;
 
-            if (onStart != null)
+            // The route starts once the room of the mode is joined.
+            BOMultiplayerAuth.Instance.JoinRoom(mode, () =>
             {
-                onStart();
-            }
-
-            TitleScreenController.Instance.StartGamev2(isContinue);
+                onStart?.Invoke();
+                TitleScreenController.Instance.StartGamev2(isContinue);
+            }, onError);
         }
 
+        /// <summary>
+        /// Leaving the session leaves Photon too: outside a session the player is in no room (GameController
+        /// takes being in a room for a multiplayer session).
+        /// </summary>
         public override void Exit()
         {
             base.Exit();
             GameController.Instance.ClearGameResidue();
+            PhotonNetwork.Disconnect();
         }
     }
 }

@@ -172,7 +172,17 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get => m_Normalized;
-            set { if (m_Normalized == value) return; m_Normalized = value; onValueChanged.Invoke(value); }
+            set { if (m_Normalized == value) return; m_Normalized = value; SetContentPosition(); onValueChanged.Invoke(value); }
+        }
+        // As the engine: the content moves so that the position's part of it is in view (0 its left / bottom edge
+        // at the view's, 1 its right / top edge); content a child of the viewport (or of this object), unscaled.
+        void SetContentPosition()
+        {
+            var view = viewport != null ? viewport : transform as RectTransform;
+            if (content == null || view == null) return;
+            Rect v = view.rect, c = content.rect;
+            content.anchoredPosition = new Vector2(v.xMin - m_Normalized.x * (c.width - v.width) - c.xMin,
+                v.yMin - m_Normalized.y * (c.height - v.height) - c.yMin);
         }
         public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
         public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }

@@ -1,0 +1,329 @@
+// The back end: logging in at start (and offline mode), buying fuel at the station, the requests of BackendEvent
+// answered from the stand-in server's data, the profile picture and the table exports.
+using System;
+using System.IO;
+using System.Linq;
+using BusSimulator.Backend.Client.Account;
+using BusSimulator.BackendController;
+using BusSimulator.Modules;
+using BusSimulator.Vehicle;
+using PlayFab;
+using PlayFab.StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BackendTests
+{
+    static GameController GC => GameController.Instance;
+    static PlayFabServer.Account Account => PlayFabServer.Instance.Get(GC.userAccountInfo.PlayFabId);
+    static readonly Action Fail = () => Assert.Fail("error callback");
+
+    static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
+    /// <summary>Starts a session from Harbor and drives along the lane into the city's fuel station.</summary>
+    static (MachineController machine, FuelMenu menu) DriveIntoTheStation(string mode)
+    {
+        World.Start();
+        World.Run("click TitleScreen/TitleMenu/" + mode, "click City_Harbor", "click City_Hillside", "click TitleScreen/MapMenu/Play",
+            "frames 200", "axis Vertical 1 1000", "axis Vertical 0 1");
+        var machine = GC.playerBus.GetComponent<MachineController>();
+        var menu = GC.uiController.GetComponentInChildren<FuelMenu>(true);
+        Assert.True(machine.inSPBU);
+        Assert.True(menu.gameObject.activeSelf);
+        Assert.Same(GameState.ON_PAUSED, GC.GameState);
+        Assert.Equal((float)machine.FuelLevel, menu.slider.value, 3);
+        return (machine, menu);
+    }
+
+    [Fact]
+    public void LoginAtStartLoadsTheAccountAndOfflineModeKeepsTheSavedData()
+    {
+        string folder = World.Start();
+        Assert.True(GC.firstLoginExecuted);
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, GC.userAccountInfo.AndroidDeviceInfo.AndroidDeviceId);
+        Assert.Equal(150000, GC.player.cash);
+        Assert.Equal(new[] { "CityBus" }, GC.player.inventory.Select(i => i.ItemId));
+
+        // The next start logs in to the same account and takes the server's balance.
+        string id = GC.userAccountInfo.PlayFabId;
+        Account.Currency["RP"] = 777777;
+        World.Start(folder);
+        Assert.Equal(id, GC.userAccountInfo.PlayFabId);
+        Assert.Equal(777777, GC.player.cash);
+
+        // With the back end off: offline mode with what this device kept; requests answer their error callback.
+        Account.Currency["RP"] = 1;
+        PlayFabSettings.ServerOnline = false;
+        try
+        {
+            World.Start(folder);
+            Assert.True(GC.firstLoginExecuted);
+            Assert.Null(GC.userAccountInfo);
+            Assert.Equal(777777, GC.player.cash);
+            bool failed = false;
+            EventManager.TriggerEvent(new BackendEvent.LoadCurrency(v => Assert.Fail("answered"), () => failed = true));
+            Assert.True(failed);
+        }
+        finally
+        {
+            PlayFabSettings.ServerOnline = true;
+        }
+    }
+
+    [Fact]
+    public void PayingAtTheStationChargesTheMoneyAndFillsTheTank()
+    {
+        var (machine, menu) = DriveIntoTheStation("CareerMode");
+        float level = machine.FuelLevel;
+        World.Run("slider FuelMenu/Slider 80");
+        int price = (int)Math.Round(5000f * (80f - level));
+        Assert.Equal(price.ToString(), menu.totalPriceText.text.Trim());
+        World.Run("click FuelMenu/Pay", "frames 2");
+        Assert.Equal(80f, machine.FuelLevel, 1);
+        Assert.Equal(150000 - price, GC.player.cash);
+        Assert.Equal(150000 - price, Account.Currency["RP"]);
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+        Assert.True(GC.uiController.controllerRig.activeSelf);
+
+        // An empty tank later: the exchange's price buys a third of the tank.
+        machine.SetFuel(0f);
+        World.Run("frames 2", "click UIController(Clone)/Popup/Buttons/Pay for fuel", "frames 2");
+        Assert.Equal(200f / 3f, machine.FuelLevel, 1);
+        Assert.Equal(100000 - price, GC.player.cash);
+        Assert.Equal(100000 - price, Account.Currency["RP"]);
+    }
+
+    [Fact]
+    public void WithoutEnoughMoneyTheErrorPopupShowsAndNothingIsCharged()
+    {
+        var (machine, menu) = DriveIntoTheStation("CareerMode");
+        float level = machine.FuelLevel;
+        World.Run("slider FuelMenu/Slider 200", "click FuelMenu/Pay", "frames 2");
+        Assert.Equal("The fuel purchase failed.", Text("UIController(Clone)/Popup/Message"));
+        Assert.Equal(level, machine.FuelLevel, 1);
+        Assert.Equal(150000, GC.player.cash);
+        Assert.Equal(150000, Account.Currency["RP"]);
+        Assert.False(menu.gameObject.activeSelf);
+        World.Run("click UIController(Clone)/Popup/Buttons/popup_ok", "frames 2");
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+    }
+
+    [Fact]
+    public void AnAdRefillFillsTheTankWithoutMoney()
+    {
+        var (machine, _) = DriveIntoTheStation("CareerMode");
+        World.Run("slider FuelMenu/Slider 200", "click FuelMenu/Ad", "frames 2");
+        Assert.Equal(200f, machine.FuelLevel, 1);
+        Assert.Equal(150000, GC.player.cash);
+        Assert.Equal(150000, Account.Currency["RP"]);
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+    }
+
+    [Fact]
+    public void InFreeModeTheStationFillsTheTankWithoutTheBackEndOrAnAd()
+    {
+        var (machine, menu) = DriveIntoTheStation("FreeMode");
+        Assert.False(menu.adButton.gameObject.activeSelf);
+        World.Run("slider FuelMenu/Slider 120", "click FuelMenu/Pay", "frames 2");
+        Assert.Equal(120f, machine.FuelLevel, 1);
+        Assert.Equal(150000, GC.player.cash);
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+    }
+
+    [Fact]
+    public void CancelLetsTheGameGoOnAlsoWhenAContinuedSessionStartsInTheStation()
+    {
+        var (machine, menu) = DriveIntoTheStation("CareerMode");
+        float level = machine.FuelLevel;
+        World.Run("click FuelMenu/Cancel", "frames 5");
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+        Assert.Equal(level, machine.FuelLevel, 1);
+        Assert.True(GC.playerBus.GetComponent<Rigidbody>().velocity.z > 1f);
+
+        // The session saved in the station continues there: the menu opens once the section has loaded.
+        World.Run("click UIController(Clone)/Dashboard/Exit", "frames 5", "click TitleScreen/TitleMenu/CareerMode", "frames 2",
+            "click popup_contCareer", "frames 200");
+        machine = GC.playerBus.GetComponent<MachineController>();
+        menu = GC.uiController.GetComponentInChildren<FuelMenu>(true);
+        Assert.True(machine.inSPBU);
+        Assert.True(menu.gameObject.activeSelf);
+        Assert.Same(GameState.ON_PAUSED, GC.GameState);
+        World.Run("click FuelMenu/Cancel", "frames 2", "key O", "axis Vertical 1 50");
+        Assert.Same(GameState.ON_GOING, GC.GameState);
+        Assert.True(GC.playerBus.GetComponent<Rigidbody>().velocity.z > 1f);
+    }
+
+    [Fact]
+    public void CloudscriptTestSwitchesSendTheirRequests()
+    {
+        World.Start();
+        var test = UnityEngine.Object.FindObjectOfType<CloudscriptTest>();
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        Debug.unityLogger.logEnabled = true;
+        try
+        {
+            test.DoGetUserFuel = true;
+            World.Run("frames 1");
+            test.DoBuyFuel = true;
+            World.Run("frames 1");
+            test.DoResetFuel = true;
+            World.Run("frames 1");
+            test.timeTokenId = "ST";
+            test.DoGetTimeToken = true;
+            World.Run("frames 1");
+        }
+        finally
+        {
+            Debug.unityLogger.logEnabled = false;
+            Console.SetOut(console);
+        }
+        string[] lines = log.ToString().Split(Environment.NewLine);
+        Assert.Contains("Fuel value:66.666664", lines);
+        Assert.Contains("is success:True", lines);
+        Assert.Contains("current money:145000", lines);
+        Assert.Contains("endVal:16", lines);
+        Assert.Contains("Setelah direset, bensin sekarang jadi:66.666664", lines);
+        Assert.Contains("current value:5", lines);
+        Assert.Contains("recharge max:5", lines);
+        Assert.DoesNotContain(lines, l => l.StartsWith("Error"));
+        Assert.Equal(145000, Account.Currency["RP"]);
+    }
+
+    [Fact]
+    public void RequestsAnswerFromTheServersDataAndRefusalsReachTheErrorCallbacks()
+    {
+        World.Start();
+        int[] currency = null;
+        EventManager.TriggerEvent(new BackendEvent.LoadCurrency(v => currency = v, Fail));
+        Assert.Equal(new[] { 150000, 5, 3 }, currency);
+
+        LeaderboardItemData[] top = null, around = null;
+        EventManager.TriggerEvent(new BackendEvent.GetLeaderboard(false, "Income", 2, r => top = r, Fail));
+        EventManager.TriggerEvent(new BackendEvent.GetLeaderboard(true, "Income", 3, r => around = r, Fail));
+        Assert.Equal(new[] { "Budi", "Sari" }, top.Select(e => e.DisplayName));
+        Assert.Equal(GC.userAccountInfo.PlayFabId, around.Last().PlayFabId);
+        Assert.Equal(4, around.Last().Position);
+
+        // Purchases: too dear is refused; a horn leaves the price and joins the inventory.
+        bool refused = false, bought = false;
+        EventManager.TriggerEvent(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "Coach", CatalogVersion = "main", VirtualCurrency = "RP", Price = 300000 },
+            r => Assert.Fail("bought"), e => refused = e.Error == PlayFabErrorCode.InsufficientFunds));
+        EventManager.TriggerEvent(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "HornBasic", CatalogVersion = "main", VirtualCurrency = "RP", Price = 5000 },
+            r => bought = true, e => Assert.Fail(e.ErrorMessage)));
+        Assert.True(refused && bought);
+        Assert.Equal(145000, GC.player.cash);
+        Assert.Contains(GC.player.inventory, i => i.ItemId == "HornBasic");
+
+        // The selected bus and the player's data go to the server and come back from it.
+        GC.player.cash = 1;
+        EventManager.TriggerEvent(new BackendEvent.SetPlayerBus("Coach", () => { }, Fail));
+        EventManager.TriggerEvent(new BackendEvent.LoadPlayerData(() => { }, Fail));
+        Assert.Equal("Coach", GC.player.selectedBusID);
+        Assert.Equal(145000, GC.player.cash);
+
+        string storeError = null;
+        int storeItems = 0;
+        EventManager.TriggerEvent(new BackendEvent.LoadStoreItems("main", "BusStore", s => storeItems = s.Count, e => Assert.Fail("store")));
+        EventManager.TriggerEvent(new BackendEvent.LoadStoreItems("main", "NoStore", s => Assert.Fail("store"), e => storeError = e.ErrorMessage));
+        Assert.Equal(2, storeItems);
+        Assert.Equal("Store not found", storeError);
+
+        System.Collections.Generic.List<string> values = null;
+        EventManager.TriggerEvent(new BackendEvent.LoadTitleData(new System.Collections.Generic.List<string> { "StaminaBonus", "Missing" }, v => values = v, Fail));
+        Assert.Equal(new[] { "1", null }, values);
+
+        // The daily reward: once a day.
+        Reward reward = null;
+        bool again = false;
+        EventManager.TriggerEvent(new BackendEvent.RewardProcess(r => reward = r, Fail));
+        EventManager.TriggerEvent(new BackendEvent.RewardProcess(r => Assert.Fail("twice"), () => again = true));
+        Assert.Equal(10000, reward.amount);
+        Assert.Equal(155000, GC.player.cash);
+        Assert.True(again);
+
+        // Stamina: a career start takes one, the bonus gives one back.
+        EventManager.TriggerEvent(new BackendEvent.PlayCareer(new[] { "Hillside", "Harbor_Hillside", "Harbor" }, r => Assert.True(r.success), Fail));
+        EventManager.TriggerEvent(new BackendEvent.GetAvailableStamina(() => { }, Fail));
+        Assert.Equal(4, GC.backendListener.stamina.CurrentValue);
+        TimeTokenBackend.ReturnData bonus = null;
+        EventManager.TriggerEvent(new BackendEvent.StaminaBonusReward(d => bonus = d, Fail));
+        Assert.Equal(5, bonus.CurrentValue);
+
+        PlayFabError nameError = null;
+        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Al", Fail, e => nameError = e));
+        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Budi", Fail, e => nameError = e));
+        Assert.Equal(PlayFabErrorCode.NameNotAvailable, nameError.Error);
+        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Driver One", () => { }, e => Assert.Fail(e.ErrorMessage)));
+        Assert.Equal("Driver One", GC.userAccountInfo.TitleInfo.DisplayName);
+
+        bool reset = false, deleted = false;
+        EventManager.TriggerEvent(new BackendEvent.ResetCurrency(() => reset = true, Fail));
+        Assert.True(reset);
+        Assert.Equal(150000, GC.player.cash);
+        EventManager.TriggerEvent(new BackendEvent.CheckCurrentPlayerNoFBThenDelete(d => deleted = d, Fail));
+        Assert.True(deleted);
+        Assert.DoesNotContain(PlayFabServer.Instance.Kept.Accounts, a => a.AndroidDeviceId == SystemInfo.deviceUniqueIdentifier);
+    }
+
+    [Fact]
+    public void ProfilePictureShowsTheFacebookOneAndLaterTheSavedOne()
+    {
+        string folder = World.Start();
+        DisplayPicture Photo() => GameObject.Find("TitleScreen/Header/ProfilePicture").GetComponent<DisplayPicture>();
+        Assert.Same(Photo().DefaultPhoto, Photo().DisplayPhoto.sprite);
+        bool linked = false;
+        try
+        {
+            EventManager.TriggerEvent(new BackendEvent.LinkFacebookAccount(true, true, false, false, () => linked = true, Fail));
+            Assert.True(linked);
+            Assert.True(AccountController.Instance.isConnectedWithFB());
+            Assert.Equal(128, Photo().DisplayPhoto.sprite.texture.width);
+
+            // A new start: the account is linked; the title shows the picture saved beside the player's data.
+            AccountController.Instance.FacebookUserInfo = null;
+            AccountController.Instance.ProfilePicture = null;
+            Facebook.Unity.FB.LogOut();
+            World.Start(folder);
+            World.Run("click SceneLoadingTest/Main/Button", "frames 3");
+            Assert.Equal(128, Photo().DisplayPhoto.sprite.texture.width);
+            Assert.NotNull(AccountController.Instance.ProfilePicture);
+
+            // Unlinked and its data deleted: the default picture again.
+            EventManager.TriggerEvent(new BackendEvent.UnlinkFacebookAccount(() => { }, Fail));
+            EventManager.TriggerEvent(new BackendEvent.DeleteFacebookData(null, Fail));
+            Assert.False(AccountController.Instance.isConnectedWithFB());
+            Assert.Same(Photo().DefaultPhoto, Photo().DisplayPhoto.sprite);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "ProfilePicture.png")));
+        }
+        finally
+        {
+            AccountController.Instance.FacebookUserInfo = null;
+            AccountController.Instance.ProfilePicture = null;
+            Facebook.Unity.FB.LogOut();
+        }
+    }
+
+    [Fact]
+    public void TableExportsWriteTheTablesAsJson()
+    {
+        World.Start();
+        var tool = new GameObject("JsonDatabase").AddComponent<JsonDatabase>();
+        tool.rewardData = new[] { new Reward { day = 1, currency = "RP", amount = 10000 } };
+        tool.transactions = GC.database.transactions;
+        tool.sdks = new[] { new SDK { Name = "Tapdaq", Enabled = true } };
+        tool.externalLinks = GC.database.externalLinks;
+        tool.ConvertRewardToJson(false);
+        Assert.Equal("{\"rewards\":[{\"day\":1,\"currency\":\"RP\",\"amount\":10000}]}", tool.JsonData);
+        tool.ConvertTransactionDataToJson(false);
+        Assert.StartsWith("{\"transaction\":[{\"Name\":\"ExchangeEmptyFuel\",\"Value\":", tool.JsonData);
+        tool.ConvertSDKDataToJson(false);
+        Assert.Equal("{\"SDK\":[{\"Name\":\"Tapdaq\",\"Enabled\":true}]}", tool.JsonData);
+        tool.ConvertLinkDataToJson(false);
+        Assert.StartsWith("{\"Links\":[{\"Name\":\"LiveryTemplate\",\"BrowserLink\":", tool.JsonData);
+    }
+}
