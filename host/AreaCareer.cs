@@ -130,17 +130,20 @@ namespace Host
             SetCareerField(menu, "totalIncomeText", CareerText(income, "TotalIncome"));
             SetCareerField(menu, "oldIncomeText", CareerText(income, "OldIncome"));
             SetCareerField(menu, "newIncomeText", CareerText(income, "NewIncome"));
-            SetCareerField(menu, "rejectButton", CareerButton(income, "RejectButton"));
-            SetCareerField(menu, "approveButton", CareerButton(income, "ApproveButton"));
-            SetCareerField(menu, "continueButton", CareerButton(income, "ContinueButton"));
+            SetCareerField(menu, "rejectButton", CareerButton(income, "RejectButton", "Collect"));
+            SetCareerField(menu, "approveButton", CareerButton(income, "ApproveButton", "Double it: watch an ad"));
+            // The code wires no action to the continue button: it stays hidden.
+            var continueButton = CareerButton(income, "ContinueButton", "Continue");
+            continueButton.gameObject.SetActive(false);
+            SetCareerField(menu, "continueButton", continueButton);
             income.SetActive(false);
 
             var complete = Child(root, "CareerCompleteMenu");
             SetCareerField(menu, "careerCompleteMenu", complete);
             SetCareerField(menu, "tableContainer", Child(complete, "Table").transform);
             SetCareerField(menu, "itemPrefab", Engine.BuildPrefab(BuildCareerInfoItem));
-            SetCareerField(menu, "okButton", CareerButton(complete, "OkButton"));
-            var floatUnit = CareerButton(complete, "FloatUnitButton");
+            SetCareerField(menu, "okButton", CareerButton(complete, "OkButton", "OK"));
+            var floatUnit = CareerButton(complete, "FloatUnitButton", "Ad");
             floatUnit.gameObject.SetActive(false);
             SetCareerField(menu, "floatUnitButton", floatUnit);
             complete.SetActive(false);
@@ -179,10 +182,11 @@ namespace Host
             return t;
         }
 
-        static Button CareerButton(GameObject parent, string name)
+        static Button CareerButton(GameObject parent, string name, string label)
         {
             var g = Child(parent, name);
             g.AddComponent<Image>();
+            CareerLabel(g, "Label", label);
             return g.AddComponent<Button>();
         }
 

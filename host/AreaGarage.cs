@@ -153,6 +153,7 @@ namespace Host
             strobe.lights = new Light[4];
             for (int i = 0; i < strobe.lights.Length; i++)
                 strobe.lights[i] = Child<Light>(g, "Lamp" + i, new Vector3(-0.6f + 0.4f * i, 0.1f, 0f));
+            strobe.SetDefaultColor();
             return g;
         }
 

@@ -178,8 +178,8 @@ namespace Host
             AddCareerStops(root, city, gateIds.ToArray());
             AddSectionParts(root);
             AddTraffic(root);
-            // The city's fuel station on the lane, 120 m on from the station gate.
-            AddFuelStation(root, new Vector3(LaneX, 0f, 150f));
+            // The city's fuel station beside the road, 120 m on from the station gate: the bus turns off the lane into it.
+            AddFuelStation(root, new Vector3(LaneX + 9f, 0f, 150f));
         }
 
         /// <summary>A section between two cities: the gate towards the road's first city at z 0, towards its second at the end.</summary>

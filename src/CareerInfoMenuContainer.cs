@@ -110,12 +110,12 @@ public class CareerInfoMenuContainer : MonoBehaviour
             oldIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { e.totalIncome.ToString("n0", new CultureInfo("id-ID")) });
             // The bonus offer shows double the income, e.g. 50000 becomes "100.000".
             newIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { (e.totalIncome * 2).ToString("n0", new CultureInfo("id-ID")) });
+
+            // The station visit is recorded and saved when the popup shows.
+            GameController.Instance.gameMode.LastRoute.VisitStation(GameController.Instance.sceneController.CurrentScene.Name);
+            GameController.Instance.gameMode.SaveRoute();
         }
 
-        // The station visit is recorded and saved even when e.active is false and no popup is
-        // shown.
-        GameController.Instance.gameMode.LastRoute.VisitStation(GameController.Instance.sceneController.CurrentScene.Name);
-        GameController.Instance.gameMode.SaveRoute();
         incomeMenu.SetActive(e.active);
     }
 

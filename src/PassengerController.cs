@@ -485,6 +485,8 @@ public class PassengerController : MonoBehaviour
 			{
 				Player player = GameController.Instance.player;
 				player.cash += result;
+				// This terminal is done: PassengerSpawnerController keeps its drop spot off when the section loads again.
+				visitedCityTerminals.Add(_gc.sceneController.CurrentScene.Name);
 				for (int i = passengerToRemove.Count - 1; i >= 0; i--)
 				{
 					passengerOnBus.Remove(passengerToRemove[i]);

@@ -17,16 +17,26 @@ public class BackendTests
 {
     static GameController GC => GameController.Instance;
     static PlayFabServer.Account Account => PlayFabServer.Instance.Get(GC.userAccountInfo.PlayFabId);
-    static readonly Action Fail = () => Assert.Fail("error callback");
+
+    // Callbacks run on a later frame and their exceptions are logged, so a wrong answer is counted here.
+    int errors;
+    void Fail() => errors++;
+
+    /// <summary>Sends a request and runs the frames its answers (and the requests it chains) take.</summary>
+    static void Send(GameEvent request)
+    {
+        EventManager.TriggerEvent(request);
+        World.Run("frames 6");
+    }
 
     static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
-    /// <summary>Starts a session from Harbor and drives along the lane into the city's fuel station.</summary>
+    /// <summary>Starts a session from Harbor, drives along the lane and turns off it into the city's fuel station.</summary>
     static (MachineController machine, FuelMenu menu) DriveIntoTheStation(string mode)
     {
         World.Start();
         World.Run("click TitleScreen/TitleMenu/" + mode, "click City_Harbor", "click City_Hillside", "click TitleScreen/MapMenu/Play",
-            "frames 200", "axis Vertical 1 1000", "axis Vertical 0 1");
+            "frames 200", "axis Vertical 1 500", "axis Horizontal 1 60", "axis Horizontal -1 60", "axis Horizontal 0 200");
         var machine = GC.playerBus.GetComponent<MachineController>();
         var menu = GC.uiController.GetComponentInChildren<FuelMenu>(true);
         Assert.True(machine.inSPBU);
@@ -62,8 +72,9 @@ public class BackendTests
             Assert.Null(GC.userAccountInfo);
             Assert.Equal(777777, GC.player.cash);
             bool failed = false;
-            EventManager.TriggerEvent(new BackendEvent.LoadCurrency(v => Assert.Fail("answered"), () => failed = true));
+            Send(new BackendEvent.LoadCurrency(v => errors++, () => failed = true));
             Assert.True(failed);
+            Assert.Equal(0, errors);
         }
         finally
         {
@@ -168,14 +179,14 @@ public class BackendTests
         try
         {
             test.DoGetUserFuel = true;
-            World.Run("frames 1");
+            World.Run("frames 2");
             test.DoBuyFuel = true;
-            World.Run("frames 1");
+            World.Run("frames 2");
             test.DoResetFuel = true;
-            World.Run("frames 1");
+            World.Run("frames 2");
             test.timeTokenId = "ST";
             test.DoGetTimeToken = true;
-            World.Run("frames 1");
+            World.Run("frames 2");
         }
         finally
         {
@@ -199,75 +210,76 @@ public class BackendTests
     {
         World.Start();
         int[] currency = null;
-        EventManager.TriggerEvent(new BackendEvent.LoadCurrency(v => currency = v, Fail));
+        Send(new BackendEvent.LoadCurrency(v => currency = v, Fail));
         Assert.Equal(new[] { 150000, 5, 3 }, currency);
 
         LeaderboardItemData[] top = null, around = null;
-        EventManager.TriggerEvent(new BackendEvent.GetLeaderboard(false, "Income", 2, r => top = r, Fail));
-        EventManager.TriggerEvent(new BackendEvent.GetLeaderboard(true, "Income", 3, r => around = r, Fail));
+        Send(new BackendEvent.GetLeaderboard(false, "Income", 2, r => top = r, Fail));
+        Send(new BackendEvent.GetLeaderboard(true, "Income", 3, r => around = r, Fail));
         Assert.Equal(new[] { "Budi", "Sari" }, top.Select(e => e.DisplayName));
         Assert.Equal(GC.userAccountInfo.PlayFabId, around.Last().PlayFabId);
         Assert.Equal(4, around.Last().Position);
 
         // Purchases: too dear is refused; a horn leaves the price and joins the inventory.
         bool refused = false, bought = false;
-        EventManager.TriggerEvent(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "Coach", CatalogVersion = "main", VirtualCurrency = "RP", Price = 300000 },
-            r => Assert.Fail("bought"), e => refused = e.Error == PlayFabErrorCode.InsufficientFunds));
-        EventManager.TriggerEvent(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "HornBasic", CatalogVersion = "main", VirtualCurrency = "RP", Price = 5000 },
-            r => bought = true, e => Assert.Fail(e.ErrorMessage)));
+        Send(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "Coach", CatalogVersion = "main", VirtualCurrency = "RP", Price = 300000 },
+            r => errors++, e => refused = e.Error == PlayFabErrorCode.InsufficientFunds));
+        Send(new BackendEvent.PurchaseItem(new PurchaseModel { ItemId = "HornBasic", CatalogVersion = "main", VirtualCurrency = "RP", Price = 5000 },
+            r => bought = true, e => errors++));
         Assert.True(refused && bought);
         Assert.Equal(145000, GC.player.cash);
         Assert.Contains(GC.player.inventory, i => i.ItemId == "HornBasic");
 
         // The selected bus and the player's data go to the server and come back from it.
         GC.player.cash = 1;
-        EventManager.TriggerEvent(new BackendEvent.SetPlayerBus("Coach", () => { }, Fail));
-        EventManager.TriggerEvent(new BackendEvent.LoadPlayerData(() => { }, Fail));
+        Send(new BackendEvent.SetPlayerBus("Coach", () => { }, Fail));
+        Send(new BackendEvent.LoadPlayerData(() => { }, Fail));
         Assert.Equal("Coach", GC.player.selectedBusID);
         Assert.Equal(145000, GC.player.cash);
 
         string storeError = null;
         int storeItems = 0;
-        EventManager.TriggerEvent(new BackendEvent.LoadStoreItems("main", "BusStore", s => storeItems = s.Count, e => Assert.Fail("store")));
-        EventManager.TriggerEvent(new BackendEvent.LoadStoreItems("main", "NoStore", s => Assert.Fail("store"), e => storeError = e.ErrorMessage));
+        Send(new BackendEvent.LoadStoreItems("main", "BusStore", s => storeItems = s.Count, e => errors++));
+        Send(new BackendEvent.LoadStoreItems("main", "NoStore", s => errors++, e => storeError = e.ErrorMessage));
         Assert.Equal(2, storeItems);
         Assert.Equal("Store not found", storeError);
 
         System.Collections.Generic.List<string> values = null;
-        EventManager.TriggerEvent(new BackendEvent.LoadTitleData(new System.Collections.Generic.List<string> { "StaminaBonus", "Missing" }, v => values = v, Fail));
+        Send(new BackendEvent.LoadTitleData(new System.Collections.Generic.List<string> { "StaminaBonus", "Missing" }, v => values = v, Fail));
         Assert.Equal(new[] { "1", null }, values);
 
         // The daily reward: once a day.
         Reward reward = null;
         bool again = false;
-        EventManager.TriggerEvent(new BackendEvent.RewardProcess(r => reward = r, Fail));
-        EventManager.TriggerEvent(new BackendEvent.RewardProcess(r => Assert.Fail("twice"), () => again = true));
+        Send(new BackendEvent.RewardProcess(r => reward = r, Fail));
+        Send(new BackendEvent.RewardProcess(r => errors++, () => again = true));
         Assert.Equal(10000, reward.amount);
         Assert.Equal(155000, GC.player.cash);
         Assert.True(again);
 
         // Stamina: a career start takes one, the bonus gives one back.
-        EventManager.TriggerEvent(new BackendEvent.PlayCareer(new[] { "Hillside", "Harbor_Hillside", "Harbor" }, r => Assert.True(r.success), Fail));
-        EventManager.TriggerEvent(new BackendEvent.GetAvailableStamina(() => { }, Fail));
+        Send(new BackendEvent.PlayCareer(new[] { "Hillside", "Harbor_Hillside", "Harbor" }, r => errors += r.success ? 0 : 1, Fail));
+        Send(new BackendEvent.GetAvailableStamina(() => { }, Fail));
         Assert.Equal(4, GC.backendListener.stamina.CurrentValue);
         TimeTokenBackend.ReturnData bonus = null;
-        EventManager.TriggerEvent(new BackendEvent.StaminaBonusReward(d => bonus = d, Fail));
+        Send(new BackendEvent.StaminaBonusReward(d => bonus = d, Fail));
         Assert.Equal(5, bonus.CurrentValue);
 
         PlayFabError nameError = null;
-        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Al", Fail, e => nameError = e));
-        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Budi", Fail, e => nameError = e));
+        Send(new BackendEvent.SavePlayerName("Al", Fail, e => nameError = e));
+        Send(new BackendEvent.SavePlayerName("Budi", Fail, e => nameError = e));
         Assert.Equal(PlayFabErrorCode.NameNotAvailable, nameError.Error);
-        EventManager.TriggerEvent(new BackendEvent.SavePlayerName("Driver One", () => { }, e => Assert.Fail(e.ErrorMessage)));
+        Send(new BackendEvent.SavePlayerName("Driver One", () => { }, e => errors++));
         Assert.Equal("Driver One", GC.userAccountInfo.TitleInfo.DisplayName);
 
         bool reset = false, deleted = false;
-        EventManager.TriggerEvent(new BackendEvent.ResetCurrency(() => reset = true, Fail));
+        Send(new BackendEvent.ResetCurrency(() => reset = true, Fail));
         Assert.True(reset);
         Assert.Equal(150000, GC.player.cash);
-        EventManager.TriggerEvent(new BackendEvent.CheckCurrentPlayerNoFBThenDelete(d => deleted = d, Fail));
+        Send(new BackendEvent.CheckCurrentPlayerNoFBThenDelete(d => deleted = d, Fail));
         Assert.True(deleted);
         Assert.DoesNotContain(PlayFabServer.Instance.Kept.Accounts, a => a.AndroidDeviceId == SystemInfo.deviceUniqueIdentifier);
+        Assert.Equal(0, errors);
     }
 
     [Fact]
@@ -279,7 +291,7 @@ public class BackendTests
         bool linked = false;
         try
         {
-            EventManager.TriggerEvent(new BackendEvent.LinkFacebookAccount(true, true, false, false, () => linked = true, Fail));
+            Send(new BackendEvent.LinkFacebookAccount(true, true, false, false, () => linked = true, Fail));
             Assert.True(linked);
             Assert.True(AccountController.Instance.isConnectedWithFB());
             Assert.Equal(128, Photo().DisplayPhoto.sprite.texture.width);
@@ -294,11 +306,12 @@ public class BackendTests
             Assert.NotNull(AccountController.Instance.ProfilePicture);
 
             // Unlinked and its data deleted: the default picture again.
-            EventManager.TriggerEvent(new BackendEvent.UnlinkFacebookAccount(() => { }, Fail));
-            EventManager.TriggerEvent(new BackendEvent.DeleteFacebookData(null, Fail));
+            Send(new BackendEvent.UnlinkFacebookAccount(() => { }, Fail));
+            Send(new BackendEvent.DeleteFacebookData(null, Fail));
             Assert.False(AccountController.Instance.isConnectedWithFB());
             Assert.Same(Photo().DefaultPhoto, Photo().DisplayPhoto.sprite);
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "ProfilePicture.png")));
+            Assert.Equal(0, errors);
         }
         finally
         {

@@ -2,8 +2,10 @@
 // ping, the chat preview and the bad-word checks; Photon is a stand-in room with the local player alone.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BusSimulator.Modules;
 using BusSimulator.Online;
+using Host;
 using PlayFab.StandIn;
 using TMPro;
 using UnityEngine;
@@ -15,15 +17,12 @@ public class MultiplayerTests : IDisposable
 {
     static GameController GC => GameController.Instance;
 
-    /// <summary>A fresh program with the multiplayer mode's memory gone; popups are recorded.</summary>
-    static List<PopupParam> Start(MultiplayerMode.MultiplayerGameMode mode = MultiplayerMode.MultiplayerGameMode.HAPPY_CONVOY, int money = -1)
+    /// <summary>A fresh program in the given multiplayer mode (and money on the server).</summary>
+    static void Start(MultiplayerMode.MultiplayerGameMode mode = MultiplayerMode.MultiplayerGameMode.HAPPY_CONVOY, int money = -1)
     {
-        GameMode.MULTIPLAYER_MODE = new MultiplayerMode { mode = mode };
         World.Start();
+        GameMode.MULTIPLAYER_MODE.mode = mode;
         if (money >= 0) PlayFabServer.Instance.Get(GC.userAccountInfo.PlayFabId).Currency["RP"] = money;
-        var popups = new List<PopupParam>();
-        EventManager.AddListener<UIEvent.ShowPopup>(e => popups.Add(e.parameter));
-        return popups;
     }
 
     /// <summary>Multiplayer on the route Harbor - Riverton, from the title.</summary>
@@ -65,15 +64,13 @@ public class MultiplayerTests : IDisposable
     [Fact]
     public void LodgerWithoutEnoughMoneyOffersOnlyLeavingWhichDisconnects()
     {
-        var popups = Start(MultiplayerMode.MultiplayerGameMode.LODGER, 4000);
+        Start(MultiplayerMode.MultiplayerGameMode.LODGER, 4000);
         Play();
         Assert.Equal("LODGER", PhotonNetwork.room.Name);
         Assert.Equal(150000, GC.player.cash);
         Assert.Equal(4000, PlayFabServer.Instance.Get(GC.userAccountInfo.PlayFabId).Currency["RP"]);
-        PopupAction leave = Assert.Single(Assert.Single(popups).actions);
-        Assert.Equal("rest_btnexit_multiplayer", leave.text);
-        leave.function();
-        World.Run("frames 5");
+        Assert.Equal(new[] { "rest_btnexit_multiplayer" }, Ui.Find("UIController(Clone)/Popup/Buttons").transform.Cast<Transform>().Select(t => t.name));
+        World.Run("click UIController(Clone)/Popup/Buttons/rest_btnexit_multiplayer", "frames 5");
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
         Assert.False(PhotonNetwork.connected);
     }
@@ -175,7 +172,10 @@ public class MultiplayerTests : IDisposable
     [Fact]
     public void BadWordsShowThePopupWithTheFirstOneAndFilterMarksThem()
     {
-        var popups = Start();
+        Start();
+        var popups = new List<PopupParam>();
+        EventManager.DelegateEvent<UIEvent.ShowPopup> record = e => popups.Add(e.parameter);
+        EventManager.AddListener(record);
         Assert.True(BadWordChecker.CheckBad("you BASTARD, see shit.com"));
         Assert.Equal("Your text contains a word that is not allowed: BASTARD", popups[0].message);
         Assert.False(BadWordChecker.CheckBad("See you in Harbor!"));
@@ -183,5 +183,6 @@ public class MultiplayerTests : IDisposable
         Assert.False(BadWordChecker.CheckBadUsername("Budi"));
         Assert.Equal(2, popups.Count);
         Assert.Equal("what the <b><color=red>****</color></b>", BadWordChecker.FilterBad("what the shit"));
+        EventManager.RemoveListener(record);
     }
 }

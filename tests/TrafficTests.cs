@@ -63,6 +63,7 @@ public class TrafficTests
         Assert.InRange(on, 5, 25);
         // Moving back to the right: the left signal stops while the right one blinks.
         ai.SetOffset(0f, 0.5f, null);
+        World.Run("frames 5");
         bool left = false, right = false;
         for (int i = 0; i < 40; i++)
         {

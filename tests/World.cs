@@ -31,7 +31,8 @@ public static class World
         }
         Registry.RegisterAll();
         Program.Boot();
-        Engine.Frames(2);
+        // On to Main, and the title's login with the back end's answers, a frame each.
+        Engine.Frames(10);
         return folder;
     }
 

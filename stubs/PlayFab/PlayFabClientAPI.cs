@@ -1,6 +1,6 @@
 // Stands in for PlayFab.PlayFabClientAPI (PlayFab client SDK): the client calls, callback style, answered by
-// the in-process server (PlayFab.StandIn.PlayFabServer). A call answers its result or error callback before
-// it returns; with PlayFabSettings.ServerOnline off every call fails as with an unreachable server.
+// the in-process server (PlayFab.StandIn.PlayFabServer). A call's result or error callback runs on the next
+// frame; with PlayFabSettings.ServerOnline off every call fails as with an unreachable server.
 using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
@@ -70,17 +70,21 @@ namespace PlayFab
             }
         }
 
-        // As in the SDK, an exception thrown by a callback is logged, not passed back to the caller.
+        // As in the SDK, the answer comes back on a later frame, and an exception thrown by a callback is
+        // logged, not passed back to the caller.
         static void Invoke(Action callback)
         {
-            try
+            UnityEngine.Engine.RunNextFrame(() =>
             {
-                callback();
-            }
-            catch (Exception e)
-            {
-                UnityEngine.Debug.LogException(e);
-            }
+                try
+                {
+                    callback();
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
+            });
         }
 
         // ---- login and account ------------------------------------------------------------------------------

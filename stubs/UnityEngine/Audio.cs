@@ -35,6 +35,8 @@ namespace UnityEngine
             }
         }
         internal static float Clock => (paused ? pausedSince : Time.unscaledTime) - pausedTotal;
+        /// <summary>A fresh engine (Engine.Reset) starts the audio clock again with the game clock.</summary>
+        internal static void ResetClock() { paused = false; pausedSince = pausedTotal = 0f; }
     }
 
     public class AudioSource : Behaviour

@@ -29,6 +29,9 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         static readonly List<(MonoBehaviour mb, string name, float at, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<Action> pendingLoads = new List<Action>();
+        static readonly List<Action> nextFrame = new List<Action>();
+        /// <summary>Runs an action at the start of the next frame (answers of outside services).</summary>
+        public static void RunNextFrame(Action action) => nextFrame.Add(action);
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly List<string> sceneOrder = new List<string>();
         static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -46,12 +49,13 @@ namespace UnityEngine
         {
             foreach (var s in scenes.Values.ToArray()) foreach (var g in s.roots.ToArray()) DestroyNow(g);
             scenes.Clear(); pendingAwake.Clear(); startQueue.Clear(); coroutines.Clear(); destroyQueue.Clear();
-            invokes.Clear(); pendingLoads.Clear(); sceneBuilders.Clear(); sceneOrder.Clear(); prefabBuilders.Clear(); prefabs.Clear(); assetBuilders.Clear(); assets.Clear();
+            invokes.Clear(); pendingLoads.Clear(); nextFrame.Clear(); sceneBuilders.Clear(); sceneOrder.Clear(); prefabBuilders.Clear(); prefabs.Clear(); assetBuilders.Clear(); assets.Clear();
             deferDepth = prefabDepth = 0; building = null; fixedAccumulator = 0; AfterFrame = null;
             dontDestroy = NewScene("DontDestroyOnLoad", -1);
             activeScene = NewScene("Untitled", -1);
             activeScene.loaded = true; dontDestroy.loaded = true;
             Time.ResetClock();
+            AudioListener.ResetClock();
             Debug.unityLogger.logEnabled = true;
             GUI.pendingClick = null; GUI.drawnLabels.Clear();
             Input.ResetAll();
@@ -474,6 +478,9 @@ namespace UnityEngine
         {
             Time.BeginFrame();
             Input.BeginFrame();
+            var answers = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (var a in answers) a();
             var loads = pendingLoads.ToArray();
             pendingLoads.Clear();
             foreach (var l in loads) l();
