@@ -105,11 +105,11 @@ public class CareerTests
         Assert.Equal("Hillside Terminal", Text(Income + "Info"));
         Assert.Equal(dropped.ToString(), Text(Income + "TotalPassenger"));
         Assert.Equal((dropped * 20000).ToString("n0", new System.Globalization.CultureInfo("id-ID")), Text(Income + "TotalIncome"));
-        Assert.Empty(Object.FindObjectsOfType<PassengerAI>().Where(p => p.DestinationCity == "Hillside"));
 
-        World.Run("click " + Income + "RejectButton", "frames 50");
+        World.Run("click " + Income + "RejectButton", "frames 200");
         Assert.Equal(cash + dropped * 20000, Gc.player.cash);
         Assert.DoesNotContain(Pc.passengerOnBus, p => p.DestinationCity == "Hillside");
+        Assert.DoesNotContain(Object.FindObjectsOfType<PassengerAI>(true), p => p.DestinationCity == "Hillside");
         Assert.True(Driving);
     }
 

@@ -47,15 +47,11 @@ namespace UnityEngine
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
         public static Color cyan => new Color(0f, 1f, 1f, 1f);
+        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
         public static Color magenta => new Color(1f, 0f, 1f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-        public float maxColorComponent => Math.Max(Math.Max(r, g), b);
 
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Color LerpUnclamped(Color a, Color b, float t)
@@ -89,86 +85,4 @@ namespace UnityEngine
         }
     }
 
-    public static class ColorUtility
-    {
-        private static readonly Dictionary<string, Color32> Named = new Dictionary<string, Color32>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "red", new Color32(255, 0, 0, 255) },
-            { "cyan", new Color32(0, 255, 255, 255) },
-            { "aqua", new Color32(0, 255, 255, 255) },
-            { "blue", new Color32(0, 0, 255, 255) },
-            { "darkblue", new Color32(0, 0, 160, 255) },
-            { "lightblue", new Color32(173, 216, 230, 255) },
-            { "purple", new Color32(128, 0, 128, 255) },
-            { "yellow", new Color32(255, 255, 0, 255) },
-            { "lime", new Color32(0, 255, 0, 255) },
-            { "fuchsia", new Color32(255, 0, 255, 255) },
-            { "magenta", new Color32(255, 0, 255, 255) },
-            { "white", new Color32(255, 255, 255, 255) },
-            { "silver", new Color32(192, 192, 192, 255) },
-            { "grey", new Color32(128, 128, 128, 255) },
-            { "gray", new Color32(128, 128, 128, 255) },
-            { "black", new Color32(0, 0, 0, 255) },
-            { "orange", new Color32(255, 165, 0, 255) },
-            { "brown", new Color32(165, 42, 42, 255) },
-            { "maroon", new Color32(128, 0, 0, 255) },
-            { "green", new Color32(0, 128, 0, 255) },
-            { "olive", new Color32(128, 128, 0, 255) },
-            { "navy", new Color32(0, 0, 128, 255) },
-            { "teal", new Color32(0, 128, 128, 255) },
-        };
-
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
-        }
-
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + c.a.ToString("X2");
-        }
-
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            string s = htmlString.Trim();
-            if (s[0] != '#')
-            {
-                if (!Named.TryGetValue(s, out Color32 named)) return false;
-                color = named;
-                return true;
-            }
-            s = s.Substring(1);
-            foreach (char ch in s) if (!Uri.IsHexDigit(ch)) return false;
-            byte r, g, b, a = 255;
-            switch (s.Length)
-            {
-                case 3:
-                case 4:
-                    r = Nibble(s[0]); g = Nibble(s[1]); b = Nibble(s[2]);
-                    if (s.Length == 4) a = Nibble(s[3]);
-                    break;
-                case 6:
-                case 8:
-                    r = Hex(s, 0); g = Hex(s, 2); b = Hex(s, 4);
-                    if (s.Length == 8) a = Hex(s, 6);
-                    break;
-                default:
-                    return false;
-            }
-            color = new Color32(r, g, b, a);
-            return true;
-        }
-
-        private static byte Nibble(char c)
-        {
-            int v = Convert.ToInt32(c.ToString(), 16);
-            return (byte)(v * 17);
-        }
-
-        private static byte Hex(string s, int start) => byte.Parse(s.Substring(start, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-    }
 }

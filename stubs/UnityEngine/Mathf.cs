@@ -73,13 +73,6 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            return MoveTowards(current, current + delta, maxDelta);
-        }
-
         public static float DeltaAngle(float current, float target)
         {
             float delta = Repeat(target - current, 360f);
@@ -115,42 +108,17 @@ namespace UnityEngine
             return result;
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-            => SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-            => SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = t * t * (3f - 2f * t);
-            return from + (to - from) * t;
-        }
-
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Tan(float f) => (float)Math.Tan(f);
         public static float Asin(float f) => (float)Math.Asin(f);
         public static float Acos(float f) => (float)Math.Acos(f);
-        public static float Atan(float f) => (float)Math.Atan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Exp(float power) => (float)Math.Exp(power);
         public static float Log(float f) => (float)Math.Log(f);
         public static float Log(float f, float p) => (float)Math.Log(f, p);
-        public static float Log10(float f) => (float)Math.Log10(f);
-        public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Round(float f) => (float)Math.Round(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
@@ -158,93 +126,7 @@ namespace UnityEngine
         public static bool Approximately(float a, float b)
             => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
-
-        public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
-
-        public static int NextPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            value--;
-            value |= value >> 1;
-            value |= value >> 2;
-            value |= value >> 4;
-            value |= value >> 8;
-            value |= value >> 16;
-            return value + 1;
-        }
-
-        public static int ClosestPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            int next = NextPowerOfTwo(value);
-            int prev = next >> 1;
-            if (prev == 0) return next;
-            return value - prev < next - value ? prev : next;
-        }
-
-        // Deterministic 2D gradient noise with quintic fade, remapped to [0,1].
-        public static float PerlinNoise(float x, float y)
-        {
-            int xi = (int)Math.Floor(x), yi = (int)Math.Floor(y);
-            float xf = x - xi, yf = y - yi;
-            float u = Fade(xf), v = Fade(yf);
-            float n00 = Grad(Hash(xi, yi), xf, yf);
-            float n10 = Grad(Hash(xi + 1, yi), xf - 1f, yf);
-            float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1f);
-            float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1f, yf - 1f);
-            float nx0 = n00 + (n10 - n00) * u;
-            float nx1 = n01 + (n11 - n01) * u;
-            float n = nx0 + (nx1 - nx0) * v; // within [-1, 1]
-            return Clamp01(n * 0.5f + 0.5f);
-        }
-
-        private static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);
-
-        private static int Hash(int x, int y)
-        {
-            unchecked
-            {
-                uint h = (uint)x * 374761393u + (uint)y * 668265263u;
-                h = (h ^ (h >> 13)) * 1274126177u;
-                return (int)((h ^ (h >> 16)) & 7u);
-            }
-        }
-
-        private static float Grad(int h, float x, float y)
-        {
-            switch (h)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
-        public static float GammaToLinearSpace(float value)
-        {
-            if (value <= 0.04045f) return value / 12.92f;
-            if (value < 1f) return Pow((value + 0.055f) / 1.055f, 2.4f);
-            return Pow(value, 2.2f);
-        }
-
-        public static float LinearToGammaSpace(float value)
-        {
-            if (value <= 0f) return 0f;
-            if (value <= 0.0031308f) return value * 12.92f;
-            if (value < 1f) return 1.055f * Pow(value, 1f / 2.4f) - 0.055f;
-            return Pow(value, 1f / 2.2f);
-        }
     }
 }

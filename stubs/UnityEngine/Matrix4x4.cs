@@ -65,20 +65,10 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity => this == identity;
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
 
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
 
         public static Matrix4x4 Translate(Vector3 vector)
         {
@@ -110,17 +100,7 @@ namespace UnityEngine
             return m;
         }
 
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
 
         public Vector3 MultiplyPoint3x4(Vector3 p)
             => new Vector3(
@@ -146,7 +126,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
 
         public float determinant
         {
@@ -162,7 +141,6 @@ namespace UnityEngine
             }
         }
 
-        public static float Determinant(Matrix4x4 m) => m.determinant;
 
         // Inverse via 2x2 sub-determinants (Laplace expansion); a singular matrix yields zero like Unity.
         public Matrix4x4 inverse

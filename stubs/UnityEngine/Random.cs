@@ -65,7 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(Next01(), 1.0 / 3.0);
 
         // Uniformly distributed unit quaternion.
         public static Quaternion rotation
@@ -78,6 +77,5 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotationUniform => rotation;
     }
 }

@@ -97,7 +97,6 @@ namespace UnityEngine
         public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
             => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 
-        public static Vector2 Perpendicular(Vector2 inDirection) => new Vector2(-inDirection.y, inDirection.x);
 
         public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
         {

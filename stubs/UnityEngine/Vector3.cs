@@ -56,7 +56,6 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y + z * z;
         public Vector3 normalized => Normalize(this);
 
-        public static float Magnitude(Vector3 v) => v.magnitude;
         public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
 
         public static Vector3 Normalize(Vector3 value)
@@ -111,7 +110,6 @@ namespace UnityEngine
             return onNormal * (Dot(vector, onNormal) / sq);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - Project(vector, planeNormal);
 
         public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
             => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
