@@ -12,6 +12,7 @@ public class CareerTests
     static GameController Gc => GameController.Instance;
     static PassengerController Pc => Gc.passengerController;
     static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+    static string Money(int v) => v.ToString("n0", new System.Globalization.CultureInfo("id-ID"));
 
     static string StartCareer(string folder = null)
     {
@@ -23,6 +24,7 @@ public class CareerTests
         return folder;
     }
 
+    static PassengerSpawner Spawner(string name) => Object.FindObjectsOfType<PassengerSpawner>().Single(s => s.name == name);
     static bool IncomeShown => GameObject.Find(Income + "Info") != null;
     static bool Driving => Gc.playerBus.GetComponent<BUSSIDVehicleStandardInput>().enabled;
 
@@ -69,7 +71,7 @@ public class CareerTests
     public void PassengersWaitAtTheStopsAndAContinuedSessionPutsThemBack()
     {
         string folder = StartCareer();
-        var station = Object.FindObjectsOfType<PassengerSpawner>().Single(s => s.name == "StationSpawner");
+        var station = Spawner("StationSpawner");
         Assert.InRange(station.passengerList.Count, 1, 5);
         Assert.All(station.passengerList, p => Assert.Contains("Harbor>" + p.DestinationCity, new[] { "Harbor>Hillside", "Harbor>Lakeside" }));
         string waiting = Waiting();
@@ -84,7 +86,7 @@ public class CareerTests
     public void StoppingInAPickupSpotParksTheBusAndThePassengersBoard()
     {
         StartCareer();
-        int waiting = Object.FindObjectsOfType<PassengerSpawner>().Single(s => s.name == "StationSpawner").passengerList.Count;
+        int waiting = Spawner("StationSpawner").passengerList.Count;
         StopAt(97f, 350);
         Assert.Equal(new Vector3(3f, 0f, 100f), Gc.playerBus.transform.position);
         Assert.True(Pc.IsBusDoorOpen());
@@ -93,6 +95,16 @@ public class CareerTests
         Until(() => Driving);
         Assert.Equal(waiting, Pc.passengerOnBus.Count);
         Assert.All(Pc.passengerOnBus, p => Assert.False(p.gameObject.activeSelf));
+        Assert.False(Pc.IsBusDoorOpen());
+
+        // At a street stop the last passenger put the pickup spot beside the road; the stop ends once all have boarded.
+        foreach (var d in GameMode.CAREER_MODE.LastPassengerData.passengerDestination) d.currentAmount = 2;
+        var street = Spawner("StreetSpawner1");
+        street.Spawn(2, Pc);
+        int onBoard = Pc.passengerOnBus.Count + street.passengerList.Count;
+        StopAt(200f);
+        Until(() => street.passengerList.Count == 0 && Driving);
+        Assert.Equal(onBoard, Pc.passengerOnBus.Count);
         Assert.False(Pc.IsBusDoorOpen());
     }
 
@@ -104,7 +116,7 @@ public class CareerTests
         int dropped = PickUpAndDropAtHillside();
         Assert.Equal("Hillside Terminal", Text(Income + "Info"));
         Assert.Equal(dropped.ToString(), Text(Income + "TotalPassenger"));
-        Assert.Equal((dropped * 20000).ToString("n0", new System.Globalization.CultureInfo("id-ID")), Text(Income + "TotalIncome"));
+        Assert.Equal(Money(dropped * 20000), Text(Income + "TotalIncome"));
 
         World.Run("click " + Income + "RejectButton", "frames 200");
         Assert.Equal(cash + dropped * 20000, Gc.player.cash);
@@ -141,8 +153,8 @@ public class CareerTests
 
         var rows = Object.FindObjectsOfType<CareerInfoListComponent>().Select(r => string.Join("|", new[] { "Destination", "Passengers", "Income" }
             .Select(n => r.transform.Find(n).GetComponent<Text>().text))).OrderBy(r => r);
-        Assert.Equal(new[] { "Hillside Terminal Hillside|" + dropped + "|" + (dropped * 20000).ToString("n0", new System.Globalization.CultureInfo("id-ID")),
-            "Lakeside Terminal Lakeside|" + toLakeside + "|" + (toLakeside * 35000).ToString("n0", new System.Globalization.CultureInfo("id-ID")) }, rows);
+        Assert.Equal(new[] { "Hillside Terminal Hillside|" + dropped + "|" + Money(dropped * 20000),
+            "Lakeside Terminal Lakeside|" + toLakeside + "|" + Money(toLakeside * 35000) }, rows);
 
         World.Run("click UIController(Clone)/CareerInfoMenu/CareerCompleteMenu/OkButton", "frames 300");
         Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -212,7 +224,7 @@ public class CareerTests
         StartCareer();
         var quota = GameMode.CAREER_MODE.LastPassengerData.passengerDestination;
         foreach (var d in quota) d.currentAmount = d.source == "Harbor" && d.destination == "Lakeside" ? 2 : 0;
-        var street = Object.FindObjectsOfType<PassengerSpawner>().Single(s => s.name == "StreetSpawner1");
+        var street = Spawner("StreetSpawner1");
         int before = street.passengerList.Count;
         street.Spawn(4, Pc);
         Assert.Equal(before + 2, street.passengerList.Count);
