@@ -149,6 +149,13 @@ public class GarageTests
         World.Run("click Header/Back", "frames 2");
         Open();
         Assert.Equal("StrobeBar", Fitted("roof"));
+
+        // Taken off again, the owned strobe is sold back at the refund rate on checkout.
+        World.Run("click StrobeTab", "frames 1", "click Pin_roof", "frames 1", "click StrobeBar-roof", "frames 1", "click Cart/Checkout", "frames 2");
+        Assert.True(Cart.IsEmpty());
+        Assert.Equal(137500, GC.player.cash);
+        Assert.Null(Fitted("roof"));
+        Assert.Empty(GC.player.busAccessory.GetBusAccessoryModel("CityBus").purchaseIDs);
     }
 
     [Fact]

@@ -584,6 +584,16 @@ namespace PlayFab.StandIn
             uint price;
             if (prices == null || request.VirtualCurrency == null || !prices.TryGetValue(request.VirtualCurrency, out price))
                 throw Fail(PlayFabErrorCode.WrongVirtualCurrency, "Item cannot be bought with this currency");
+            if (request.Price < 0 && -request.Price <= price)
+            {
+                // A negative price sells an owned item back (the garage's refund) for that amount.
+                ItemInstance owned = account.Inventory.FirstOrDefault(i => i.ItemId == request.ItemId);
+                if (owned == null) throw Fail(PlayFabErrorCode.ItemNotFound, "Item not owned");
+                account.Inventory.Remove(owned);
+                AddCurrency(account, request.VirtualCurrency, -request.Price);
+                Save();
+                return new PurchaseItemResult { Items = new List<ItemInstance>() };
+            }
             if (price != request.Price) throw Fail(PlayFabErrorCode.WrongPrice, "Wrong price");
             AddCurrency(account, request.VirtualCurrency, -(int)price);
             ItemInstance instance = NewInstance(item, request.VirtualCurrency, price);
