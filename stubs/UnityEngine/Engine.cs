@@ -55,6 +55,7 @@ namespace UnityEngine
             activeScene = NewScene("Untitled", -1);
             activeScene.loaded = true; dontDestroy.loaded = true;
             Time.ResetClock();
+            Random.InitState(0);
             AudioListener.ResetClock();
             Debug.unityLogger.logEnabled = true;
             GUI.pendingClick = null; GUI.drawnLabels.Clear();

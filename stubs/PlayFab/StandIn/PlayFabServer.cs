@@ -96,7 +96,8 @@ namespace PlayFab.StandIn
         public readonly SeedData Seed;
         public readonly State Kept;
         readonly string statePath;
-        readonly Random random = new Random();
+        // Seeded from the engine's random numbers: a fresh engine (the tests) draws the same amounts.
+        readonly Random random = new Random(UnityEngine.Random.Range(0, int.MaxValue));
 
         PlayFabServer(string dataPath, string statePath)
         {
