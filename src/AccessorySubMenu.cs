@@ -9,7 +9,6 @@ using BusSimulator;
 using BusSimulator.GarageMode;
 using BusSimulator.Core;
 using UnityEngine.EventSystems;
-using UnityEngine.Networking;
 using UnityEngine.Events;
 using static UIEvent;
 

@@ -177,6 +177,18 @@ public class BackendListener : MonoBehaviour
     /// <summary>
     /// Runs steps one after another; each gets what to call next and what to call on an error.
     /// </summary>
+    /// <summary>A step that runs only when the request asks for it, and else goes straight on.</summary>
+    static Action<Action, Action> WhenAsked(bool asked, Action<Action, Action> step)
+    {
+        return (n, f) =>
+        {
+            if (asked)
+                step(n, f);
+            else
+                n();
+        };
+    }
+
     static void Sequence(Action onDone, Action onError, params Action<Action, Action>[] steps)
     {
         RunStep(0, steps, onDone, onError);
@@ -505,13 +517,7 @@ public class BackendListener : MonoBehaviour
                     }
                     n();
                 },
-                (n, f) =>
-                {
-                    if (e.LoadFBProfile)
-                        Sequence(n, f, FetchFacebookProfile, SaveFacebookData);
-                    else
-                        n();
-                },
+                WhenAsked(e.LoadFBProfile, (n, f) => Sequence(n, f, FetchFacebookProfile, SaveFacebookData)),
                 (n, f) =>
                 {
                     if (!e.LinkDeviceID)
@@ -541,13 +547,7 @@ public class BackendListener : MonoBehaviour
                         }
                     });
                 },
-                (n, f) =>
-                {
-                    if (e.LoadData)
-                        LoadPlayerData(n, f);
-                    else
-                        n();
-                });
+                WhenAsked(e.LoadData, LoadPlayerData));
         },
         error =>
         {
@@ -588,20 +588,8 @@ public class BackendListener : MonoBehaviour
         {
             LoggedIn(result);
             Sequence(e.OnComplete, e.OnError,
-                (n, f) =>
-                {
-                    if (e.LoadFBProfile)
-                        Sequence(n, f, FetchFacebookProfile, SaveFacebookData);
-                    else
-                        n();
-                },
-                (n, f) =>
-                {
-                    if (e.LoadData)
-                        LoadPlayerData(n, f);
-                    else
-                        n();
-                });
+                WhenAsked(e.LoadFBProfile, (n, f) => Sequence(n, f, FetchFacebookProfile, SaveFacebookData)),
+                WhenAsked(e.LoadData, LoadPlayerData));
         }, Failed(e.OnError));
     }
 
@@ -641,20 +629,8 @@ public class BackendListener : MonoBehaviour
                 AccessToken = AccessToken.CurrentAccessToken.TokenString,
                 ForceLink = e.ForceLink
             }, result => RefreshAccountInfo(n, f), Failed(f)),
-            (n, f) =>
-            {
-                if (e.LoadFBProfile)
-                    Sequence(n, f, FetchFacebookProfile, SaveFacebookData);
-                else
-                    n();
-            },
-            (n, f) =>
-            {
-                if (e.LoadData)
-                    LoadPlayerData(n, f);
-                else
-                    n();
-            });
+            WhenAsked(e.LoadFBProfile, (n, f) => Sequence(n, f, FetchFacebookProfile, SaveFacebookData)),
+            WhenAsked(e.LoadData, LoadPlayerData));
     }
 
     void OnUnlinkFacebookAccount(BackendEvent.UnlinkFacebookAccount e)

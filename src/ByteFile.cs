@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using UnityEngine;
-using UnityEngine.Networking;
 
 [Serializable]
 public class ByteFile

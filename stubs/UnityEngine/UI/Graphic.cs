@@ -59,10 +59,4 @@ namespace UnityEngine.UI
     {
         public bool ignoreReversedGraphics { get; set; } = true;
     }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
