@@ -6,15 +6,9 @@ namespace ControlFreak2
     public static class CF2Input
     {
         public static InputRig activeRig { get; set; }
-
-        public static bool GetKey(KeyCode key) => Input.GetKey(key);
         public static bool GetKeyDown(KeyCode key) => Input.GetKeyDown(key);
         public static bool GetKeyUp(KeyCode key) => Input.GetKeyUp(key);
-        public static bool GetButton(string name) => Input.GetButton(name);
-        public static bool GetButtonDown(string name) => Input.GetButtonDown(name);
-        public static bool GetButtonUp(string name) => Input.GetButtonUp(name);
         public static float GetAxis(string name) => Input.GetAxis(name) * Scale(name);
-        public static float GetAxisRaw(string name) => Input.GetAxisRaw(name) * Scale(name);
 
         static float Scale(string name)
         {

@@ -25,18 +25,15 @@ namespace Facebook.Unity
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
         bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
     {
-        IList<object> ResultList { get; }
         Texture2D Texture { get; }
     }
 
@@ -47,7 +44,6 @@ namespace Facebook.Unity
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
-        public IList<object> ResultList { get; set; }
         public Texture2D Texture { get; set; }
     }
 
@@ -81,10 +77,6 @@ namespace Facebook.Unity
         {
             IsInitialized = true;
             if (onInitComplete != null) onInitComplete();
-        }
-
-        public static void ActivateApp()
-        {
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)

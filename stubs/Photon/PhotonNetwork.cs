@@ -15,8 +15,6 @@ public static class PhotonNetwork
 
     public static NetworkingPeer networkingPeer => peer;
 
-    public static ClientState connectionStateDetailed => peer.State;
-
     /// <summary>True from the answer of the master server until a disconnect, in or out of a room.</summary>
     public static bool connected => peer.State == ClientState.ConnectedToMaster || peer.State == ClientState.Joining
         || peer.State == ClientState.Joined || peer.State == ClientState.Leaving;

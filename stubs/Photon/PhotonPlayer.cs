@@ -14,7 +14,6 @@ public class PhotonPlayer
     public int ID { get; internal set; }
     public string UserId { get; }
     public bool IsLocal { get; }
-    public bool IsMasterClient => PhotonNetwork.room != null && PhotonNetwork.room.MasterClientId == ID;
     public Hashtable CustomProperties { get; } = new Hashtable();
 
     /// <summary>Merges the properties (a null value removes one); the local player's change applies at once.</summary>
@@ -26,9 +25,6 @@ public class PhotonPlayer
             else CustomProperties[kv.Key] = kv.Value;
         }
     }
-
-    /// <summary>The player with this actor number in the current room, or null.</summary>
-    public static PhotonPlayer Find(int ID) => PhotonNetwork.inRoom ? PhotonNetwork.networkingPeer.CurrentRoom.Find(ID) : null;
 
     public override string ToString() => "#" + ID + " '" + UserId + "'";
 }

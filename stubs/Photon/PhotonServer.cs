@@ -1,7 +1,7 @@
 // Stand-in for the Photon game server (Photon Cloud, not rebuilt), in-process: it answers a connect when it is
 // reachable, gives the player a user id, and keeps the rooms, in which the local player is alone. Settings:
 // reachable or not (BUS_PHOTON=off), the round-trip time in ms (BUS_PHOTON_PING), and DropConnection to lose
-// a running connection; Command takes them as the start program's "photon ..." command.
+// a running connection.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,24 +49,5 @@ public static class PhotonServer
     public static void DropConnection()
     {
         if (PhotonNetwork.connected) PhotonNetwork.networkingPeer.Disconnect(DisconnectCause.DisconnectByServerTimeout);
-    }
-
-    /// <summary>"on" / "off" (server reachable or not), "drop" (lose the connection), "ping MS"; returns the state.</summary>
-    public static string Command(string args)
-    {
-        string[] parts = (args ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length > 0)
-        {
-            switch (parts[0])
-            {
-                case "on": Reachable = true; break;
-                case "off": Reachable = false; break;
-                case "drop": DropConnection(); break;
-                case "ping": RoundTripTime = int.Parse(parts[1], CultureInfo.InvariantCulture); break;
-                default: return "photon: unknown setting " + parts[0];
-            }
-        }
-        return "photon: server " + (Reachable ? "on" : "off") + ", ping " + RoundTripTime + " ms, client " + PhotonNetwork.connectionStateDetailed
-            + (PhotonNetwork.inRoom ? ", room " + PhotonNetwork.room.Name + " (" + PhotonNetwork.room.PlayerCount + " player)" : "");
     }
 }

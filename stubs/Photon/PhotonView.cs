@@ -6,9 +6,6 @@ public class PhotonView : MonoBehaviour
     public int viewID;
     public int ownerId;
 
-    /// <summary>The owning player in the room; null for a scene object (owner 0) or outside a room.</summary>
-    public PhotonPlayer owner => PhotonPlayer.Find(ownerId);
-
     /// <summary>Controlled by this client: owned by the local player, or a scene object while this client is master.</summary>
     public bool isMine => ownerId == 0 ? PhotonNetwork.isMasterClient : PhotonNetwork.player.ID == ownerId;
 }

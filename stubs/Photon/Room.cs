@@ -33,7 +33,6 @@ public class Room
     internal int NextActorNumber() => ++lastActor;
     internal void Add(PhotonPlayer p) => players[p.ID] = p;
     internal void Remove(PhotonPlayer p) => players.Remove(p.ID);
-    internal PhotonPlayer Find(int id) => players.TryGetValue(id, out var p) ? p : null;
     internal PhotonPlayer[] PlayerList() => players.Values.OrderBy(p => p.ID).ToArray();
 }
 

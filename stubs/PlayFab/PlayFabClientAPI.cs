@@ -12,11 +12,6 @@ namespace PlayFab
     {
         static string playFabId;
 
-        public static bool IsClientLoggedIn()
-        {
-            return playFabId != null;
-        }
-
         public static void ForgetAllCredentials()
         {
             playFabId = null;

@@ -1,27 +1,14 @@
 // Stand-in for TextMesh Pro (TMPro) (engine not rebuilt): text components and the input field hold their state; nothing is drawn.
-using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028 }
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
-
-    public class TMP_FontAsset : ScriptableObject { }
 
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
         public virtual string text { get => m_text; set => m_text = value; }
-        public void SetText(string sourceText) => text = sourceText;
-        public TMP_FontAsset font { get; set; }
-        public float fontSize { get; set; } = 36f;
-        public FontStyles fontStyle { get; set; }
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public bool enableAutoSizing { get; set; }
-        public bool richText { get; set; } = true;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

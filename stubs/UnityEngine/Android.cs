@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public struct jvalue { public IntPtr l; }
+    public struct jvalue { }
 
     public class AndroidJavaObject
     {

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.AnimationCurve and Keyframe (engine not rebuilt): a real Hermite curve, clamped outside its keys.
 // In data files: {"m_Curve": [{"time": 0, "value": 0, "inTangent": 0, "outTangent": 1}, ...]}.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,8 +8,6 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     [Serializable]
@@ -19,23 +16,6 @@ namespace UnityEngine
         [SerializeField] Keyframe[] m_Curve = new Keyframe[0];
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])(m_Curve ?? new Keyframe[0]).Clone();
-            set => m_Curve = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
-        }
-        public int length => m_Curve?.Length ?? 0;
-        public Keyframe this[int index] => m_Curve[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (m_Curve != null && m_Curve.Any(k => k.time == key.time)) return -1;
-            keys = (m_Curve ?? new Keyframe[0]).Append(key).ToArray();
-            return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
 
         public float Evaluate(float time)
         {
@@ -54,13 +34,5 @@ namespace UnityEngine
             return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * a.outTangent * dt
                  + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * b.inTangent * dt;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 }

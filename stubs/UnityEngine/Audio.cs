@@ -15,15 +15,12 @@ namespace UnityEngine
         public int samples { get; }
         public int channels { get; }
         public int frequency { get; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f, lengthSamples, channels, frequency);
     }
 
     public class AudioListener : Behaviour
     {
         static bool paused;
         static float pausedSince, pausedTotal;
-        public static float volume { get; set; } = 1f;
         public static bool pause
         {
             get => paused;
@@ -42,17 +39,15 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
-        [SerializeField] float m_Volume = 1f, m_Pitch = 1f, m_SpatialBlend;
-        [SerializeField] bool m_Loop, m_Mute, m_PlayOnAwake = true;
+        [SerializeField] float m_Volume = 1f, m_Pitch = 1f;
+        [SerializeField] bool m_Loop, m_PlayOnAwake = true;
         [NonSerialized] bool playing, paused, awakeDone;
-        [NonSerialized] float startAt, pausedPos, oneShotUntil;
+        [NonSerialized] float startAt, oneShotUntil;
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = Mathf.Clamp(value, -3f, 3f); }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 
         float Speed => Math.Max(Math.Abs(m_Pitch), 1e-6f);
@@ -74,23 +69,6 @@ namespace UnityEngine
             get { Settle(); return isActiveAndEnabled && (playing || AudioListener.Clock < oneShotUntil); }
         }
 
-        public float time
-        {
-            get
-            {
-                Settle();
-                if (paused) return pausedPos;
-                if (!playing) return 0f;
-                float p = Math.Max(Position, 0f);
-                return m_Loop && m_Clip.length > 0f ? p % m_Clip.length : p;
-            }
-            set
-            {
-                float v = Math.Max(value, 0f);
-                if (paused) pausedPos = v; else startAt = AudioListener.Clock - v / Speed;
-            }
-        }
-
         public void Play() => PlayDelayed(0f);
         public void PlayDelayed(float delay)
         {
@@ -100,19 +78,6 @@ namespace UnityEngine
             startAt = AudioListener.Clock + Math.Max(delay, 0f);
         }
         public void Stop() { awakeDone = true; playing = paused = false; oneShotUntil = 0f; }
-        public void Pause()
-        {
-            Settle();
-            if (!playing) return;
-            pausedPos = Math.Max(Position, 0f);
-            playing = false; paused = true;
-        }
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false; playing = true;
-            startAt = AudioListener.Clock - pausedPos / Speed;
-        }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

@@ -42,8 +42,6 @@ namespace UnityEngine
             m_Extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-
         public bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
@@ -63,8 +61,6 @@ namespace UnityEngine
         }
 
         public float SqrDistance(Vector3 point) => (point - ClosestPoint(point)).sqrMagnitude;
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 
         // Slab test; distance is the entry distance along the ray (negative when the ray starts inside).
         public bool IntersectRay(Ray ray, out float distance)
@@ -90,15 +86,11 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
-        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
-
         public bool Equals(Bounds other) => center.Equals(other.center) && extents.Equals(other.extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
         public override int GetHashCode() => center.GetHashCode() ^ (extents.GetHashCode() << 2);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format)) format = "F2";

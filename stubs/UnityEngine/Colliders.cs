@@ -47,23 +47,6 @@ namespace UnityEngine
         internal override Bounds WorldBounds() => Sphere(m_Center, m_Radius);
     }
 
-    public class CapsuleCollider : Collider
-    {
-        [SerializeField] Vector3 m_Center;
-        [SerializeField] float m_Radius = 0.5f, m_Height = 2f;
-        [SerializeField] int m_Direction = 1;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
-        public int direction { get => m_Direction; set => m_Direction = value; }
-        internal override Bounds WorldBounds()
-        {
-            var size = Vector3.one * (2f * m_Radius);
-            size[m_Direction] = Mathf.Max(m_Height, 2f * m_Radius);
-            return Box(m_Center, size);
-        }
-    }
-
     public class MeshCollider : Collider
     {
         [SerializeField] Mesh m_Mesh;
@@ -92,8 +75,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
         internal override Bounds WorldBounds() => Sphere(m_Center, m_Radius);
     }
 
@@ -102,11 +83,6 @@ namespace UnityEngine
         internal Vector3 m_Point, m_Normal;
         internal Collider m_This, m_Other;
         internal float m_Separation;
-        public Vector3 point => m_Point;
-        public Vector3 normal => m_Normal;
-        public Collider thisCollider => m_This;
-        public Collider otherCollider => m_Other;
-        public float separation => m_Separation;
     }
 
     // What the receiver touched: collider, rigidbody, transform and gameObject name the other side.
@@ -115,13 +91,6 @@ namespace UnityEngine
         internal Collider m_Collider;
         internal Vector3 m_RelativeVelocity;
         internal ContactPoint[] m_Contacts;
-        public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider.attachedRigidbody;
-        public Transform transform => rigidbody != null ? rigidbody.transform : m_Collider.transform;
-        public GameObject gameObject => transform.gameObject;
-        public Vector3 relativeVelocity => m_RelativeVelocity;
-        public ContactPoint[] contacts => (ContactPoint[])m_Contacts.Clone();
-        public int contactCount => m_Contacts.Length;
-        public ContactPoint GetContact(int index) => m_Contacts[index];
     }
 }

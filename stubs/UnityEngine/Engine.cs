@@ -76,10 +76,7 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; if (!sceneOrder.Contains(name)) sceneOrder.Add(name); }
         /// <summary>Registers a prefab by its Resources path (for example "Bus/0" or "UIController").</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; prefabs.Remove(path); }
-        public static bool HasScene(string name) => sceneBuilders.ContainsKey(name);
         internal static int SceneIndex(string name) => sceneOrder.IndexOf(name);
-        internal static string SceneName(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
-        internal static int SceneCountInBuild => sceneOrder.Count;
 
         internal static GameObject GetPrefab(string path)
         {
@@ -368,8 +365,6 @@ namespace UnityEngine
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) => invokes.Add((mb, name, Time.time + time, repeat));
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.mb == mb && (name == null || i.name == name));
 
         static void TickInvokes()
         {

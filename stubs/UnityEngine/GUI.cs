@@ -10,11 +10,8 @@ namespace UnityEngine
         public static string pendingClick;
         // Every label and button text drawn; the caller clears it.
         public static List<string> drawnLabels = new List<string>();
-
-        public static void Label(Rect position, string text) => drawnLabels.Add(text);
         public static void Label(Rect position, string text, GUIStyle style) => drawnLabels.Add(text);
         public static bool Button(Rect position, string text) => Press(text);
-        public static bool Button(Rect position, string text, GUIStyle style) => Press(text);
 
         static bool Press(string text)
         {
@@ -28,7 +25,6 @@ namespace UnityEngine
     public class GUIStyleState
     {
         public Color textColor { get; set; } = Color.black;
-        public Texture2D background { get; set; }
     }
 
     public class GUIStyle
@@ -36,7 +32,5 @@ namespace UnityEngine
         public GUIStyleState normal { get; set; } = new GUIStyleState();
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public bool wordWrap { get; set; }
     }
 }

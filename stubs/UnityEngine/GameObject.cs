@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -34,7 +33,6 @@ namespace UnityEngine
         public Scene scene => transform.root.gameObject.sceneRef;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && !destroyed && (transform.parent == null ? !isPrefab : transform.parent.gameObject.activeInHierarchy);
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -68,11 +66,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
-        public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) => Live.Where(type.IsInstanceOfType).ToArray();
 
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
@@ -84,7 +78,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -94,9 +87,6 @@ namespace UnityEngine
                 list.AddRange(g.GetComponents<T>());
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
 
         public T GetComponentInParent<T>() => GetComponentsInParent<T>(false).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -105,28 +95,6 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool found = false;
-            foreach (var c in Live.OfType<MonoBehaviour>().ToArray())
-            {
-                var m = Engine.FindMethod(c.GetType(), methodName);
-                if (m == null) continue;
-                found = true;
-                m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-            if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in SelfAndDescendants(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>Finds an active object by name, or by a path of names separated by '/'.</summary>
@@ -153,16 +121,5 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Roots(false).SelectMany(r => r.SelfAndDescendants(false)).Where(g => g.tag == tag).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var g = new GameObject(type.ToString());
-            g.AddComponent<MeshFilter>();
-            g.AddComponent<MeshRenderer>();
-            g.AddComponent<BoxCollider>();
-            return g;
-        }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

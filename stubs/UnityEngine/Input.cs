@@ -14,35 +14,13 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, int> axisFrames = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         static readonly List<Touch> touchList = new List<Touch>();
-
-        public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
-        public static Vector3 acceleration { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static int touchCount => touchList.Count;
-        public static Touch[] touches => touchList.ToArray();
-        public static bool touchSupported => true;
         public static Touch GetTouch(int index) => touchList[index];
-        public static Compass compass { get; } = new Compass();
 
         static string Name(KeyCode k) => k.ToString();
-        public static bool GetKey(KeyCode key) => held.Contains(Name(key));
-        public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKeyDown(KeyCode key) => down.Contains(Name(key));
-        public static bool GetKeyDown(string name) => down.Contains(name);
         public static bool GetKeyUp(KeyCode key) => up.Contains(Name(key));
-        public static bool GetKeyUp(string name) => up.Contains(name);
-        public static bool GetButton(string name) => held.Contains(name);
-        public static bool GetButtonDown(string name) => down.Contains(name);
-        public static bool GetButtonUp(string name) => up.Contains(name);
-        public static bool GetMouseButton(int b) => held.Contains("Mouse" + b);
-        public static bool GetMouseButtonDown(int b) => down.Contains("Mouse" + b);
-        public static bool GetMouseButtonUp(int b) => up.Contains("Mouse" + b);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static void ResetInputAxes() { axes.Clear(); axisFrames.Clear(); }
 
         /// <summary>The start program presses a key (or button) and holds it for the given frames.</summary>
         public static void PressKey(string name, int frames = 1)
@@ -57,7 +35,6 @@ namespace UnityEngine
             axes[name] = value;
             if (frames > 0) axisFrames[name] = frames; else axisFrames.Remove(name);
         }
-        public static void SetTouches(IEnumerable<Touch> list) { touchList.Clear(); touchList.AddRange(list); }
 
         internal static void ResetAll() { held.Clear(); down.Clear(); up.Clear(); holdFrames.Clear(); axes.Clear(); axisFrames.Clear(); touchList.Clear(); }
         internal static void BeginFrame() { }
@@ -71,15 +48,9 @@ namespace UnityEngine
         }
     }
 
-    public class Compass { public bool enabled { get; set; } public float trueHeading => 0f; public float magneticHeading => 0f; }
-
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 

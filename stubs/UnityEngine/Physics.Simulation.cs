@@ -28,13 +28,6 @@ namespace UnityEngine
         }
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1] & (1u << layer2)) != 0;
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            var k = Key(collider1, collider2);
-            if (ignore) ignoredPairs.Add(k); else ignoredPairs.Remove(k);
-        }
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2) => ignoredPairs.Contains(Key(collider1, collider2));
-
         static (Collider, Collider) Key(Collider a, Collider b) => a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 
         internal static Collider[] LiveColliders() =>

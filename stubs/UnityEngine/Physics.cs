@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Physics (engine not rebuilt): only where a job needs it.
+// Stand-in for UnityEngine.Physics's simulation switch (engine not rebuilt): Simulate runs one physics step
+// (Physics.Simulation.cs) while autoSimulation is on.
 namespace UnityEngine
 {
     public static partial class Physics

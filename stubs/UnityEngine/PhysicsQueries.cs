@@ -12,8 +12,6 @@ namespace UnityEngine
         float m_Distance;
         Collider m_Collider;
         internal RaycastHit(Collider c, Vector3 point, Vector3 normal, float distance) { m_Collider = c; m_Point = point; m_Normal = normal; m_Distance = distance; }
-        public Vector3 point { get => m_Point; set => m_Point = value; }
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
         public float distance { get => m_Distance; set => m_Distance = value; }
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -73,23 +71,6 @@ namespace UnityEngine
             n[axis] = sign;
             return n;
         }
-
-        static bool First(List<RaycastHit> hits, out RaycastHit hitInfo)
-        {
-            hitInfo = hits.Count > 0 ? hits[0] : default;
-            return hits.Count > 0;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Sweep(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false).Count > 0;
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            First(Sweep(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Sweep(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false).ToArray();
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Sweep(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
 

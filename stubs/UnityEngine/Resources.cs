@@ -67,15 +67,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(x => x != null).ToArray();
-        }
-
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var r = new ResourceRequest { asset = Load(path, type) };
@@ -83,7 +75,6 @@ namespace UnityEngine
             return r;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object asset) { }
     }
 
     public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
@@ -95,20 +86,10 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.Send(so, "Awake");
-            Engine.Send(so, "OnEnable");
-            return so;
-        }
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public void SetDirty() { }
     }
 }

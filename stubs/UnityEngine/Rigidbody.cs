@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 velocity { get => m_Velocity; set { if (!m_IsKinematic) m_Velocity = value; } }
         public Vector3 angularVelocity { get => m_AngularVelocity; set { if (!m_IsKinematic) m_AngularVelocity = value; } }
         public float mass { get => m_Mass; set => m_Mass = Mathf.Max(value, 1e-7f); }
-        public float drag { get => m_Drag; set => m_Drag = Mathf.Max(value, 0f); }
-        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = Mathf.Max(value, 0f); }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         // As the engine: a body made kinematic keeps no velocity.
         public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; if (value) { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; } } }
@@ -59,17 +57,8 @@ namespace UnityEngine
 
         // Forces change the velocity at once; a kinematic body takes none.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!m_IsKinematic) m_Velocity += Delta(force, mode); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         // Torque: the inertia is taken as the mass (a plain stand-in has no inertia tensor).
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!m_IsKinematic) m_AngularVelocity += Delta(torque, mode); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
-        public Vector3 GetPointVelocity(Vector3 worldPoint) => m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass);
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         internal void Integrate(float step)
         {

@@ -12,12 +12,8 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => inFixed ? fixedDeltaTime * timeScale : scaledDelta;
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333f;
         public static float time => scaledTime;
-        public static float fixedTime => scaledTime;
         public static float unscaledTime => unscaled;
         public static float realtimeSinceStartup => unscaled;
         public static float timeSinceLevelLoad => scaledTime - levelLoadTime;

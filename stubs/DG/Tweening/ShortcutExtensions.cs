@@ -33,12 +33,6 @@ namespace DG.Tweening
             t.isIndependentUpdate = isIndependentUpdate;
             return t;
         }
-
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
-            return t;
-        }
     }
 
     public static class TweenExtensions

@@ -42,7 +42,6 @@ namespace PlayFab.ClientModels
     {
         public string PlayFabId;
         public DateTime Created;
-        public string Username;
         public UserTitleInfo TitleInfo;
         public UserFacebookInfo FacebookInfo;
         public UserAndroidDeviceInfo AndroidDeviceInfo;
@@ -84,14 +83,6 @@ namespace PlayFab.ClientModels
         public string AndroidDeviceId;
         public string OS;
         public string AndroidDevice;
-        public bool? CreateAccount;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
-    }
-
-    public class LoginWithCustomIDRequest : PlayFabRequestCommon
-    {
-        public string TitleId;
-        public string CustomId;
         public bool? CreateAccount;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }

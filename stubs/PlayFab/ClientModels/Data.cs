@@ -22,13 +22,11 @@ namespace PlayFab.ClientModels
     {
         public List<string> Keys;
         public string PlayFabId;
-        public uint? IfChangedFromDataVersion;
     }
 
     public class GetUserDataResult : PlayFabResultCommon
     {
         public Dictionary<string, UserDataRecord> Data;
-        public uint DataVersion;
     }
 
     public class UpdateUserDataRequest : PlayFabRequestCommon
@@ -40,7 +38,6 @@ namespace PlayFab.ClientModels
 
     public class UpdateUserDataResult : PlayFabResultCommon
     {
-        public uint DataVersion;
     }
 
     public class GetTitleDataRequest : PlayFabRequestCommon
@@ -57,21 +54,16 @@ namespace PlayFab.ClientModels
     {
         public string FunctionName;
         public object FunctionParameter;
-        public bool? GeneratePlayStreamEvent;
     }
 
     public class ScriptExecutionError
     {
         public string Error;
         public string Message;
-        public string StackTrace;
     }
 
     public class LogStatement
     {
-        public string Level;
-        public string Message;
-        public object Data;
     }
 
     public class ExecuteCloudScriptResult : PlayFabResultCommon
@@ -80,6 +72,5 @@ namespace PlayFab.ClientModels
         public object FunctionResult;
         public ScriptExecutionError Error;
         public List<LogStatement> Logs;
-        public double ExecutionTimeSeconds;
     }
 }

@@ -89,7 +89,6 @@ namespace PlayFab.ClientModels
         public string ItemId;
         public int Price;
         public string VirtualCurrency;
-        public string CharacterId;
     }
 
     public class PurchaseItemResult : PlayFabResultCommon

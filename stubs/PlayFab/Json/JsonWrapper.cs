@@ -1,5 +1,4 @@
 // Stands in for PlayFab.Json.JsonWrapper (PlayFab client SDK's JSON helper): hands on to Newtonsoft.Json.
-using System;
 using Newtonsoft.Json;
 
 namespace PlayFab.Json
@@ -14,16 +13,6 @@ namespace PlayFab.Json
         public static T DeserializeObject<T>(string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
-        }
-
-        public static object DeserializeObject(string json)
-        {
-            return JsonConvert.DeserializeObject(json);
-        }
-
-        public static object DeserializeObject(string json, Type type)
-        {
-            return JsonConvert.DeserializeObject(json, type);
         }
     }
 }

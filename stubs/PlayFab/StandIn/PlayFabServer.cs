@@ -51,7 +51,6 @@ namespace PlayFab.StandIn
 
         public class SeedData
         {
-            public string TitleId;
             public List<CurrencyDefinition> Currencies = new List<CurrencyDefinition>();
             public Dictionary<string, List<CatalogItem>> Catalogs = new Dictionary<string, List<CatalogItem>>();
             public Dictionary<string, Dictionary<string, List<StoreItem>>> Stores = new Dictionary<string, Dictionary<string, List<StoreItem>>>();
@@ -134,12 +133,6 @@ namespace PlayFab.StandIn
                 }
                 return current;
             }
-        }
-
-        /// <summary>Forgets the loaded server; the next call loads it again from its files.</summary>
-        public static void Restart()
-        {
-            current = null;
         }
 
         void Save()
@@ -332,12 +325,6 @@ namespace PlayFab.StandIn
             account.DisplayName = name;
             Save();
             return new UpdateUserTitleDisplayNameResult { DisplayName = name };
-        }
-
-        public void DeleteAccount(string playFabId)
-        {
-            Kept.Accounts.Remove(Get(playFabId));
-            Save();
         }
 
         // ---- data -----------------------------------------------------------------------------------------
