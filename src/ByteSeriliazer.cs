@@ -45,7 +45,7 @@ public class ByteSeriliazer
 			w = v.w;
 		}
 
-		public Vector3 AsVector2()
+		public Vector2 AsVector2()
 		{
 			return new Vector2(x, y);
 		}
@@ -55,7 +55,7 @@ public class ByteSeriliazer
 			return new Vector3(x, y, z);
 		}
 
-		public Vector3 AsVector4()
+		public Vector4 AsVector4()
 		{
 			return new Vector4(x, y, z, w);
 		}

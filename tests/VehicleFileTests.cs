@@ -9,6 +9,13 @@ using Xunit;
 
 public class VehicleFileTests
 {
+    /// <summary>A part with a Vector2 field.</summary>
+    public class TilingPart : VehiclePart
+    {
+        [EditableField]
+        public Vector2 tiling;
+    }
+
     /// <summary>A PNG header of the given size and colour type, then some bytes.</summary>
     public static byte[] Png(int w, int h, byte colourType = 6)
     {
@@ -73,8 +80,10 @@ public class VehicleFileTests
         livery.liveryTextureName = "body";
         var wheelShape = new GameObject("_Steering").AddComponent<VehicleSteeringWheel>();
         wheelShape.steeringMaxAngle = 45f;
+        var tiling = new GameObject("_Tiling").AddComponent<TilingPart>();
+        tiling.tiling = new Vector2(2, 0.5f);
         var model = Model();
-        Write(path, model, new Dictionary<string, VehiclePart.PartType> { { "Wheel_FL", VehiclePart.PartType.Wheel } }, wheel, view, livery, wheelShape);
+        Write(path, model, new Dictionary<string, VehiclePart.PartType> { { "Wheel_FL", VehiclePart.PartType.Wheel } }, wheel, view, livery, wheelShape, tiling);
 
         ByteFile.ReadResult result = ByteFile.ReadResult.FileNotExist;
         byte[] header = null, content = null;
@@ -97,6 +106,9 @@ public class VehicleFileTests
         var freshShape = new GameObject("S").AddComponent<VehicleSteeringWheel>();
         data.parts["_Steering"].LoadObjectFields(freshShape);
         Assert.Equal(45f, freshShape.steeringMaxAngle);
+        var freshTiling = new GameObject("T").AddComponent<TilingPart>();
+        data.parts["_Tiling"].LoadObjectFields(freshTiling);
+        Assert.Equal(new Vector2(2, 0.5f), freshTiling.tiling);
 
         var mf = ByteSeriliazer.Deseriliaze<MFModel>(content);
         var created = MFModelCreator.Create(mf, new Dictionary<string, Shader> { { "Standard", Shader.Find("Standard") } });
