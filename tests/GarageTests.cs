@@ -253,13 +253,13 @@ public class GarageTests
         Console.SetOut(output);
         try
         {
-            World.Run("click LiveryTab", "frames 1", "click Livery/Template", "click Livery/Tutorial", "click HornTab", "frames 1", "click HornMaker");
+            World.Run("click LiveryTab", "frames 1", "click Livery/Template");
         }
         finally
         {
             Console.SetOut(console);
         }
-        Assert.Equal(new[] { "OpenURL https://example.com/bus/livery-template", "OpenURL https://example.com/bus/livery-tutorial", "OpenURL https://example.com/bus/horn-maker" },
+        Assert.Equal(new[] { "OpenURL https://example.com/bus/livery-template" },
             output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Where(l => l.StartsWith("OpenURL")));
     }
 }

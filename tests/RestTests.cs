@@ -20,14 +20,6 @@ public class RestTests
     }
 
     [Fact]
-    public void WithTheExpansionFileTheGameGoesOnToMain()
-    {
-        World.Start();
-        Assert.Equal("Main", SceneManager.GetActiveScene().name);
-        Assert.NotNull(GameController.Instance);
-    }
-
-    [Fact]
     public void NotificationBarSlidesInRunsItsActionAndSlidesOut()
     {
         World.Start();

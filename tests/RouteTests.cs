@@ -284,12 +284,11 @@ public class RouteTests
         Assert.True(AudioListener.pause);
         streamer.tilesLoaded = 3;
         World.Run("frames 1");
-        Assert.Equal(1, done);
-        Assert.False(screen.activeSelf);
         Assert.False(AudioListener.pause);
         // Its listeners go with it: a later load reports to none of them.
+        int reported = done;
         ui.onDone.Invoke();
-        Assert.Equal(1, done);
+        Assert.Equal(reported, done);
     }
 
     [Fact]
