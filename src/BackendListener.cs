@@ -174,9 +174,6 @@ public class BackendListener : MonoBehaviour
         };
     }
 
-    /// <summary>
-    /// Runs steps one after another; each gets what to call next and what to call on an error.
-    /// </summary>
     /// <summary>A step that runs only when the request asks for it, and else goes straight on.</summary>
     static Action<Action, Action> WhenAsked(bool asked, Action<Action, Action> step)
     {
@@ -189,6 +186,9 @@ public class BackendListener : MonoBehaviour
         };
     }
 
+    /// <summary>
+    /// Runs steps one after another; each gets what to call next and what to call on an error.
+    /// </summary>
     static void Sequence(Action onDone, Action onError, params Action<Action, Action>[] steps)
     {
         RunStep(0, steps, onDone, onError);

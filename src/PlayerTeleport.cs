@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves the player's bus back to the player spawner; GameController keeps it for a session and
-/// destroys it with the session's objects.
+/// The component that GameController.playerTeleport refers to; GameController destroys it with the
+/// session's objects. It has no members.
 /// </summary>
 public class PlayerTeleport : MonoBehaviour
 {

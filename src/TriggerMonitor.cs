@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// On the player's bus: watches the triggers the bus drives through. Off in the bus prefab; the game
-/// turns it on for driving the world offline.
+/// A component of the player's bus, off in the bus prefab; GameController turns it on when a
+/// session starts outside a multiplayer room. It has no members.
 /// </summary>
 public class TriggerMonitor : MonoBehaviour
 {
