@@ -5,7 +5,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,7 +37,7 @@ namespace Host
             body.center = new Vector3(0f, 0.9f, 0f);
             body.radius = 0.3f;
             var ai = root.AddComponent<PassengerAI>();
-            SetCareerField(ai, "actionTrigger", BuildStreetPickupArea());
+            SetField(ai, "actionTrigger", BuildStreetPickupArea());
             return root;
         }
 
@@ -83,7 +82,7 @@ namespace Host
                 dropBox.center = new Vector3(0f, 1.5f, 0f);
                 dropBox.size = new Vector3(4f, 3f, 14f);
                 drop.AddComponent<DropAreaTrigger>();
-                SetCareerField(controller, "dropArea", drop);
+                SetField(controller, "dropArea", drop);
 
                 var station = CareerSpawner(terminal, "StationSpawner", new Vector3(11f, 0f, 100f), new Vector3(6f, 2f, 10f), PassengerSpawner.Type.Station, gates);
                 CareerPickupArea(station.gameObject).transform.localPosition = new Vector3(-8f, 0f, 0f);
@@ -103,9 +102,9 @@ namespace Host
             var spawner = g.AddComponent<PassengerSpawner>();
             var prefabs = new List<GameObject>();
             foreach (string n in PassengerNames) prefabs.Add(Resources.Load<GameObject>("Passenger/" + n));
-            SetCareerField(spawner, "passengerPrefabs", prefabs.ToArray());
-            SetCareerField(spawner, "minDistPassengers", 1f);
-            SetCareerField(spawner, "detectLayers", (LayerMask)LayerMask.GetMask(PassengerLayer));
+            SetField(spawner, "passengerPrefabs", prefabs.ToArray());
+            SetField(spawner, "minDistPassengers", 1f);
+            SetField(spawner, "detectLayers", (LayerMask)LayerMask.GetMask(PassengerLayer));
             spawner.gates = gates;
             spawner.spawnLocation = type;
             spawner.passengerList = new List<PassengerAI>();
@@ -123,35 +122,35 @@ namespace Host
             var menu = root.AddComponent<CareerInfoMenuContainer>();
 
             var income = Child(root, "IncomeMenu");
-            SetCareerField(menu, "incomeMenu", income);
-            SetCareerField(menu, "titleText", CareerLabel(income, "Title", "Income"));
-            SetCareerField(menu, "infoText", CareerText(income, "Info"));
-            SetCareerField(menu, "totalPassengerText", CareerText(income, "TotalPassenger"));
-            SetCareerField(menu, "totalIncomeText", CareerText(income, "TotalIncome"));
-            SetCareerField(menu, "oldIncomeText", CareerText(income, "OldIncome"));
-            SetCareerField(menu, "newIncomeText", CareerText(income, "NewIncome"));
-            SetCareerField(menu, "rejectButton", CareerButton(income, "RejectButton", "Collect"));
-            SetCareerField(menu, "approveButton", CareerButton(income, "ApproveButton", "Double it: watch an ad"));
+            SetField(menu, "incomeMenu", income);
+            SetField(menu, "titleText", CareerLabel(income, "Title", "Income"));
+            SetField(menu, "infoText", CareerText(income, "Info"));
+            SetField(menu, "totalPassengerText", CareerText(income, "TotalPassenger"));
+            SetField(menu, "totalIncomeText", CareerText(income, "TotalIncome"));
+            SetField(menu, "oldIncomeText", CareerText(income, "OldIncome"));
+            SetField(menu, "newIncomeText", CareerText(income, "NewIncome"));
+            SetField(menu, "rejectButton", CareerButton(income, "RejectButton", "Collect"));
+            SetField(menu, "approveButton", CareerButton(income, "ApproveButton", "Double it: watch an ad"));
             // The code wires no action to the continue button: it stays hidden.
             var continueButton = CareerButton(income, "ContinueButton", "Continue");
             continueButton.gameObject.SetActive(false);
-            SetCareerField(menu, "continueButton", continueButton);
+            SetField(menu, "continueButton", continueButton);
             income.SetActive(false);
 
             var complete = Child(root, "CareerCompleteMenu");
-            SetCareerField(menu, "careerCompleteMenu", complete);
-            SetCareerField(menu, "tableContainer", Child(complete, "Table").transform);
-            SetCareerField(menu, "itemPrefab", Engine.BuildPrefab(BuildCareerInfoItem));
-            SetCareerField(menu, "okButton", CareerButton(complete, "OkButton", "OK"));
+            SetField(menu, "careerCompleteMenu", complete);
+            SetField(menu, "tableContainer", Child(complete, "Table").transform);
+            SetField(menu, "itemPrefab", Engine.BuildPrefab(BuildCareerInfoItem));
+            SetField(menu, "okButton", CareerButton(complete, "OkButton", "OK"));
             var floatUnit = CareerButton(complete, "FloatUnitButton", "Ad");
             floatUnit.gameObject.SetActive(false);
-            SetCareerField(menu, "floatUnitButton", floatUnit);
+            SetField(menu, "floatUnitButton", floatUnit);
             complete.SetActive(false);
 
             var adLoader = Child(root, "AdLoader");
             CareerLabel(adLoader, "Text", "Loading ad");
             adLoader.SetActive(false);
-            SetCareerField(menu, "popupAdLoader", adLoader);
+            SetField(menu, "popupAdLoader", adLoader);
             return menu;
         }
 
@@ -160,9 +159,9 @@ namespace Host
         {
             var root = new GameObject("CareerInfoItem");
             var item = root.AddComponent<CareerInfoListComponent>();
-            SetCareerField(item, "destination", CareerText(root, "Destination"));
-            SetCareerField(item, "passengers", CareerText(root, "Passengers"));
-            SetCareerField(item, "income", CareerText(root, "Income"));
+            SetField(item, "destination", CareerText(root, "Destination"));
+            SetField(item, "passengers", CareerText(root, "Passengers"));
+            SetField(item, "income", CareerText(root, "Income"));
             return root;
         }
 
@@ -211,17 +210,6 @@ namespace Host
             {
                 sb.AppendLine(string.Format(inv, "career drop spot {0} at {1:0} {2:0}", d.transform.parent.parent.parent.name, d.transform.position.x, d.transform.position.z));
             }
-        }
-
-        /// <summary>Sets an inspector field (public or [SerializeField]) of a component by name.</summary>
-        static void SetCareerField(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new System.ArgumentException(target.GetType().Name + " has no field " + field);
         }
     }
 }

@@ -94,17 +94,7 @@ namespace Host
             root.AddComponent<NetworkCollisionPenalty>();
 
             // The livery: the body's renderer with the livery and glass materials BusTexture swaps.
-            var bodyModel = Child(root, "Body");
-            bodyModel.layer = LayerMask.NameToLayer("Exterior");
-            var livery = new Material(Shader.Find("Standard")) { name = "Livery" };
-            var glass = new Material(Shader.Find("Standard")) { name = "Glass" };
-            bodyModel.AddComponent<MeshFilter>();
-            bodyModel.AddComponent<MeshRenderer>().sharedMaterials = new[] { livery, glass };
-            var texture = bodyModel.AddComponent<BusTexture>();
-            texture.liveryMaterial = livery;
-            texture.glassMaterial = glass;
-            texture.plainGlassColor = new Color(0.1f, 0.1f, 0.1f, 1f);
-            texture.decalGlassColor = Color.white;
+            LiveryBody(root, LayerMask.NameToLayer("Exterior"));
 
             AddAccessorySpots(root);
             return root;

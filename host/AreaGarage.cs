@@ -6,7 +6,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using BusSimulator.GarageMode;
 using BusSimulator.Menu;
@@ -51,16 +50,7 @@ namespace Host
         static GameObject BusModelPrefab(string id)
         {
             var root = new GameObject("BusModel_" + id);
-            var body = Child(root, "Body");
-            var livery = new Material(Shader.Find("Standard")) { name = "Livery" };
-            var glass = new Material(Shader.Find("Standard")) { name = "Glass" };
-            body.AddComponent<MeshFilter>();
-            body.AddComponent<MeshRenderer>().sharedMaterials = new[] { livery, glass };
-            var texture = body.AddComponent<BusTexture>();
-            texture.liveryMaterial = livery;
-            texture.glassMaterial = glass;
-            texture.plainGlassColor = new Color(0.1f, 0.1f, 0.1f, 1f);
-            texture.decalGlassColor = Color.white;
+            LiveryBody(root);
             AddAccessorySpots(root);
             return root;
         }
@@ -229,15 +219,15 @@ namespace Host
             down.onClick.AddListener(chooser.Down);
             chooser.ChooseBusButtons = new[] { up.gameObject, down.gameObject };
 
-            SetGarageField(garage, "_SelectButton", MainButton(root, "Select", "garage_select"));
+            SetField(garage, "_SelectButton", MainButton(root, "Select", "garage_select"));
             var selected = MainButton(root, "Selected", "garage_selected");
             selected.interactable = false;
-            SetGarageField(garage, "_SelectedButton", selected);
+            SetField(garage, "_SelectedButton", selected);
             var modLabel = MainText(root, "ModVehicle", "garage_modvehicle").gameObject;
-            SetGarageField(garage, "_ModVehicleLabel", modLabel);
+            SetField(garage, "_ModVehicleLabel", modLabel);
 
             var tabButtons = Child(root, "Tabs");
-            SetGarageField(garage, "_TabButtons", tabButtons.AddComponent<CanvasGroup>());
+            SetField(garage, "_TabButtons", tabButtons.AddComponent<CanvasGroup>());
 
             var fileBrowser = BuildFileBrowser(parent);
 
@@ -373,17 +363,6 @@ namespace Host
                 Path.Combine(AGEnvironment.ExternalStorageDirectoryPath, folder);
             button.gameObject.SetActive(false);
             return button.gameObject;
-        }
-
-        /// <summary>Sets an inspector field (public or [SerializeField]) of a component by name.</summary>
-        static void SetGarageField(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
         }
     }
 }

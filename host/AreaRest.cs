@@ -63,8 +63,5 @@ namespace Host
             var testing = trees.AddComponent<SceneTestingTool>();
             testing.Buildings.Add(Child(trees, "Buildings"));
         }
-
-        static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 }

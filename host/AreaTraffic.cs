@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -215,8 +214,8 @@ namespace Host
 
             var klaxon = Child<AudioSource>(root, "Klaxon", new Vector3(0f, 0.8f, front));
             klaxon.playOnAwake = false;
-            SetTrafficField(car, "KlaxonAudioSource", klaxon);
-            SetTrafficField(car, "KlaxonSounds", new System.Collections.Generic.List<AudioClip>
+            SetField(car, "KlaxonAudioSource", klaxon);
+            SetField(car, "KlaxonSounds", new System.Collections.Generic.List<AudioClip>
             {
                 new AudioClip(name.ToLowerInvariant() + "_klaxon_1", 0.8f),
                 new AudioClip(name.ToLowerInvariant() + "_klaxon_2", 0.8f),
@@ -281,17 +280,6 @@ namespace Host
                     nav.overTaking ? ", overtaking" : "", car.GetComponent<BUSSIDTrafficAI>().Players.Count,
                     lit.Count == 0 ? "none" : string.Join(", ", lit), klaxon.isPlaying ? "; horn sounding" : "", siren != null && siren.isPlaying ? "; siren sounding" : ""));
             }
-        }
-
-        /// <summary>Sets an inspector field (public or [SerializeField]) of a component by name.</summary>
-        static void SetTrafficField(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
         }
     }
 }
