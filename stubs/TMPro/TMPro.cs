@@ -1,10 +1,9 @@
-// Stand-in for TextMesh Pro (TMPro) (engine not rebuilt): text components and the input field hold their state; nothing is drawn.
+// Stand-in for TextMesh Pro (TMPro) (engine not rebuilt): text components hold their text; nothing is drawn.
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's Canvas, CanvasGroup and CanvasRenderer (engine not rebuilt): they hold their settings; nothing is drawn.
 namespace UnityEngine
 {
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {

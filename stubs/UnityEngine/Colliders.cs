@@ -85,7 +85,7 @@ namespace UnityEngine
         internal float m_Separation;
     }
 
-    // What the receiver touched: collider, rigidbody, transform and gameObject name the other side.
+    // What the receiver touched: rigidbody names the other side's body.
     public class Collision
     {
         internal Collider m_Collider;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (engine not rebuilt): key, button, axis, mouse and touch state set by the start program.
+// Stand-in for UnityEngine.Input (engine not rebuilt): key, axis and touch state set by the start program.
 using System;
 using System.Collections.Generic;
 using System.Linq;

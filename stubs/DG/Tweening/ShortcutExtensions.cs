@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcut and settings extensions (DG.Tweening): DOMove, DOSizeDelta, SetEase,
-// SetUpdate, OnComplete, Kill, IsActive, WaitForCompletion.
+// SetUpdate, Kill, IsActive, WaitForCompletion.
 using UnityEngine;
 
 namespace DG.Tweening
@@ -39,7 +39,7 @@ namespace DG.Tweening
     {
         public static bool IsActive(this Tween t) => t != null && t.active;
 
-        /// <summary>Stops the tween where it is; with complete, it jumps to its end and calls OnComplete.</summary>
+        /// <summary>Stops the tween where it is; with complete, it jumps to its end.</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
             if (t == null || !t.active) return;

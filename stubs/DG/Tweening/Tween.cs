@@ -1,12 +1,10 @@
 // Stand-in for DOTween's Tween / Tweener (DG.Tweening): a value moved from its start to its end over a
-// duration, eased, then OnComplete.
+// duration, eased.
 using System;
 using UnityEngine;
 
 namespace DG.Tweening
 {
-    public delegate void TweenCallback();
-
     public abstract class Tween
     {
         internal bool active = true;
@@ -14,7 +12,6 @@ namespace DG.Tweening
         internal float duration;
         internal float elapsed;
         internal Ease ease = Ease.OutQuad;
-        internal TweenCallback onComplete;
 
         internal void Advance(float dt)
         {
@@ -22,11 +19,7 @@ namespace DG.Tweening
             elapsed += dt;
             float t = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
             Apply(Evaluate(ease, t));
-            if (t >= 1f)
-            {
-                active = false;
-                onComplete?.Invoke();
-            }
+            if (t >= 1f) active = false;
         }
 
         internal abstract void Apply(float eased);

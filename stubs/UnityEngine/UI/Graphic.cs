@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI graphics (engine not rebuilt): Graphic, Image, Text, CanvasScaler, GraphicRaycaster and LayoutRebuilder hold their state; nothing is drawn.
+// Stand-in for UnityEngine.UI graphics (engine not rebuilt): Graphic, Image and Text hold their state; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI controls (engine not rebuilt): Selectable, Button, Toggle, ToggleGroup, Slider, ScrollRect, InputField and Dropdown hold their state and fire their events as the engine does.
+// Stand-in for UnityEngine.UI controls (engine not rebuilt): Selectable, Button, Toggle, ToggleGroup, Slider and ScrollRect hold their state and fire their events as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
