@@ -51,7 +51,7 @@ public class ByteFile
         // BitConverter too.
         byte[] fileHeaderSize = BitConverter.GetBytes(fileHeaderData.Length);
 
-        FileStream fs = new FileStream(fullFilePath, FileMode.Create, FileAccess.Write, FileShare.None);
+        using FileStream fs = new FileStream(fullFilePath, FileMode.Create, FileAccess.Write, FileShare.None);
 
         AppendFile(fs, fileHeaderSize);
         AppendFile(fs, fileHeaderData); // file header.

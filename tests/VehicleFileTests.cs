@@ -156,5 +156,9 @@ public class VehicleFileTests
         var bytes = File.ReadAllBytes(shortContent);
         File.WriteAllBytes(shortContent, bytes.Take(bytes.Length - 10).ToArray());
         Assert.Equal(ByteFile.ReadResult.FileTypeNotSupported, Read(shortContent));
+
+        // A write that fails partway (a full disk) still lets the file go.
+        Assert.ThrowsAny<IOException>(() => ByteFile.SeriliazeToFile("/dev/full", 1, 1, new byte[3], new byte[10000]));
+        new FileStream("/dev/full", FileMode.Open, FileAccess.Write, FileShare.None).Dispose();
     }
 }
