@@ -163,8 +163,10 @@ public class ModSystem : ScriptableObject
             try
             {
                 Directory.CreateDirectory(modFolder);
-            }catch
+            }catch(Exception e)
             {
+                Debug.LogError("Error creating mods folder: " + e.Message);
+                I.installedVehicles = new List<InstalledVehicle>();
                 return;
             }
         }

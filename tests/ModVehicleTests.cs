@@ -83,6 +83,12 @@ public class ModVehicleTests
         File.WriteAllBytes(Path.Combine(ModsFolder, "Broken.bussidvehicle"), new byte[] { 1, 2, 3 });
         ModSystem.LoadInstalledVehicleNames();
         Assert.Equal(new[] { "Coach2", "Shuttle" }, ModSystem.I.installedVehicles.Select(v => v.fileName).OrderBy(n => n));
+        // A mods folder that is gone and cannot be made again lists nothing.
+        string bussid = Path.GetDirectoryName(ModsFolder);
+        Directory.Delete(bussid, true);
+        File.WriteAllText(bussid, "not a folder");
+        ModSystem.LoadInstalledVehicleNames();
+        Assert.Empty(ModSystem.I.installedVehicles);
         Assert.True(ModSystem.IsModVehicleId("MOD_Shuttle"));
         Assert.False(ModSystem.IsModVehicleId("CityBus"));
         Assert.False(ModSystem.IsModVehicleId("MOD_"));
