@@ -347,6 +347,7 @@ namespace ModelFile
 
         public MFTexture(Texture2D tex)
         {
+            storeAlpha = new TextureHelper().CheckHasAlphaByFormat(tex.format);
             if (storeAlpha)
             {
                 bytes = tex.EncodeToPNG();
