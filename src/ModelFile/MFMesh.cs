@@ -44,6 +44,9 @@ namespace ModelFile
         public Mesh CreateMesh()
         {
             Mesh mesh = new Mesh();
+            // Past 65535 vertices the indices need 32 bits.
+            if (vertices != null && vertices.Length / 3 > 65535)
+                mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 
             mesh.vertices = ArrayV3FromFloatBuffer(vertices);
             mesh.normals = ArrayV3FromFloatBuffer(normals);

@@ -111,6 +111,7 @@ namespace UnityEngine
         public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
         public int vertexCount => m_vertices.Length;
+        public IndexFormat indexFormat { get; set; }
         public Bounds bounds { get; set; }
         public int subMeshCount
         {
@@ -215,4 +216,5 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
     public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+    public enum IndexFormat { UInt16, UInt32 }
 }
