@@ -96,7 +96,7 @@ public class EditableFieldInfo
 
 	public bool IsArray()
 	{
-		return base.GetType().IsArray;
+		return type.IsArray;
 	}
 
 	public void PostEditCallback()
