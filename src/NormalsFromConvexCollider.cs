@@ -118,7 +118,7 @@ public class NormalsFromConvexCollider : MonoBehaviour
                         }
                         else
                         {
-                            v = Mathf.Clamp(-d5 / d3, 0f, 1f);
+                            v = Mathf.Clamp(-d4 / d1, 0f, 1f);
                             w = 0f;
                         }
                     }
