@@ -27,7 +27,10 @@ public class AdditionalSignal : MonoBehaviour
     private void Start()
     {
         // Runs once in Start to take the parent's current colour before any signal change fires.
-        changeMe();
+        if (trafficCar != null)
+        {
+            changeMe();
+        }
     }
 
     private void changeMe()
@@ -46,6 +49,9 @@ public class AdditionalSignal : MonoBehaviour
 
     private void OnDestroy()
     {
-        trafficCar.OnSignalChanged -= changeMe;
+        if (trafficCar != null)
+        {
+            trafficCar.OnSignalChanged -= changeMe;
+        }
     }
 }

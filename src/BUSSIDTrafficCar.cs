@@ -129,7 +129,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 
 	private GameObject[] flares;
 
-	private bool[] blinking = new bool[6];
+	private int[] blinking = new int[6];
 
 	private bool overtaking;
 
@@ -326,6 +326,12 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	{
 		if (this._engineAudioSource != null)
 		{
+			// A fade still running would lower the volume again and stop the engine sound.
+			if (this.StoppingEngineAudioCoroutine != null)
+			{
+				base.StopCoroutine(this.StoppingEngineAudioCoroutine);
+				this.StoppingEngineAudioCoroutine = null;
+			}
 			// Volume is reset here because a finished fade leaves it at 0.
 			this._engineAudioSource.volume = this.overtakeVolume;
 			this._engineAudioSource.Play();
@@ -656,7 +662,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		else
 		{
-			this.blinking[(int)BUSSIDTrafficCar.LightType.LeftSignal] = false;
+			this.blinking[(int)BUSSIDTrafficCar.LightType.LeftSignal]++;
 			this.TurnVehicleLight(BUSSIDTrafficCar.LightType.LeftSignal, false);
 		}
 	}
@@ -669,7 +675,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		else
 		{
-			this.blinking[(int)BUSSIDTrafficCar.LightType.RightSignal] = false;
+			this.blinking[(int)BUSSIDTrafficCar.LightType.RightSignal]++;
 			this.TurnVehicleLight(BUSSIDTrafficCar.LightType.RightSignal, false);
 		}
 	}
@@ -677,8 +683,9 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	private IEnumerator LightBlinking(BUSSIDTrafficCar.LightType light, int materialIndex = 0)
 	{
 		bool current = false;
-		this.blinking[(int)light] = true;
-		while (this.blinking[(int)light])
+		// Each off counts up, so only the blinks started since the last off go on.
+		int run = this.blinking[(int)light];
+		while (this.blinking[(int)light] == run)
 		{
 			current = !current;
 			this.TurnVehicleLight(light, current);

@@ -73,6 +73,37 @@ public class TrafficTests
         }
         Assert.True(right);
         Assert.False(left);
+        // Left, a stop that just ends the signal, left again: one blink, the repeaters told of each change, one each 10 frames.
+        ai.signalHoldTime = 0f;
+        bool moved = false;
+        ai.SetOffset(-2f, 0.5f, () => moved = true);
+        while (!moved) World.Run("frames 1");
+        World.Run("frames 3");
+        ai.SetOffset(-4f, 3f, null);
+        World.Run("frames 30");
+        int changes = 0;
+        car.OnSignalChanged += () => changes++;
+        World.Run("frames 60");
+        Assert.Equal(6, changes);
+        // A repeater on an object without a traffic car starts and goes without an error.
+        var log = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        bool logging = Debug.unityLogger.logEnabled;
+        System.Console.SetOut(log);
+        Debug.unityLogger.logEnabled = true;
+        try
+        {
+            var loose = Object.Instantiate(leftRepeater.gameObject);
+            World.Run("frames 2");
+            Object.Destroy(loose);
+            World.Run("frames 2");
+        }
+        finally
+        {
+            Debug.unityLogger.logEnabled = logging;
+            System.Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
 
         var police = Car("Police", 0);
         var siren = police.sirenLight.GetComponent<AudioSource>();
