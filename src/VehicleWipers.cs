@@ -101,13 +101,12 @@ public class VehicleWipers : VehiclePart
                 }
             }
 
-            // The pause always lasts about one second; any value of pause above zero only switches
-            // it on.
+            // Waits pause seconds between sweeps; a pause of zero wipes on without a break.
             if (isOn && pause > 0f)
             {
                 // delay between wipes
                 delay = 0f;
-                while (delay < 1f)
+                while (delay < pause)
                 {
                     delay += Time.deltaTime;
                     yield return null;

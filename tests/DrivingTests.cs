@@ -373,6 +373,19 @@ public class DrivingTests
         var rain = v.wipers.rainDropMaterialCopy;
         Assert.True(v.wipers.rainIsOn && rain.GetFloat("_DryForce") > 0f && rain.GetFloat("_RWiperTo") > rain.GetFloat("_RWiperFrom"));
         Assert.NotEqual(Quaternion.identity, v.model.transform.Find("WiperLeft").localRotation);
+        // A pause of 3 s holds the wiper still 150 frames between sweeps.
+        v.wipers.pause = 3f;
+        int still = 0, longest = 0;
+        Quaternion last = v.model.transform.Find("WiperLeft").localRotation;
+        for (int i = 0; i < 400; i++)
+        {
+            World.Run("frames 1");
+            Quaternion now = v.model.transform.Find("WiperLeft").localRotation;
+            still = now.Equals(last) ? still + 1 : 0;
+            longest = Mathf.Max(longest, still);
+            last = now;
+        }
+        Assert.InRange(longest, 145, 155);
         World.Run("key T", "frames 80");
         Assert.True(v.doors.isFullOpened);
         Assert.Equal(90f, v.model.transform.Find("Door").localEulerAngles.y, 1);
