@@ -84,7 +84,7 @@ public class NORLANIAVehicle : EditableEntity
 
 	private static void FillVehicleParts(GameObject go, VehicleData vehicleData)
 	{
-		var gos = go.GetComponentsInChildren<Transform>();
+		var gos = go.GetComponentsInChildren<Transform>(true);
 		foreach (var subGo in gos)
 			AssignPartType(subGo.gameObject, vehicleData);
 	}

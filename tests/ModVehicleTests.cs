@@ -108,6 +108,19 @@ public class ModVehicleTests
     }
 
     [Fact]
+    public void AnInactivePartOfTheModelIsTypedToo()
+    {
+        World.Start();
+        var model = new GameObject("Prefab");
+        var door = new GameObject("Door");
+        door.transform.SetParent(model.transform, false);
+        door.SetActive(false);
+        var data = new VehicleData { partTypes = new Dictionary<string, VehiclePart.PartType> { { "Door", VehiclePart.PartType.Door_Front } }, parts = new Dictionary<string, EditableFieldGroup>() };
+        NORLANIAVehicle.Create(new VehicleCreationContent { name = "Van", prefab = model, usePrefabAsModel = true, vehicleData = data });
+        Assert.IsType<DoorVehiclePart>(door.GetComponent<VehiclePart>());
+    }
+
+    [Fact]
     public void AModLoadsForDrivingWithItsPartsRegistered()
     {
         World.Start();
