@@ -217,6 +217,13 @@ public class DrivingTests
         Gc.GameState = GameState.ON_GOING;
         World.Run("frames 2");
         Assert.False(pause.PausedState);
+
+        // Without kinematic the bus is held on every step of the pause, not only the first.
+        pause.IsPauseWithoutKinematic = true;
+        World.Run("axis Vertical 1 100", "key P", "frames 5");
+        held = Bus.position;
+        World.Run("frames 50");
+        Assert.InRange(Vector3.Distance(held, Bus.position), 0f, 0.5f);
     }
 
     [Fact]

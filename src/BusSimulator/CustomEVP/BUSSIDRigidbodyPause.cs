@@ -42,11 +42,16 @@ namespace BusSimulator.CustomEVP
 
 		private void FixedUpdate()
 		{
-			// Runs once per pause: velocities are saved before any mode changes them.
-			if (this.pause && !this.m_pausedState)
+			// Velocities are saved once per pause, before any mode changes them; the hold without
+			// kinematic runs on every step of the pause.
+			bool pausing = !this.m_pausedState;
+			if (this.pause && (pausing || this.m_isPauseWithoutKinematic))
 			{
-				this.m_velocity = this.m_rigidbody.velocity;
-				this.m_angularVelocity = this.m_rigidbody.angularVelocity;
+				if (pausing)
+				{
+					this.m_velocity = this.m_rigidbody.velocity;
+					this.m_angularVelocity = this.m_rigidbody.angularVelocity;
+				}
 				this.m_pausedState = true;
 				if (!this.m_isPauseWithoutKinematic)
 				{
@@ -74,7 +79,10 @@ namespace BusSimulator.CustomEVP
 					}
 					this.prevPosition = base.transform.position;
 					this.prevRotation = base.transform.rotation;
-					this.ApplyObjectRotation();
+					if (pausing)
+					{
+						this.ApplyObjectRotation();
+					}
 				}
 			}
 			else if (!this.pause && this.m_pausedState)
