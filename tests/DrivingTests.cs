@@ -266,6 +266,41 @@ public class DrivingTests
     }
 
     [Fact]
+    public void Camera_ANewTargetTakesItsOwnViewPointsAndALookAtPointWithoutABodyIsFollowed()
+    {
+        Drive();
+        var cam = Camera.main.GetComponent<BUSSIDVehicleCameraController>();
+        World.Run("key C", "frames 2");
+
+        // Another bus, turned a quarter: the driver and deck views take its anchors and heading.
+        var other = (GameObject)Object.Instantiate(Resources.Load("Bus/CityBus"));
+        other.transform.position = new Vector3(30f, 0f, 30f);
+        other.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+        var view = other.GetComponent<EVP.VehicleViewConfig>();
+        cam.target = other.transform;
+        World.Run("frames 2");
+        Assert.Equal(view.driverView.position, cam.transform.position);
+        Assert.Equal(90f, cam.transform.eulerAngles.y, 1);
+        World.Run("key C", "frames 2");
+        Assert.Equal(view.deckView.position, cam.transform.position);
+        Assert.Equal(90f, cam.transform.eulerAngles.y, 1);
+
+        // Back to the player's bus, looked at through a point without a rigidbody; C goes round to the deck again.
+        var lookAt = new GameObject("LookAt").transform;
+        lookAt.SetParent(Bus, false);
+        Bus.GetComponent<EVP.VehicleViewConfig>().lookAtPoint = lookAt;
+        cam.target = Bus;
+        World.Run("frames 2");
+        Assert.Same(lookAt, cam.target);
+        Assert.Equal(Bus.Find("DeckView").position, cam.transform.position);
+        Assert.Equal(Bus.eulerAngles.y, cam.transform.eulerAngles.y, 1);
+        World.Run("key C", "key C", "key C", "key C", "key C", "frames 2");
+        Assert.Equal(BUSSIDVehicleCameraController.Mode.DeckView, cam.mode);
+        Assert.Equal("3/5", Gc.uiController.CarInput.cameraButtonText.text);
+        Assert.Equal(Bus.Find("DeckView").position, cam.transform.position);
+    }
+
+    [Fact]
     public void TripFigures_AverageAndTopSpeedAreCountedAndTheTopSpeedIsSaved()
     {
         Drive();

@@ -48,6 +48,7 @@ namespace BusSimulator.CustomEVP
         // Cache
         Transform m_transform;
         Mode m_prevMode;
+        bool m_resetMode;
         Transform m_prevTarget;
         Rigidbody m_targetRigidbody;
         Vector3 m_localTargetOffset;
@@ -95,7 +96,7 @@ namespace BusSimulator.CustomEVP
 
         private void OnDisable()
         {
-            m_cameraModes[(int)mode].OnDisable(m_transform, target, m_targetOffset);
+            m_cameraModes[(int)m_prevMode].OnDisable(m_transform, target, m_targetOffset);
         }
 
         private void OnDestroy()
@@ -138,7 +139,7 @@ namespace BusSimulator.CustomEVP
             }
 
             // Init change when changed in editor
-            if (mode != m_prevMode)
+            if (mode != m_prevMode || m_resetMode)
             {
                 // Mode changes from NextCameraMode, SetCameraMode or the inspector only take
                 // effect here, on the next LateUpdate.
@@ -148,6 +149,7 @@ namespace BusSimulator.CustomEVP
                 m_cameraModes[(int)mode].Reset(m_transform, target, m_targetOffset);
 
                 m_prevMode = mode;
+                m_resetMode = false;
             }
 
             m_cameraModes[(int)mode].Update(m_transform, target, m_targetOffset);
@@ -159,9 +161,9 @@ namespace BusSimulator.CustomEVP
         /// </summary>
         public void ResetSmoothFollowCamera()
         {
-            // Making m_prevMode differ from mode forces the next LateUpdate to run OnEnable and
-            // Reset on smooth follow, even if it was already active.
-            m_prevMode = Mode.DriverView;
+            // m_resetMode forces the next LateUpdate to run OnDisable on the active mode, then
+            // OnEnable and Reset on smooth follow, even if it was already active.
+            m_resetMode = true;
             mode = Mode.SmoothFollow;
             EventManager.TriggerEvent(new GameplayEvent.VehicleCameraChanged(mode));
         }
@@ -180,7 +182,7 @@ namespace BusSimulator.CustomEVP
             if (mode == Mode.DeckView)
             {
                 //unground vehicle dont have deck view
-                EVP.VehicleViewConfig viewConfig = target.GetComponent<EVP.VehicleViewConfig>();
+                EVP.VehicleViewConfig viewConfig = target.GetComponentInParent<EVP.VehicleViewConfig>();
                 if (viewConfig.deckView == null)
                 {
                     mode++;
@@ -253,10 +255,11 @@ namespace BusSimulator.CustomEVP
 
             if (followCenterOfMass && target != null)
             {
-                // When followCenterOfMass is set, the target must carry a Rigidbody, after any
-                // swap to the lookAtPoint.
+                // Only a target that carries a Rigidbody, after any swap to the lookAtPoint, has a
+                // center of mass to follow.
                 m_targetRigidbody = target.GetComponent<Rigidbody>();
-                m_localTargetOffset = m_targetRigidbody.centerOfMass;
+                if (m_targetRigidbody != null)
+                    m_localTargetOffset = m_targetRigidbody.centerOfMass;
             }
             else
             {
@@ -331,13 +334,12 @@ namespace BusSimulator.CustomEVP
             //create new object only one time
             if(targetChild == null)
             {
-                // The child is created only once and stays under the first attachTarget it was
-                // given.
+                // The child is created only once and moved under each new attachTarget.
                 targetChild = new GameObject();
-                targetChild.transform.SetParent(attachTarget);
-                targetChild.transform.localRotation = Quaternion.Euler(Vector3.zero);
-                targetChild.transform.localPosition = Vector3.zero;
             }
+            targetChild.transform.SetParent(attachTarget);
+            targetChild.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            targetChild.transform.localPosition = Vector3.zero;
            
         }
         

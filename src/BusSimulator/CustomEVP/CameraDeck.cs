@@ -30,14 +30,13 @@ namespace BusSimulator.CustomEVP
 		{
 			attachTarget = viewConfig.deckView;
 
-			// The child is created once and kept under the first anchor; later calls only swap
-			// attachTarget.
+			// The child is created once and moved under each new anchor.
 			if (targetChild == null) {
 				targetChild = new GameObject ();
-				targetChild.transform.SetParent (attachTarget);
-				targetChild.transform.localRotation = Quaternion.Euler (Vector3.zero);
-				targetChild.transform.localPosition = Vector3.zero;
 			}
+			targetChild.transform.SetParent (attachTarget);
+			targetChild.transform.localRotation = Quaternion.Euler (Vector3.zero);
+			targetChild.transform.localPosition = Vector3.zero;
 		}
 
 		public override void Reset (Transform self, Transform target, Vector3 targetOffset)
