@@ -152,6 +152,10 @@ public class DrivingTests
         Assert.Equal(full, m.FuelLevel, 2);
         Assert.Same(GameState.ON_GOING, Gc.GameState);
         Assert.Equal(150000, Gc.player.cash);
+        // After the refill the fuel burns once over the distance, not twice.
+        Vector3 from = Bus.position;
+        World.Run("axis Vertical 1 500");
+        Assert.InRange((full - m.FuelLevel) * m.meterPerLiter / Vector3.Distance(from, Bus.position), 0.5f, 1.5f);
 
         // Leaving ends the session on the title screen.
         m.SetFuel(0.04f);
@@ -177,8 +181,13 @@ public class DrivingTests
         Assert.Equal(200f / 3f, float.Parse(account.InternalData["Fuel"], System.Globalization.CultureInfo.InvariantCulture), 2);
         Assert.Equal(150000, Gc.player.cash);
 
+        // The loader shows while the back end answers the payment, then goes.
+        var loading = new List<bool>();
+        EventManager.DelegateEvent<UIEvent.ShowLoading> onLoading = e => loading.Add(e.show);
+        EventManager.AddListener(onLoading);
         m.SetFuel(0.04f);
         World.Run("frames 2", "click " + Popup + "Buttons/Pay for fuel", "frames 2");
+        Assert.Equal(new[] { true, false }, loading);
         Assert.Equal(200f / 3f, m.FuelLevel, 2);
         Assert.Equal(100000, Gc.player.cash);
         Assert.Equal(100000, account.Currency["RP"]);
@@ -188,6 +197,8 @@ public class DrivingTests
         m.SetFuel(0.04f);
         World.Run("frames 2", "click " + Popup + "Buttons/Pay for fuel", "frames 2");
         Assert.Equal(new[] { "popup_exit", "popup_tryagain" }, PopupButtons());
+        EventManager.RemoveListener(onLoading);
+        Assert.Equal(new[] { true, false, true, false }, loading);
         Assert.Equal(0.04f, m.FuelLevel, 3);
         Assert.Equal(100000, Gc.player.cash);
     }

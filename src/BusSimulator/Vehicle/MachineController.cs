@@ -136,6 +136,7 @@ namespace BusSimulator.Vehicle
 		private BUSSIDVehicleCameraController vCameraController;
         private bool _defaultFuelIsSet = false;
         private bool _fuelCalculation;
+        private Coroutine _fuelUsage;
 		public BUSSIDVehicleStandardInput standardInput { get { return vStandardInput; } }
 
 		private int gasAxisId;
@@ -327,7 +328,9 @@ namespace BusSimulator.Vehicle
 			if (!isNetworkOpponent)
 			{
 				_fuelCalculation = true;
-				StartCoroutine(CalculateUsage());
+				if (_fuelUsage != null)
+					StopCoroutine(_fuelUsage);
+				_fuelUsage = StartCoroutine(CalculateUsage());
 			}
         }
 
@@ -507,7 +510,7 @@ namespace BusSimulator.Vehicle
 		{
 			if (_gc.gameMode.IsPayFuelExchange())
 			{
-				EventManager.TriggerEvent(new UIEvent.ShowLoading(false));
+				EventManager.TriggerEvent(new UIEvent.ShowLoading(true));
 
 				EventManager.TriggerEvent(
 				new GameplayEvent.MoneyExchangeEmptyFuel(
@@ -525,6 +528,7 @@ namespace BusSimulator.Vehicle
 						}
 						else
 						{
+							EventManager.TriggerEvent(new UIEvent.ShowLoading(false));
 							EventManager.TriggerEvent(new UIEvent.ShowPopup(new PopupParam
 							{
 								mode = PopupMode.Notification,
