@@ -10,7 +10,7 @@ public class VehicleSounds : VehiclePart
 
     /// <summary>
     /// Setting this rebuilds the sound objects at once, so the vehicle settings asset must already
-    /// be loadable.
+    /// be loadable. The new sounds start silent; Update turns them on while the engine runs.
     /// </summary>
     [EditableField(listId = "EngineSounds")]
     public string EngineSound
@@ -23,6 +23,7 @@ public class VehicleSounds : VehiclePart
         {
             engineSound = value;
             AssignSoundPrefabsFromNames();
+            DisableEngineSound();
         }
     }
     /// <summary>
@@ -46,7 +47,7 @@ public class VehicleSounds : VehiclePart
         vehicleBounds = new Bounds(Vector3.zero, Vector3.one);
 
         // A vehicle without a ColliderVehiclePart leaves vehicleCollider null, and
-        // UpdateEngineSound then fails on the bounds check.
+        // UpdateEngineSound then counts the camera as outside.
         var vpColider = vehicle.GetComponentInChildren<ColliderVehiclePart>();
         if (vpColider)
             vehicleCollider = vpColider.GetComponent<MeshCollider>();
@@ -127,7 +128,7 @@ public class VehicleSounds : VehiclePart
             var  camPos     = Camera.main.transform.position;
             // The camera counts as inside when it is within the collider's axis-aligned bounds;
             // that picks the interior sound.
-            bool isInside   = vehicleCollider.bounds.Contains(camPos);
+            bool isInside   = vehicleCollider != null && vehicleCollider.bounds.Contains(camPos);
 
             if (res)
                 res.gameObject.SetActive(!isInside);

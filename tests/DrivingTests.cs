@@ -24,6 +24,7 @@ public class DrivingTests
         World.Start();
         World.Run("frames 20");
         if (bus == "MOD_Shuttle") ModVehicleTests.WriteBus("Shuttle");
+        if (bus == "MOD_Van") ModVehicleTests.WriteBus("Van", collider: false);
         if (bus != null) Gc.player.selectedBusID = bus;
         World.Run("click TitleScreen/TitleMenu/" + mode, "click City_Harbor", "click City_Hillside", "click TitleScreen/MapMenu/Play", "frames 300");
         var m = Gc.playerBus.GetComponent<MachineController>();
@@ -378,6 +379,20 @@ public class DrivingTests
         Assert.False(v.engine.isEgnitionOn || v.engine.isEngineRunning);
         World.Run("key O", "key B", "frames 200", "key P", "frames 5");
         Assert.True(v.engine.isEngineRunning && Gc.playerBus.GetComponent<BUSSIDRigidbodyPause>().PausedState);
+    }
+
+    [Fact]
+    public void AModBusWithoutACollider_ItsEngineSoundFollowsTheEngineAndANewSoundStaysSilentWithTheEngineOff()
+    {
+        Drive(bus: "MOD_Van");
+        var v = Gc.playerBus.GetComponent<NORLANIAVehicle>();
+        World.Run("axis Vertical 1 100");
+        var sound = v.sounds.GetComponentInChildren<RealisticEngineSound>();
+        Assert.InRange(sound.engineCurrentRPM, v.engine.RPM - 10f, v.engine.RPM + 10f);
+        World.Run("axis Vertical 0 1", "key O", "frames 10");
+        v.sounds.EngineSound = "default";
+        World.Run("frames 2");
+        Assert.Empty(v.sounds.GetComponentsInChildren<RealisticEngineSound>());
     }
 
     static float Glow(NORLANIAVehicle v, string part)

@@ -21,7 +21,7 @@ public class ModVehicleTests
     }
 
     /// <summary>Writes a small bus as the mod tool does: body, wheels, lamps, a door, a wiper, glass, a mirror, a steering wheel and gauges.</summary>
-    public static string WriteBus(string name, string subFolder = "")
+    public static string WriteBus(string name, string subFolder = "", bool collider = true)
     {
         var model = VehicleFileTests.Model("livery");
         var types = new Dictionary<string, VehiclePart.PartType>
@@ -32,6 +32,7 @@ public class ModVehicleTests
             { "WiperLeft", VehiclePart.PartType.Wiper_Left }, { "Windscreen", VehiclePart.PartType.RainGlass }, { "MirrorLeft", VehiclePart.PartType.Mirror_Left },
             { "SteeringWheel", VehiclePart.PartType.SteeringWheel }, { "RpmArrow", VehiclePart.PartType.Arrow_RPM }, { "SpeedArrow", VehiclePart.PartType.Arrow_Speed },
         };
+        if (!collider) types.Remove("Body");
         model.transform.GetChild(0).name = "Wheel_FL";
         Part(model, "Body", Vector3.zero);
         Part(model, "Wheel_FR", new Vector3(-1, 0, 2));
