@@ -24,6 +24,7 @@ public class DrivingTests
         World.Start();
         World.Run("frames 20");
         if (bus == "MOD_Shuttle") ModVehicleTests.WriteBus("Shuttle");
+        if (bus == "MOD_Van") ModVehicleTests.WriteBus("Van", collider: false);
         if (bus != null) Gc.player.selectedBusID = bus;
         World.Run("click TitleScreen/TitleMenu/" + mode, "click City_Harbor", "click City_Hillside", "click TitleScreen/MapMenu/Play", "frames 300");
         var m = Gc.playerBus.GetComponent<MachineController>();
@@ -152,6 +153,10 @@ public class DrivingTests
         Assert.Equal(full, m.FuelLevel, 2);
         Assert.Same(GameState.ON_GOING, Gc.GameState);
         Assert.Equal(150000, Gc.player.cash);
+        // After the refill the fuel burns once over the distance, not twice.
+        Vector3 from = Bus.position;
+        World.Run("axis Vertical 1 500");
+        Assert.InRange((full - m.FuelLevel) * m.meterPerLiter / Vector3.Distance(from, Bus.position), 0.5f, 1.5f);
 
         // Leaving ends the session on the title screen.
         m.SetFuel(0.04f);
@@ -177,8 +182,13 @@ public class DrivingTests
         Assert.Equal(200f / 3f, float.Parse(account.InternalData["Fuel"], System.Globalization.CultureInfo.InvariantCulture), 2);
         Assert.Equal(150000, Gc.player.cash);
 
+        // The loader shows while the back end answers the payment, then goes.
+        var loading = new List<bool>();
+        EventManager.DelegateEvent<UIEvent.ShowLoading> onLoading = e => loading.Add(e.show);
+        EventManager.AddListener(onLoading);
         m.SetFuel(0.04f);
         World.Run("frames 2", "click " + Popup + "Buttons/Pay for fuel", "frames 2");
+        Assert.Equal(new[] { true, false }, loading);
         Assert.Equal(200f / 3f, m.FuelLevel, 2);
         Assert.Equal(100000, Gc.player.cash);
         Assert.Equal(100000, account.Currency["RP"]);
@@ -188,6 +198,8 @@ public class DrivingTests
         m.SetFuel(0.04f);
         World.Run("frames 2", "click " + Popup + "Buttons/Pay for fuel", "frames 2");
         Assert.Equal(new[] { "popup_exit", "popup_tryagain" }, PopupButtons());
+        EventManager.RemoveListener(onLoading);
+        Assert.Equal(new[] { true, false, true, false }, loading);
         Assert.Equal(0.04f, m.FuelLevel, 3);
         Assert.Equal(100000, Gc.player.cash);
     }
@@ -217,6 +229,13 @@ public class DrivingTests
         Gc.GameState = GameState.ON_GOING;
         World.Run("frames 2");
         Assert.False(pause.PausedState);
+
+        // Without kinematic the bus is held on every step of the pause, not only the first.
+        pause.IsPauseWithoutKinematic = true;
+        World.Run("axis Vertical 1 100", "key P", "frames 5");
+        held = Bus.position;
+        World.Run("frames 50");
+        Assert.InRange(Vector3.Distance(held, Bus.position), 0f, 0.5f);
     }
 
     [Fact]
@@ -256,6 +275,41 @@ public class DrivingTests
         Assert.InRange(Vector2.Distance(new Vector2(Bus.position.x, Bus.position.z), new Vector2(cam.transform.position.x, cam.transform.position.z)), 0f, 5f);
         Assert.InRange(cam.transform.position.y - Bus.position.y, 35f, 38f);
         Assert.Equal("ExteriorHigh,InteriorLow", Detail());
+    }
+
+    [Fact]
+    public void Camera_ANewTargetTakesItsOwnViewPointsAndALookAtPointWithoutABodyIsFollowed()
+    {
+        Drive();
+        var cam = Camera.main.GetComponent<BUSSIDVehicleCameraController>();
+        World.Run("key C", "frames 2");
+
+        // Another bus, turned a quarter: the driver and deck views take its anchors and heading.
+        var other = (GameObject)Object.Instantiate(Resources.Load("Bus/CityBus"));
+        other.transform.position = new Vector3(30f, 0f, 30f);
+        other.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+        var view = other.GetComponent<EVP.VehicleViewConfig>();
+        cam.target = other.transform;
+        World.Run("frames 2");
+        Assert.Equal(view.driverView.position, cam.transform.position);
+        Assert.Equal(90f, cam.transform.eulerAngles.y, 1);
+        World.Run("key C", "frames 2");
+        Assert.Equal(view.deckView.position, cam.transform.position);
+        Assert.Equal(90f, cam.transform.eulerAngles.y, 1);
+
+        // Back to the player's bus, looked at through a point without a rigidbody; C goes round to the deck again.
+        var lookAt = new GameObject("LookAt").transform;
+        lookAt.SetParent(Bus, false);
+        Bus.GetComponent<EVP.VehicleViewConfig>().lookAtPoint = lookAt;
+        cam.target = Bus;
+        World.Run("frames 2");
+        Assert.Same(lookAt, cam.target);
+        Assert.Equal(Bus.Find("DeckView").position, cam.transform.position);
+        Assert.Equal(Bus.eulerAngles.y, cam.transform.eulerAngles.y, 1);
+        World.Run("key C", "key C", "key C", "key C", "key C", "frames 2");
+        Assert.Equal(BUSSIDVehicleCameraController.Mode.DeckView, cam.mode);
+        Assert.Equal("3/5", Gc.uiController.CarInput.cameraButtonText.text);
+        Assert.Equal(Bus.Find("DeckView").position, cam.transform.position);
     }
 
     [Fact]
@@ -325,6 +379,20 @@ public class DrivingTests
         Assert.False(v.engine.isEgnitionOn || v.engine.isEngineRunning);
         World.Run("key O", "key B", "frames 200", "key P", "frames 5");
         Assert.True(v.engine.isEngineRunning && Gc.playerBus.GetComponent<BUSSIDRigidbodyPause>().PausedState);
+    }
+
+    [Fact]
+    public void AModBusWithoutACollider_ItsEngineSoundFollowsTheEngineAndANewSoundStaysSilentWithTheEngineOff()
+    {
+        Drive(bus: "MOD_Van");
+        var v = Gc.playerBus.GetComponent<NORLANIAVehicle>();
+        World.Run("axis Vertical 1 100");
+        var sound = v.sounds.GetComponentInChildren<RealisticEngineSound>();
+        Assert.InRange(sound.engineCurrentRPM, v.engine.RPM - 10f, v.engine.RPM + 10f);
+        World.Run("axis Vertical 0 1", "key O", "frames 10");
+        v.sounds.EngineSound = "default";
+        World.Run("frames 2");
+        Assert.Empty(v.sounds.GetComponentsInChildren<RealisticEngineSound>());
     }
 
     static float Glow(NORLANIAVehicle v, string part)
