@@ -150,7 +150,7 @@ public class PassengerSpawner : MonoBehaviour
         return null;
     }
 
-    Vector3 GetSpawnPosition(Vector3 prevPos)
+    Vector3 GetSpawnPosition(Vector3 prevPos, int tries = 0)
     {
         BoxCollider bounds = GetComponent<BoxCollider>();
         Vector3 spawnPos = new Vector3(bounds.center.x * 2f + Random.Range(-1f, 1f) * bounds.size.x, 0,
@@ -165,10 +165,11 @@ public class PassengerSpawner : MonoBehaviour
 
         Vector3 randomVec = new Vector3(xRand, yRand, zRand);
 
-        // Draws a fresh random point until none of detectLayers lies within minDistPassengers.
+        // Draws a fresh random point until none of detectLayers lies within minDistPassengers; in an
+        // area too crowded for that, the point of the 100th redraw is taken.
         Collider[] passengerCollider = Physics.OverlapSphere(randomVec, minDistPassengers, detectLayers);
-        if (passengerCollider.Length > 0)
-            return GetSpawnPosition(prevPos);
+        if (passengerCollider.Length > 0 && tries < 100)
+            return GetSpawnPosition(prevPos, tries + 1);
 
         return randomVec;
     }

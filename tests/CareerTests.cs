@@ -219,6 +219,17 @@ public class CareerTests
     }
 
     [Fact]
+    public void ACrowdedStopStillPlacesEveryPassenger()
+    {
+        StartCareer();
+        foreach (var d in GameMode.CAREER_MODE.LastPassengerData.passengerDestination) d.currentAmount = d.source == "Harbor" && d.destination == "Lakeside" ? 40 : 0;
+        var street = Spawner("StreetSpawner1");
+        int before = street.passengerList.Count;
+        street.Spawn(40, Pc);
+        Assert.Equal(before + 40, street.passengerList.Count);
+    }
+
+    [Fact]
     public void ASpawnerThatRunsOutOfPassengersStillSavesTheOnesItPlaced()
     {
         StartCareer();
