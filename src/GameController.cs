@@ -445,8 +445,11 @@ public class GameController : MonoBehaviour
         {
             ClearChildren(playerSpawner);
             Debug.Log("MULTIPLAYER busid:" + player.selectedBusID);
-            // Stock buses load from Resources under "Bus/" plus the selected bus id.
-            playerBus = Instantiate(Resources.Load("Bus/" + player.selectedBusID)) as GameObject;
+            // Mod buses load from the mods folder; stock buses from Resources under "Bus/" plus the selected bus id.
+            if (ModSystem.IsModVehicleId(player.selectedBusID))
+                playerBus = ModSystem.LoadVehicle(player.selectedBusID, true);
+            else
+                playerBus = Instantiate(Resources.Load("Bus/" + player.selectedBusID)) as GameObject;
             playerBus.transform.SetParent(playerSpawner.transform);
             playerBus.transform.localPosition = Vector3.zero;
             playerBus.transform.localRotation = Quaternion.identity;

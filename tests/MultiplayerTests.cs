@@ -62,6 +62,17 @@ public class MultiplayerTests : IDisposable
     }
 
     [Fact]
+    public void AModBusJoinsTheRoomToo()
+    {
+        Start();
+        ModVehicleTests.WriteBus("Shuttle");
+        GC.player.selectedBusID = "MOD_Shuttle";
+        Play();
+        Assert.NotNull(GC.playerBus.GetComponent<NORLANIAVehicle>());
+        Assert.Equal(GameState.ON_GOING, GC.GameState);
+    }
+
+    [Fact]
     public void LodgerWithoutEnoughMoneyOffersOnlyLeavingWhichDisconnects()
     {
         Start(MultiplayerMode.MultiplayerGameMode.LODGER, 4000);
