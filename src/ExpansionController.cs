@@ -89,6 +89,7 @@ public class ExpansionController : MonoBehaviour {
 		if (expPath == null)
 		{
 			Debug.LogError("External storage is not available!");
+			return false;
 		}
 		else
 		{

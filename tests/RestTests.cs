@@ -17,6 +17,11 @@ public class RestTests
         World.Run("click ExpansionUI/Popup/Buttons/OK", "frames 5");
         Assert.Equal("Expansion", SceneManager.GetActiveScene().name);
         Assert.True(GameController.Instance == null);
+
+        // Storage gone on resume: the file is not counted as there.
+        System.IO.Directory.Delete(Host.Settings.StorageFolder, true);
+        World.Run("focus false", "focus true", "frames 5");
+        Assert.Equal("Expansion", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
