@@ -44,18 +44,20 @@ public class TurboFlares : MonoBehaviour
     {
         print("!!! Rebuild flares");
         if (chunksRoot != null) {
+            // The chunk meshes made below do not go with their objects.
+            foreach (var mf in chunksRoot.GetComponentsInChildren<MeshFilter>())
+                Destroy(mf.sharedMesh);
             Destroy(chunksRoot);
         }
         chunksRoot = new GameObject("Chunks");
         chunksRoot.transform.parent = transform;
         chunks.Clear();
 
-        // Inactive objects are skipped, so flares hidden by an earlier rebuild are not collected
-        // twice.
+        // Flares hidden by an earlier rebuild are collected again, since their old batch is gone.
         TFFlaresRoot[] flareRoots = FindObjectsOfType<TFFlaresRoot>();
         foreach (TFFlaresRoot flaresRoot in flareRoots)
         {
-            var meshRenderers = flaresRoot.GetComponentsInChildren<MeshRenderer>();
+            var meshRenderers = flaresRoot.GetComponentsInChildren<MeshRenderer>(true);
             foreach (var mr in meshRenderers)
             {
                 // The check compares references, so renderers using a copy of the material are

@@ -292,6 +292,27 @@ public class RouteTests
     }
 
     [Fact]
+    public void TurboFlares_BatchesAgainTheLightsThatStayLoadedAndLetsTheOldMeshesGo()
+    {
+        StartRoute("Harbor", "Lakeside");
+        // A street light in the gameplay scene, which stays while the sections change.
+        var kept = new GameObject("KeptLights").AddComponent<TFFlaresRoot>();
+        kept.transform.SetParent(GameObject.FindWithTag("SceneStreamer").transform);
+        var lamp = new GameObject("Lamp");
+        lamp.transform.SetParent(kept.transform);
+        lamp.AddComponent<MeshFilter>();
+        lamp.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>(Host.Registry.FlareMaterial);
+        DriveThrough(-3f, 16f, 180f);
+        Mesh first = UnityEngine.Object.FindObjectOfType<TurboFlares>().transform.Find("Chunks").GetComponentInChildren<MeshFilter>().sharedMesh;
+        Assert.Equal(20, first.vertexCount);
+
+        DriveThrough(3f, 380f, 0f);
+        Assert.Equal("Gameplay,Hillside", Scenes());
+        Assert.Equal(20, UnityEngine.Object.FindObjectOfType<TurboFlares>().transform.Find("Chunks").GetComponentInChildren<MeshFilter>().sharedMesh.vertexCount);
+        Assert.True(first == null);
+    }
+
+    [Fact]
     public void TurboFlares_BatchesTheStreetLightsOfEachSectionThatLoads()
     {
         StartRoute("Harbor", "Riverton");
