@@ -27,6 +27,8 @@ public class TurboFlares : MonoBehaviour
     void Start()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        // The sceneLoaded of this object's own scene came before Start.
+        Rebuild();
     }
 
     void OnDestroy()
