@@ -535,6 +535,7 @@ public class PassengerController : MonoBehaviour
 		EventManager.RemoveListener<GameplayEvent.PassengerOnBoard>(PassengerAboard);
 		EventManager.RemoveListener<GameplayEvent.PickupArea>(OnPickupArea);
 		EventManager.RemoveListener<GameplayEvent.DropArea>(OnDropArea);
+		RemoveTapdaqDelegates();
 	}
 
 	/// <summary>
