@@ -8,6 +8,15 @@ public class TestSceneLoadingController : MonoBehaviour
 
     private void Start()
     {
+        // A scene loaded again brings a copy again; the one kept from before goes on alone.
+        if (FindObjectsOfType<TestSceneLoadingController>().Length > 1)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        // The sceneLoaded of this object's own scene came before Start.
+        SceneName.text = gameObject.scene.name;
         // Kept across scene loads so the handler can go on showing each newly loaded scene's name.
         DontDestroyOnLoad(this.gameObject);
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;

@@ -51,6 +51,7 @@ public class RestTests
         World.Start();
         World.Run("frames 100");
         Assert.Contains(GUI.drawnLabels, l => l.EndsWith(" ms (50 fps)"));
+        Assert.Equal("Main", GameObject.Find("SceneLoadingTest/SceneName").GetComponent<Text>().text);
         World.Run("click SceneLoadingTest/Main/Button", "frames 3");
         Assert.Equal("Main", GameObject.Find("SceneLoadingTest/SceneName").GetComponent<Text>().text);
         Assert.Single(Object.FindObjectsOfType<TestSceneLoadingController>());
