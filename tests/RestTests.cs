@@ -17,6 +17,11 @@ public class RestTests
         World.Run("click ExpansionUI/Popup/Buttons/OK", "frames 5");
         Assert.Equal("Expansion", SceneManager.GetActiveScene().name);
         Assert.True(GameController.Instance == null);
+
+        // Storage gone on resume: the file is not counted as there.
+        System.IO.Directory.Delete(Host.Settings.StorageFolder, true);
+        World.Run("focus false", "focus true", "frames 5");
+        Assert.Equal("Expansion", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -46,6 +51,7 @@ public class RestTests
         World.Start();
         World.Run("frames 100");
         Assert.Contains(GUI.drawnLabels, l => l.EndsWith(" ms (50 fps)"));
+        Assert.Equal("Main", GameObject.Find("SceneLoadingTest/SceneName").GetComponent<Text>().text);
         World.Run("click SceneLoadingTest/Main/Button", "frames 3");
         Assert.Equal("Main", GameObject.Find("SceneLoadingTest/SceneName").GetComponent<Text>().text);
         Assert.Single(Object.FindObjectsOfType<TestSceneLoadingController>());
