@@ -60,10 +60,10 @@ public class GarageTabs : MonoBehaviour
             // value.
             int idx = i;
             tabs[i].button.onClick.AddListener(() => OnTabClicked(idx));
-            tabs[i].subMenu.HideTab();
 
             if (tabs[i].subMenu != null)
             {
+                tabs[i].subMenu.HideTab();
                 _subMenuByButtonIndex.Add(idx, tabs[i].subMenu);
             }
         }
@@ -85,7 +85,8 @@ public class GarageTabs : MonoBehaviour
 
         for(int i = 0; i < tabs.Length; i ++)
         {
-            tabs[i].subMenu.HideTab();
+            if (tabs[i].subMenu != null)
+                tabs[i].subMenu.HideTab();
         }
     }
 
@@ -130,9 +131,6 @@ public class GarageTabs : MonoBehaviour
         {
             if (tabs[i].subMenu != null && object.ReferenceEquals(tabs[i].subMenu, subMenu))
             {
-                // Set before OnTabClicked so that the target counts as the current tab and HideTab
-                // is not called on it.
-                _currentTab = subMenu;
                 OnTabClicked(i);
                 return;
             }

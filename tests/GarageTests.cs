@@ -132,6 +132,24 @@ public class GarageTests
     }
 
     [Fact]
+    public void ATabWithoutASubMenuIsLeftOutAndShowTabHidesTheOpenTab()
+    {
+        World.Start();
+        var tabs = Garage.GetComponent<GarageTabs>();
+        var link = new GarageTabs.Tab { button = new GameObject("LinkTab").AddComponent<Button>() };
+        tabs.tabs = tabs.tabs.Take(1).Append(link).Concat(tabs.tabs.Skip(1)).ToArray();
+        GarageSubMenu Tab(string name) => tabs.tabs.Single(t => t.subMenu != null && t.subMenu.name == name).subMenu;
+        Open();
+        World.Run("click HornTab", "frames 1");
+        Assert.Equal("Horn", tabs.CurrentTab.name);
+        tabs.ShowTab(Tab("Strobe"));
+        Assert.Equal("Strobe", tabs.CurrentTab.name);
+        Assert.False(Tab("Horn").gameObject.activeSelf);
+        World.Run("click Header/Back", "frames 2");
+        Assert.False(Tab("Strobe").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void AToggledAccessoryIsFittedAndPutInTheCartAndCheckoutBuysItOnceAndKeepsIt()
     {
         World.Start();
