@@ -26,10 +26,11 @@ public class ChooseBus : MonoBehaviour
     private Bus busData;
     public Text BusIdText;
     /// <summary>
-    /// True while IEShowBus runs. Up and Down return early and ShowBus starts nothing, so only one
-    /// model load runs at a time.
+    /// True while IEShowBus runs. Up and Down return early and ShowBus stops the running load before
+    /// it starts the next, so only one model load runs at a time.
     /// </summary>
     private bool isLoading = false;
+    private Coroutine showBusRoutine;
 
     [Header("Object References")]
     [SerializeField]
@@ -64,6 +65,12 @@ public class ChooseBus : MonoBehaviour
 
     private void OnDisable()
     {
+        // Disabling stops a running IEShowBus, so its flag and loading overlay are released here.
+        if (isLoading)
+        {
+            isLoading = false;
+            EventManager.TriggerEvent(new UIEvent.ShowLoading(false));
+        }
     }
 
     private void RefreshFullBusList()
@@ -151,8 +158,9 @@ public class ChooseBus : MonoBehaviour
 
     void ShowBus()
     {
-        if (isLoading == false)
-            StartCoroutine(IEShowBus());
+        if (isLoading == true)
+            StopCoroutine(showBusRoutine);
+        showBusRoutine = StartCoroutine(IEShowBus());
     }
 
     IEnumerator IEShowBus()

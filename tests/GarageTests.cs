@@ -101,6 +101,15 @@ public class GarageTests
         Assert.Equal("MOD_Shuttle", new Player().selectedBusID);
         Assert.True(Shown("TitleScreen/GarageMenu/Selected"));
 
+        // Closed while a bus loads, the overlay goes and the chooser turns again; buses set while one loads show the last.
+        World.Run("click ChooseBus/Down", "click Header/Back");
+        Assert.False(Shown("TitleUI/Loading"));
+        Open();
+        World.Run("click ChooseBus/Down", "frames 3", "click ChooseBus/Up");
+        chooser.SetBuses(new System.Collections.Generic.HashSet<string> { "CityBus" }, "CityBus");
+        World.Run("frames 3");
+        Assert.Equal(("CityBus", "BusModel_CityBus(Clone)"), (chooser.SelectedBusId, Model().name));
+
         World.Run("click Header/Back", "click TitleScreen/TitleMenu/FreeMode", "click City_Harbor", "click City_Hillside",
             "click TitleScreen/MapMenu/Play", "frames 100");
         Assert.NotNull(GC.playerBus.GetComponent<NORLANIAVehicle>());
