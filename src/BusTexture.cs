@@ -137,8 +137,9 @@ public class BusTexture : MonoBehaviour
 		}
 
 		// Destroy takes effect at the end of the frame. Unity's null check turns true once it has,
-		// which ends the wait.
-		Destroy(ShownTexture);
+		// which ends the wait. The default texture (CurrentTexture) is kept for RevertTexture.
+		if (ShownTexture != CurrentTexture) Destroy(ShownTexture);
+		else ShownTexture = null;
 
 		yield return new WaitWhile(() => ShownTexture != null);
 		ShownTexture = null;
@@ -169,10 +170,11 @@ public class BusTexture : MonoBehaviour
 	{
 		if (texture != null)
 		{
-			if (CurrentTexture != texture)
+			if (CurrentTexture != texture && CurrentTexture != ShownTexture)
 			{
-				// The previous default is destroyed when replaced, and a null texture leaves it
-				// unchanged.
+				// The previous default is destroyed when replaced, unless it is still shown (then
+				// SetLiveryTexture destroys it once another texture is shown), and a null texture
+				// leaves it unchanged.
 				Destroy(CurrentTexture);
 			}
 			CurrentTexture = texture;

@@ -52,6 +52,15 @@ public class GarageTests
         Assert.Equal("CityBus", Livery());
         Assert.Equal("HornBasic", Fitted("horn"));
         Assert.False(Shown("TitleUI/Loading"));
+
+        // The stock livery outlives a clear and a new default set while it shows.
+        var body = Model().GetComponentInChildren<BusTexture>(true);
+        body.StartCoroutine(body.ClearLiveryTexture());
+        World.Run("frames 2");
+        body.RevertTexture();
+        body.SetDefaultTexture(new Texture2D(2, 2));
+        World.Run("frames 1");
+        Assert.True(body.GetLiveryTexture() != null && Livery() == "CityBus");
     }
 
     [Fact]
