@@ -207,11 +207,6 @@ public class AccessorySubMenu : GarageSubMenu
                 }
             }
         }
-        
-        foreach (var containerID in accessoryItemViewsByContainerID.Keys)
-        {
-            AddToggleListeners(containerID);
-        }
     }
 
     /// <summary>
@@ -265,7 +260,13 @@ public class AccessorySubMenu : GarageSubMenu
             }
         }
 
+        foreach (var group in listToggleGroupByContainerID.Values)
+        {
+            Destroy(group.gameObject);
+        }
+
         accessoryItemViewsByContainerID.Clear();
+        listToggleGroupByContainerID.Clear();
     }
 
     // Event Receivers

@@ -147,6 +147,8 @@ public class GarageTests
         World.Run("click ChooseBus/Up", "frames 3", "click TitleScreen/GarageMenu/Select", "frames 2");
         Assert.Equal(new[] { "BusSelectionTab", "LiveryTab" },
             tabs.tabs.Where(t => t.button.gameObject.activeSelf).Select(t => t.button.name));
+        // The lists rebuilt for the mod bus, which has no mounting spots, leave no toggle groups behind.
+        Assert.Equal(0, Garage.transform.Find("AccessoryRoot/ToggleGroups").childCount);
     }
 
     [Fact]
@@ -172,7 +174,12 @@ public class GarageTests
     {
         World.Start();
         Open();
+        int updates = 0;
+        EventManager.DelegateEvent<UIEvent.CartUpdate> count = e => updates++;
+        EventManager.AddListener(count);
         World.Run("click StrobeTab", "frames 1", "click Pin_roof", "frames 1", "click StrobeBar-roof", "frames 1");
+        EventManager.RemoveListener(count);
+        Assert.Equal(1, updates);
         Assert.Equal("StrobeBar", Fitted("roof"));
         Assert.Equal(25000, Cart.GetTotal());
         Assert.Equal("In cart", Text("StrobeBar-roof/InCart"));
