@@ -169,9 +169,8 @@ public class NewCityMapManager : MonoBehaviour
         }
         else
         {
-            // When the city is horizontally on screen but outside the vertical range, the anchors
-            // and position stay as they were last set. Only the children below are reset to the
-            // left side values.
+            // When the city is horizontally on screen but outside the vertical range, the anchors,
+            // position and children all stay as they were last set.
             isOutOfScreen = false;
         }
 
@@ -183,18 +182,18 @@ public class NewCityMapManager : MonoBehaviour
 
             // Calculate position of button
             buttonRect.anchoredPosition = new Vector2(buttonPosX, Mathf.Clamp(buttonPosY, defaultButtonPosY, myCanvasTopClamp));
+
+            //In the last step the position of the child icon is set as well as the text of the child text
+            arrowRect.anchorMin = new Vector2(anchorX, arrowRect.anchorMin.y);
+            // Equal min and max make the anchor a single point, so anchoredPosition is an offset from
+            // that point.
+            arrowRect.anchorMax = arrowRect.anchorMin;
+            arrowRect.anchoredPosition = new Vector2(iconPosX, arrowRect.anchoredPosition.y);
+            arrowRect.rotation = Quaternion.Euler(0f, 0f, iconRotation);
+
+            textRect.offsetMin = new Vector2(minimumTextRect, textRect.offsetMin.y);
+            textRect.offsetMax = new Vector2(maximumTextRect, textRect.offsetMax.y);
         }
-
-        //In the last step the position of the child icon is set as well as the text of the child text
-        arrowRect.anchorMin = new Vector2(anchorX, arrowRect.anchorMin.y);
-        // Equal min and max make the anchor a single point, so anchoredPosition is an offset from
-        // that point.
-        arrowRect.anchorMax = arrowRect.anchorMin;
-        arrowRect.anchoredPosition = new Vector2(iconPosX, arrowRect.anchoredPosition.y);
-        arrowRect.rotation = Quaternion.Euler(0f, 0f, iconRotation);
-
-        textRect.offsetMin = new Vector2(minimumTextRect, textRect.offsetMin.y);
-        textRect.offsetMax = new Vector2(maximumTextRect, textRect.offsetMax.y);
     }
 
     //Logic to detect if the target is in the visible camera area

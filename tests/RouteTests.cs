@@ -262,6 +262,12 @@ public class RouteTests
         Assert.Equal((1f, 0f), ((float)Math.Round(scrolled.x, 3), (float)Math.Round(scrolled.y, 3)));
         Assert.InRange(city.position.x, 0f, Screen.width);
         Assert.False(button.activeSelf);
+
+        // The city on screen sideways but below it: the button keeps its place and its arrow to the right.
+        GameObject.Find("TitleScreen/MapMenu").GetComponent<ScrollRect>().normalizedPosition = new Vector2(1f, 1f);
+        World.Run("frames 2");
+        Assert.True(button.activeSelf && city.position.y < 0f);
+        Assert.Equal((1f, 90f), (((RectTransform)button.transform).anchorMin.x, (float)Math.Round(button.transform.GetChild(0).eulerAngles.z)));
     }
 
     [Fact]
