@@ -11,6 +11,7 @@ public class ChatButton : ChatActionButton
     [SerializeField] private TextMeshProUGUI ChatPeekText;
     public float OpenDuration = 0.3f, OpenIdleDuration = 1f, CloseDuration = 0.3f;
     Coroutine ShowTextRoutine;
+    Tween ShowTextTween;
     #endregion
 
     #region Variables
@@ -42,6 +43,9 @@ public class ChatButton : ChatActionButton
             if (ShowTextRoutine != null)
             {
                 StopCoroutine(ShowTextRoutine);
+                // The stopped sequence's tween goes too, so it does not fight the new one over the size.
+                if (ShowTextTween.IsActive())
+                    ShowTextTween.Kill();
             }
             ShowTextRoutine = StartCoroutine(IEShowText());
         }
@@ -51,10 +55,10 @@ public class ChatButton : ChatActionButton
     /// </summary>
     IEnumerator IEShowText()
     {
-        var openTween = buttonRect.DOSizeDelta(OpenSize.sizeDelta, OpenDuration).SetEase(OpenEase);
+        var openTween = ShowTextTween = buttonRect.DOSizeDelta(OpenSize.sizeDelta, OpenDuration).SetEase(OpenEase);
         yield return openTween.WaitForCompletion();
         yield return new WaitForSeconds(OpenIdleDuration);
-        var closeTween = buttonRect.DOSizeDelta(CloseSize.sizeDelta, CloseDuration).SetEase(CloseEase);
+        var closeTween = ShowTextTween = buttonRect.DOSizeDelta(CloseSize.sizeDelta, CloseDuration).SetEase(CloseEase);
         yield return closeTween.WaitForCompletion();
 
     }

@@ -31,6 +31,8 @@ public class PhotonPingViewer : MonoBehaviour
         else
         {
             PingText.text = string.Empty;
+            // Forgets the last ping, so the text is written again once connected.
+            lastPing = -1;
         }
     }
 }

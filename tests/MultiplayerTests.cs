@@ -135,6 +135,16 @@ public class MultiplayerTests : IDisposable
         PhotonNetwork.Disconnect();
         World.Run("frames 1");
         Assert.Equal("", Ping());
+        // Driving in free mode, a connection that drops and comes back shows the same round-trip time again.
+        World.Run("frames 5", "click TitleScreen/TitleMenu/FreeMode", "click City_Harbor", "click City_Riverton", "click TitleScreen/MapMenu/Play", "frames 100");
+        PhotonNetwork.ConnectUsingSettings("1");
+        World.Run("frames 2");
+        PhotonNetwork.Disconnect();
+        World.Run("frames 2");
+        Assert.Equal("", Ping());
+        PhotonNetwork.ConnectUsingSettings("1");
+        World.Run("frames 2");
+        Assert.Equal("ping:120 ms", Ping());
     }
 
     [Fact]
@@ -167,6 +177,14 @@ public class MultiplayerTests : IDisposable
         Assert.Equal(new Vector2(80f, 80f), rect.sizeDelta);
         go.GetComponent<Button>().onClick.Invoke();
         Assert.True(history);
+
+        // A message while a slow close runs: the button opens and stays open.
+        chat.CloseDuration = 1f;
+        chat.ShowText("one");
+        World.Run("frames 70");
+        chat.ShowText("two");
+        World.Run("frames 30");
+        Assert.Equal(new Vector2(400f, 80f), rect.sizeDelta);
     }
 
     [Fact]
