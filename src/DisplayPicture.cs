@@ -46,16 +46,18 @@ public class DisplayPicture : MonoBehaviour
 
     void CheckProfilePicture()
     {
-        // Order of checks: the sprite cached on AccountController first, then the PNG under
-        // persistentDataPath if the account is linked to Facebook. If neither applies, the image
-        // is left as it is.
+        // Order of checks: the sprite cached on AccountController first, then, if the account is
+        // linked to Facebook, the sprite read from the PNG before, else the PNG under
+        // persistentDataPath. If neither applies, the image is left as it is.
         if (AccountController.Instance.FacebookUserInfo != null && AccountController.Instance.ProfilePicture != null)
             SetDisplayPicture(AccountController.Instance.ProfilePicture);
         else if (AccountController.Instance.isConnectedWithFB())
         {
             string imagePath = Application.persistentDataPath + "/ProfilePicture.png";
 
-            if (File.Exists(imagePath))
+            if (AccountController.Instance.ProfilePicture != null)
+                SetDisplayPicture(AccountController.Instance.ProfilePicture);
+            else if (File.Exists(imagePath))
             {
                 byte[] bytes = File.ReadAllBytes(imagePath);
                 // The 2x2 size is only initial, because LoadImage resizes the texture to the
@@ -66,8 +68,7 @@ public class DisplayPicture : MonoBehaviour
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
                 SetDisplayPicture(sprite);
-                // Stored on AccountController, and the first branch reuses it without a file read
-                // once FacebookUserInfo is set.
+                // Stored on AccountController, so later checks reuse it without a file read.
                 AccountController.Instance.ProfilePicture = sprite;
             }
         }

@@ -242,6 +242,10 @@ public class BackendTests
             World.Run("click SceneLoadingTest/Main/Button", "frames 3");
             Assert.Equal(128, Photo().DisplayPhoto.sprite.texture.width);
             Assert.NotNull(AccountController.Instance.ProfilePicture);
+            // Shown again, it is the picture read the first time, not a new copy of the file.
+            var shown = Photo().DisplayPhoto.sprite;
+            World.Run("click SceneLoadingTest/Main/Button", "frames 3");
+            Assert.Same(shown, Photo().DisplayPhoto.sprite);
 
             // Unlinked and its data deleted: the default picture again.
             Send(new BackendEvent.UnlinkFacebookAccount(() => { }, Fail));
