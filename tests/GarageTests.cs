@@ -52,6 +52,15 @@ public class GarageTests
         Assert.Equal("CityBus", Livery());
         Assert.Equal("HornBasic", Fitted("horn"));
         Assert.False(Shown("TitleUI/Loading"));
+
+        // The stock livery outlives a clear and a new default set while it shows.
+        var body = Model().GetComponentInChildren<BusTexture>(true);
+        body.StartCoroutine(body.ClearLiveryTexture());
+        World.Run("frames 2");
+        body.RevertTexture();
+        body.SetDefaultTexture(new Texture2D(2, 2));
+        World.Run("frames 1");
+        Assert.True(body.GetLiveryTexture() != null && Livery() == "CityBus");
     }
 
     [Fact]
@@ -101,6 +110,15 @@ public class GarageTests
         Assert.Equal("MOD_Shuttle", new Player().selectedBusID);
         Assert.True(Shown("TitleScreen/GarageMenu/Selected"));
 
+        // Closed while a bus loads, the overlay goes and the chooser turns again; buses set while one loads show the last.
+        World.Run("click ChooseBus/Down", "click Header/Back");
+        Assert.False(Shown("TitleUI/Loading"));
+        Open();
+        World.Run("click ChooseBus/Down", "frames 3", "click ChooseBus/Up");
+        chooser.SetBuses(new System.Collections.Generic.HashSet<string> { "CityBus" }, "CityBus");
+        World.Run("frames 3");
+        Assert.Equal(("CityBus", "BusModel_CityBus(Clone)"), (chooser.SelectedBusId, Model().name));
+
         World.Run("click Header/Back", "click TitleScreen/TitleMenu/FreeMode", "click City_Harbor", "click City_Hillside",
             "click TitleScreen/MapMenu/Play", "frames 100");
         Assert.NotNull(GC.playerBus.GetComponent<NORLANIAVehicle>());
@@ -129,6 +147,26 @@ public class GarageTests
         World.Run("click ChooseBus/Up", "frames 3", "click TitleScreen/GarageMenu/Select", "frames 2");
         Assert.Equal(new[] { "BusSelectionTab", "LiveryTab" },
             tabs.tabs.Where(t => t.button.gameObject.activeSelf).Select(t => t.button.name));
+        // The lists rebuilt for the mod bus, which has no mounting spots, leave no toggle groups behind.
+        Assert.Equal(0, Garage.transform.Find("AccessoryRoot/ToggleGroups").childCount);
+    }
+
+    [Fact]
+    public void ATabWithoutASubMenuIsLeftOutAndShowTabHidesTheOpenTab()
+    {
+        World.Start();
+        var tabs = Garage.GetComponent<GarageTabs>();
+        var link = new GarageTabs.Tab { button = new GameObject("LinkTab").AddComponent<Button>() };
+        tabs.tabs = tabs.tabs.Take(1).Append(link).Concat(tabs.tabs.Skip(1)).ToArray();
+        GarageSubMenu Tab(string name) => tabs.tabs.Single(t => t.subMenu != null && t.subMenu.name == name).subMenu;
+        Open();
+        World.Run("click HornTab", "frames 1");
+        Assert.Equal("Horn", tabs.CurrentTab.name);
+        tabs.ShowTab(Tab("Strobe"));
+        Assert.Equal("Strobe", tabs.CurrentTab.name);
+        Assert.False(Tab("Horn").gameObject.activeSelf);
+        World.Run("click Header/Back", "frames 2");
+        Assert.False(Tab("Strobe").gameObject.activeSelf);
     }
 
     [Fact]
@@ -136,7 +174,12 @@ public class GarageTests
     {
         World.Start();
         Open();
+        int updates = 0;
+        EventManager.DelegateEvent<UIEvent.CartUpdate> count = e => updates++;
+        EventManager.AddListener(count);
         World.Run("click StrobeTab", "frames 1", "click Pin_roof", "frames 1", "click StrobeBar-roof", "frames 1");
+        EventManager.RemoveListener(count);
+        Assert.Equal(1, updates);
         Assert.Equal("StrobeBar", Fitted("roof"));
         Assert.Equal(25000, Cart.GetTotal());
         Assert.Equal("In cart", Text("StrobeBar-roof/InCart"));
