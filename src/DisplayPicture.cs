@@ -46,18 +46,16 @@ public class DisplayPicture : MonoBehaviour
 
     void CheckProfilePicture()
     {
-        // Order of checks: the sprite cached on AccountController first, then, if the account is
-        // linked to Facebook, the sprite read from the PNG before, else the PNG under
-        // persistentDataPath. If neither applies, the image is left as it is.
-        if (AccountController.Instance.FacebookUserInfo != null && AccountController.Instance.ProfilePicture != null)
+        // Order of checks: the sprite cached on AccountController first (read from Facebook or from
+        // the PNG before), then the PNG under persistentDataPath if the account is linked to
+        // Facebook. If neither applies, the image is left as it is.
+        if ((AccountController.Instance.FacebookUserInfo != null || AccountController.Instance.isConnectedWithFB()) && AccountController.Instance.ProfilePicture != null)
             SetDisplayPicture(AccountController.Instance.ProfilePicture);
         else if (AccountController.Instance.isConnectedWithFB())
         {
             string imagePath = Application.persistentDataPath + "/ProfilePicture.png";
 
-            if (AccountController.Instance.ProfilePicture != null)
-                SetDisplayPicture(AccountController.Instance.ProfilePicture);
-            else if (File.Exists(imagePath))
+            if (File.Exists(imagePath))
             {
                 byte[] bytes = File.ReadAllBytes(imagePath);
                 // The 2x2 size is only initial, because LoadImage resizes the texture to the
