@@ -43,8 +43,7 @@ namespace Host
             var action = MainButton(bar, "Action", null, "OK");
             SetField(info, "actionButton", action);
 
-            // The scene-loading test keeps itself across loads: a reloaded Main brings no second one.
-            if (GameObject.Find("SceneLoadingTest") != null) return;
+            // The scene-loading test, as Main holds it: a reloaded Main brings another, which leaves the kept one alone.
             var test = new GameObject("SceneLoadingTest");
             test.AddComponent<Canvas>();
             test.AddComponent<TestSceneLoadingController>().SceneName = Child<Text>(test, "SceneName");
