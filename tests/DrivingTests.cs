@@ -1,6 +1,6 @@
-// Driving the bus (issue 5): the pedals, steering and reverse gear, the controls and their lamps and sounds, fuel
+// Driving the bus: the pedals, steering and reverse gear, the controls and their lamps and sounds, fuel
 // (burning, running out, the refills), pause, the camera views and the trip figures, on the stock bus and on a mod
-// bus; and a mod vehicle's own parts running (issue 3).
+// bus; and a mod vehicle's own parts running.
 using System.Collections.Generic;
 using System.Linq;
 using BusSimulator.CustomEVP;

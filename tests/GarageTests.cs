@@ -1,4 +1,4 @@
-// The garage (issue 9), from the title screen: opening it (and a failed shop load), browsing and choosing a bus
+// The garage, from the title screen: opening it (and a failed shop load), browsing and choosing a bus
 // for the next drive, the tabs, fitting and buying accessories, the livery, the links; the rules these rest on.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Multiplayer (issue 11): convoy and lodger sessions (fee, no money, continue, spawn), disconnect, ghosting,
+// Multiplayer: convoy and lodger sessions (fee, no money, continue, spawn), disconnect, ghosting,
 // ping, the chat preview and the bad-word checks; Photon is a stand-in room with the local player alone.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
-// The route (issue 6): the map's route, driving through the gates of the streamed sections, continuing a
+// The route: the map's route, driving through the gates of the streamed sections, continuing a
 // route, the ad between sections, day / night and rain, the map's new-city button, the streamer's loading
-// screen; and the flares the sections hold (issue 2).
+// screen; and the flares the sections hold.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The start (issue 4): GameController and the title screen, a new free-mode game, the saved session across
+// The start: GameController and the title screen, a new free-mode game, the saved session across
 // a restart of the program (continue, restart), leaving the game; the rules these rest on.
 using BusSimulator.CustomEVP;
 using BusSimulator.Modules;

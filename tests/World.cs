@@ -9,7 +9,6 @@ using Xunit;
 
 public static class World
 {
-    /// <summary>Resets the engine, points saves and storage at new folders, registers everything and loads the first scene.</summary>
     /// <summary>
     /// Resets the engine, points saves and storage at new folders (or the given one), registers everything and
     /// starts the program: with the expansion file in storage (unless told not to), that is on to scene Main.
