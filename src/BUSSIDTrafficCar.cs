@@ -45,7 +45,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	/// One shared 0.2 s wait for every blink coroutine on every car, so a signal spends 0.2 s on
 	/// and 0.2 s off.
 	/// </summary>
-	private static WaitForSeconds waitforseconds = new WaitForSeconds(0.2f);
+	private static WaitForSeconds blinkWait = new WaitForSeconds(0.2f);
 
 	private bool isAside;
 
@@ -249,9 +249,8 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		this.DetectBeamer();
 		if (!this.checkMeetPlayer && this._bussidTrafficAI.Players.Count > 0)
 		{
-			Transform transform = this._bussidTrafficAI.Players[0];
-			bool flag = this.IsOppositeDirection(transform);
-			if (flag && this.DetectPlayer())
+			Transform player = this._bussidTrafficAI.Players[0];
+			if (this.IsOppositeDirection(player) && this.DetectPlayer())
 			{
 				this.checkMeetPlayer = true;
 				// Only one meet-player check runs at a time.
@@ -267,13 +266,13 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		// on a crossing, so the legs swap once per stop and once per start.
 		if (this.Type == BUSSIDTrafficCar.CarType.MOTORCYCLE)
 		{
-			if ((int)this._itsSimpleCar.currentSpeed <= 0f && (float)this.lastSpeed > 0f)
+			if ((int)this._itsSimpleCar.currentSpeed <= 0f && this.lastSpeed > 0f)
 			{
 				this.legOnBttom.SetActive(true);
 				this.legOnTop.SetActive(false);
 				this.lastSpeed = (int)this._itsSimpleCar.currentSpeed;
 			}
-			else if ((int)this._itsSimpleCar.currentSpeed > 0f && (float)this.lastSpeed <= 0f)
+			else if ((int)this._itsSimpleCar.currentSpeed > 0f && this.lastSpeed <= 0f)
 			{
 				this.legOnBttom.SetActive(false);
 				this.legOnTop.SetActive(true);
@@ -454,32 +453,32 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	/// </summary>
 	private bool DetectPlayer()
 	{
-		int num = 0;
-		bool flag = false;
-		Vector3 b = Vector3.zero;
-		while (num < this.DimRayTargets.Length && !flag)
+		int targetIndex = 0;
+		bool found = false;
+		Vector3 direction = Vector3.zero;
+		while (targetIndex < this.DimRayTargets.Length && !found)
 		{
-			Transform transform = this.DimRayTargets[num];
-			b = Vector3.Normalize(transform.position - this.DimRayStartPos.position);
-			RaycastHit[] array = Physics.SphereCastAll(this.DimRayStartPos.position, this.CastRadius, b, this.DetectPlayerFrontDistance, this.PlayerLayer);
-			for (int i = 0; i < array.Length && !flag; i++)
+			Transform target = this.DimRayTargets[targetIndex];
+			direction = Vector3.Normalize(target.position - this.DimRayStartPos.position);
+			RaycastHit[] hits = Physics.SphereCastAll(this.DimRayStartPos.position, this.CastRadius, direction, this.DetectPlayerFrontDistance, this.PlayerLayer);
+			for (int i = 0; i < hits.Length && !found; i++)
 			{
-				if (array[i].transform != null && array[i].transform.tag == "Player")
+				if (hits[i].transform != null && hits[i].transform.tag == "Player")
 				{
-					BUSSIDPlayerFinder component = array[i].transform.GetComponent<BUSSIDPlayerFinder>();
-					if (component != null && (component.laneFound == this.itsNavigation.currentLane || this._bussidTrafficAI.Players.Count > 0) && this.IsOppositeDirection(array[i].transform))
+					BUSSIDPlayerFinder finder = hits[i].transform.GetComponent<BUSSIDPlayerFinder>();
+					if (finder != null && (finder.laneFound == this.itsNavigation.currentLane || this._bussidTrafficAI.Players.Count > 0) && this.IsOppositeDirection(hits[i].transform))
 					{
-						flag = true;
+						found = true;
 					}
 				}
 			}
-			num++;
+			targetIndex++;
 		}
-		if (Application.isEditor && flag)
+		if (Application.isEditor && found)
 		{
-			Debug.DrawRay(this.DimRayStartPos.position, b * this.DetectPlayerFrontDistance, new Color(0f, 0f, 1f));
+			Debug.DrawRay(this.DimRayStartPos.position, direction * this.DetectPlayerFrontDistance, new Color(0f, 0f, 1f));
 		}
-		return flag;
+		return found;
 	}
 
 	internal float GetSpeed()
@@ -509,8 +508,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		else
 		{
-			float num = Vector3.Distance(klaxoningObj.transform.position, base.transform.position);
-			this.firstKlaxonerDistance = num;
+			this.firstKlaxonerDistance = Vector3.Distance(klaxoningObj.transform.position, base.transform.position);
 			this.klaxonerObj = klaxoningObj;
 			this._bussidTrafficAI.SetOffset(this.KlaxonedCarOffset, this.KlaxonedCarTime, delegate()
 			{
@@ -530,7 +528,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		{
 			GameObject gameObject = new GameObject();
 			gameObject.transform.SetParent(this.DimRayStartPos);
-			gameObject.transform.localPosition = new Vector3(1f, 0f, (float)(-(float)(this.RayCount / 2) + i) * this.RayOffset);
+			gameObject.transform.localPosition = new Vector3(1f, 0f, (i - this.RayCount / 2) * this.RayOffset);
 			this.DimRayTargets[i] = gameObject.transform;
 		}
 	}
@@ -599,8 +597,8 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	/// </summary>
 	private bool IsOppositeDirection(Transform otherTransform)
 	{
-		float num = Quaternion.Angle(base.transform.rotation, otherTransform.rotation);
-		return this.MinRotationTolerance > num || num >= this.MaxRotationTolerance;
+		float angle = Quaternion.Angle(base.transform.rotation, otherTransform.rotation);
+		return this.MinRotationTolerance > angle || angle >= this.MaxRotationTolerance;
 	}
 
 	private void OnDrawGizmosSelected()
@@ -689,7 +687,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		{
 			current = !current;
 			this.TurnVehicleLight(light, current);
-			yield return BUSSIDTrafficCar.waitforseconds;
+			yield return BUSSIDTrafficCar.blinkWait;
 		}
 		this.TurnVehicleLight(light, false);
 		yield break;
@@ -768,10 +766,10 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		if (type != BUSSIDTrafficCar.LightType.CityLight && this.flares != null)
 		{
 			// Relies on the enum order matching the flares slots.
-			int num = (int)type;
-			if (this.flares[num] != null)
+			int slot = (int)type;
+			if (this.flares[slot] != null)
 			{
-				this.flares[num].SetActive(on);
+				this.flares[slot].SetActive(on);
 			}
 		}
 	}
@@ -834,10 +832,9 @@ public class BUSSIDTrafficCar : MonoBehaviour
 	/// A light is "on" only when material 0's emission exactly equals its on colour. Head and Siren
 	/// compare with brakeOn because that is the colour they are turned on with.
 	/// </summary>
-	public bool GetLightStatus(BUSSIDTrafficCar.LightType tipe)
+	public bool GetLightStatus(BUSSIDTrafficCar.LightType type)
 	{
-		Color color = Color.black;
-		switch (tipe)
+		switch (type)
 		{
 		default:
 			if (this.brakeLight.materials[0].GetColor("_EmissionColor") == this.brakeOn)
