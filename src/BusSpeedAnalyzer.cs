@@ -44,25 +44,25 @@ public class BusSpeedAnalyzer : MonoBehaviour
 
 	private void AnalyzeSpeed()
 	{
-		float num = this.vController.speed;
+		float speed = this.vController.speed;
 		if (GameController.Instance != null)
 		{
 			// m/s to km/h; e.g. 10 m/s with markup 1.3 gives 46.8.
-			num = num * 3.6f * GameController.Instance.speedMarkup;
+			speed = speed * 3.6f * GameController.Instance.speedMarkup;
 		}
 		else
 		{
-			num = num * 3.6f * 1.3f;
+			speed = speed * 3.6f * 1.3f;
 		}
-		if (num > this.maxSpeed)
+		if (speed > this.maxSpeed)
 		{
-			this.maxSpeed = num;
+			this.maxSpeed = speed;
 		}
 		// Top speed is taken before this. Readings of 1 or less count as 0. Averaging starts at
 		// the first reading above 1, and later stops still count.
-		if (num <= 1f)
+		if (speed <= 1f)
 		{
-			num = 0f;
+			speed = 0f;
 		}
 		else
 		{
@@ -74,7 +74,7 @@ public class BusSpeedAnalyzer : MonoBehaviour
 		}
 		// Running mean over counter samples; e.g. average 40 over 2 samples, then 10, gives
 		// (80+10)/3 = 30.
-		this.averageSpeed = (this.averageSpeed * (float)(this.counter - 1) + num) / (float)this.counter;
+		this.averageSpeed = (this.averageSpeed * (this.counter - 1) + speed) / this.counter;
 		this.counter++;
 	}
 }
