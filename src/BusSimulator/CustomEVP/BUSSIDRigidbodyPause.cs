@@ -64,8 +64,8 @@ namespace BusSimulator.CustomEVP
 				}
 				else
 				{
-					float num = Vector3.Distance(this.prevPosition, base.transform.position);
-					if (num < 10f)
+					float moved = Vector3.Distance(this.prevPosition, base.transform.position);
+					if (moved < 10f)
 					{
 						// Keeps only Time.deltaTime of the move since the last saved pose; e.g.
 						// 0.02 keeps 2%. Jumps of 10 units or more are left alone.
@@ -124,8 +124,8 @@ namespace BusSimulator.CustomEVP
 		{
 			if (this.m_eulerAngles != Vector3.zero)
 			{
-				float num = Mathf.DeltaAngle(this.m_eulerAngles.y, this.m_rigidbody.transform.eulerAngles.y);
-				this.m_velocity = Quaternion.AngleAxis(num, Vector3.up) * this.m_velocity;
+				float yawChange = Mathf.DeltaAngle(this.m_eulerAngles.y, this.m_rigidbody.transform.eulerAngles.y);
+				this.m_velocity = Quaternion.AngleAxis(yawChange, Vector3.up) * this.m_velocity;
 			}
 		}
 
@@ -162,24 +162,24 @@ namespace BusSimulator.CustomEVP
 		/// </summary>
 		public void SetPause(bool on, bool stopOnSpawn = false)
 		{
-			Rigidbody component = base.GetComponent<Rigidbody>();
+			Rigidbody body = base.GetComponent<Rigidbody>();
 			if (!this.m_isPauseWithoutKinematic)
 			{
 				if (on)
 				{
-					if (component != null)
+					if (body != null)
 					{
-						component.interpolation = RigidbodyInterpolation.None;
+						body.interpolation = RigidbodyInterpolation.None;
 					}
 				}
-				else if (component != null)
+				else if (body != null)
 				{
-					component.interpolation = RigidbodyInterpolation.Interpolate;
+					body.interpolation = RigidbodyInterpolation.Interpolate;
 				}
 			}
-			else if (component != null)
+			else if (body != null)
 			{
-				component.interpolation = RigidbodyInterpolation.Interpolate;
+				body.interpolation = RigidbodyInterpolation.Interpolate;
 			}
 			this._stopOnSpawn = stopOnSpawn;
 			this.pause = on;
@@ -192,8 +192,7 @@ namespace BusSimulator.CustomEVP
 
 		public void SetInterpolation(RigidbodyInterpolation interpolation)
 		{
-			Rigidbody component = base.GetComponent<Rigidbody>();
-			component.interpolation = interpolation;
+			base.GetComponent<Rigidbody>().interpolation = interpolation;
 		}
 
 		/// <summary>
