@@ -621,8 +621,8 @@ namespace BusSimulator.Vehicle
 		{
 			if (vAudio != null)
 			{
-				float random = 2f;
-				vAudio.DoEngineStopAudio(random);
+				float fadeTime = 2f;
+				vAudio.DoEngineStopAudio(fadeTime);
 			}
 		}
 

@@ -23,11 +23,11 @@ namespace BusSimulator.Vehicle
         /// <summary>
         /// The HUD event fires only for a controllable machine.
         /// </summary>
-        protected void TriggerHUDChanged(MachineController state)
+        protected void TriggerHUDChanged(MachineController machine)
         {
-            if (state.standardInput.IsControllable)
+            if (machine.standardInput.IsControllable)
             {
-                EventManager.TriggerEvent(new GameplayEvent.HUDChanged(state));
+                EventManager.TriggerEvent(new GameplayEvent.HUDChanged(machine));
             }
         }
 
