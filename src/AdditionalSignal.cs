@@ -18,7 +18,7 @@ public class AdditionalSignal : MonoBehaviour
         {
             // Subscribed here so later signal changes reach this lamp; OnDestroy removes the same
             // handler.
-            trafficCar.OnSignalChanged += changeMe;
+            trafficCar.OnSignalChanged += CopyParentLight;
         }
 
         myRenderer = GetComponent<MeshRenderer>();
@@ -29,11 +29,11 @@ public class AdditionalSignal : MonoBehaviour
         // Runs once in Start to take the parent's current colour before any signal change fires.
         if (trafficCar != null)
         {
-            changeMe();
+            CopyParentLight();
         }
     }
 
-    private void changeMe()
+    private void CopyParentLight()
     {
         // Copies only the first material's emission colour, so a parent with several materials
         // passes on just slot 0.
@@ -51,7 +51,7 @@ public class AdditionalSignal : MonoBehaviour
     {
         if (trafficCar != null)
         {
-            trafficCar.OnSignalChanged -= changeMe;
+            trafficCar.OnSignalChanged -= CopyParentLight;
         }
     }
 }
