@@ -48,9 +48,9 @@ public class VehicleSounds : VehiclePart
 
         // A vehicle without a ColliderVehiclePart leaves vehicleCollider null, and
         // UpdateEngineSound then counts the camera as outside.
-        var vpColider = vehicle.GetComponentInChildren<ColliderVehiclePart>();
-        if (vpColider)
-            vehicleCollider = vpColider.GetComponent<MeshCollider>();
+        var colliderPart = vehicle.GetComponentInChildren<ColliderVehiclePart>();
+        if (colliderPart)
+            vehicleCollider = colliderPart.GetComponent<MeshCollider>();
 
         AssignSoundPrefabsFromNames();
         // Sounds start silent; they are turned on from Update only while the engine is running.
@@ -72,7 +72,7 @@ public class VehicleSounds : VehiclePart
         }
 
         var prefab = VehicleSettings.I.GetEngineSoundPrefabByName(name, false);
-        var prefabGI = VehicleSettings.I.GetEngineSoundPrefabByName(name, true);
+        var interiorPrefab = VehicleSettings.I.GetEngineSoundPrefabByName(name, true);
 
         if (prefab)
         {
@@ -80,9 +80,9 @@ public class VehicleSounds : VehiclePart
             res = resGO.GetComponent<RealisticEngineSound>();
         }
 
-        if (prefabGI)
+        if (interiorPrefab)
         {
-            var resGO = Instantiate(prefabGI, transform);
+            var resGO = Instantiate(interiorPrefab, transform);
             resInt = resGO.GetComponent<RealisticEngineSound>();
         }
     }
@@ -156,8 +156,8 @@ public class VehicleSounds : VehiclePart
                 // Which transmission is read depends on the vehicle's manual flag, not on
                 // VehicleTransmission.automatic.
                 VehicleTransmission trans = (vehicle.IsManualTransmission ?
-                    (VehicleTransmission)vehicle.manualTransmission :
-                    (VehicleTransmission)vehicle.autoTransmission);
+                    vehicle.manualTransmission :
+                    vehicle.autoTransmission);
 
                 currentRES.isShifting = trans.isShifting;
             }
