@@ -75,21 +75,21 @@ public class VehicleEngine : VehiclePart
         }
     }
 
-    public void RegisterArrow(TransformAnimator t, VehiclePart.PartType arrowType)
+    public void RegisterArrow(TransformAnimator animator, VehiclePart.PartType arrowType)
     {
         switch (arrowType)
         {
             case PartType.Arrow_RPM:
                 // Not clamped, so the needle can pass full scale when RPM exceeds maxRPM.
-                t.GetDeltaFunc = () => { return RPM / maxRPM; };
+                animator.GetDeltaFunc = () => { return RPM / maxRPM; };
                 break;
 
             case PartType.Arrow_Speed:
-                t.GetDeltaFunc = () => { return Mathf.Clamp01(speed / maxSpeed); };
+                animator.GetDeltaFunc = () => { return Mathf.Clamp01(speed / maxSpeed); };
                 break;
 
             case PartType.Arrow_Fuel:
-                t.GetDeltaFunc = () => { return 0.5f; };
+                animator.GetDeltaFunc = () => { return 0.5f; };
                 break;
         }
     }
@@ -122,11 +122,11 @@ public class VehicleEngine : VehiclePart
         // at the gear's shift speed, e.g. 20 of 40 km/h gives 700.
         if (transmission.currentGear > -1)
         {
-            VehicleTransmission.Gear cgear = transmission.gears[transmission.currentGear];
+            VehicleTransmission.Gear gear = transmission.gears[transmission.currentGear];
 
-            float t = speed / cgear.shiftNextSpeed;
+            float shiftFraction = speed / gear.shiftNextSpeed;
 
-            RPM = shiftUpRPM * t;
+            RPM = shiftUpRPM * shiftFraction;
         }
     }
 

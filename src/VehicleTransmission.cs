@@ -28,10 +28,10 @@ public class VehicleTransmission : VehiclePart
 
         public Gear() {}
 
-        public Gear(float _ratio, float _maxSpeed)
+        public Gear(float _ratio, float _shiftNextSpeed)
         {
             ratio = _ratio;
-            shiftNextSpeed = _maxSpeed;
+            shiftNextSpeed = _shiftNextSpeed;
         }
     }
 
