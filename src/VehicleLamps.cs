@@ -270,7 +270,7 @@ public class VehicleLamps : VehiclePart
     private void Update()
     {
         // Brake lamps glow at mid level with either headlight mode on, and at full when braking.
-        bool ln = isOn.headlightNear || isOn.headlightFar;
+        bool headlightOn = isOn.headlightNear || isOn.headlightFar;
 
         // габариты горят, когда фары включены или выставлен isOn.dim
         cityLight.SetBlock(vehicle.lights.state != VehicleLights.HeadlightState.Off || isOn.dim ? blockOn : blockOff);
@@ -283,7 +283,7 @@ public class VehicleLamps : VehiclePart
         }
         else
         {
-            brake.SetBlock(ln ? blockMid : blockOff);
+            brake.SetBlock(headlightOn ? blockMid : blockOff);
         }
 
         turnRelayTime -= Time.deltaTime;
@@ -330,15 +330,15 @@ public class VehicleLamps : VehiclePart
 
         // Once steering is brought back below half after going past it, both turn signals are
         // cancelled, as when a wheel self-cancels the indicator.
-        float si = Mathf.Abs(vehicle.controller.steerInput);
+        float steer = Mathf.Abs(vehicle.controller.steerInput);
 
-        if (wasSteerInput >= 0.5f && si < 0.5f)
+        if (wasSteerInput >= 0.5f && steer < 0.5f)
         {
             isOn.leftSignal = false;
             isOn.rightSignal = false;
         }
 
-        wasSteerInput = si;
+        wasSteerInput = steer;
     }
 
     public override bool HideInSceneTree()

@@ -215,7 +215,7 @@ public class VehicleMirrors : MonoBehaviour
 
         Camera c = cam.AddComponent<Camera>();
 
-        c.cullingMask = (int)VehicleSettings.I.cameraCullingMask;
+        c.cullingMask = VehicleSettings.I.cameraCullingMask;
 
         c.fieldOfView = VehicleSettings.I.cameraFOV;
         c.nearClipPlane = VehicleSettings.I.cameraNear;
