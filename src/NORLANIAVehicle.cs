@@ -84,9 +84,9 @@ public class NORLANIAVehicle : EditableEntity
 
 	private static void FillVehicleParts(GameObject go, VehicleData vehicleData)
 	{
-		var gos = go.GetComponentsInChildren<Transform>(true);
-		foreach (var subGo in gos)
-			AssignPartType(subGo.gameObject, vehicleData);
+		var children = go.GetComponentsInChildren<Transform>(true);
+		foreach (var child in children)
+			AssignPartType(child.gameObject, vehicleData);
 	}
 
 	// we'll fill fields in other moment
@@ -131,9 +131,9 @@ public class NORLANIAVehicle : EditableEntity
 	{
 		var parts = new List<VehiclePart>();
 
-		var gos = go.GetComponentsInChildren<Transform>();
-		foreach (var subGo in gos)
-			parts.Add(subGo.gameObject.AddComponent<VehiclePart>());
+		var children = go.GetComponentsInChildren<Transform>();
+		foreach (var child in children)
+			parts.Add(child.gameObject.AddComponent<VehiclePart>());
 
 		foreach (var part in parts)
 		{
@@ -158,8 +158,8 @@ public class NORLANIAVehicle : EditableEntity
 		// Every object under the root takes the root's layer, inactive ones too.
 		var top = transform.root;
 		var allTransforms = top.GetComponentsInChildren<Transform>(true);
-		foreach (var obj in allTransforms)
-			obj.gameObject.layer = top.gameObject.layer;
+		foreach (var child in allTransforms)
+			child.gameObject.layer = top.gameObject.layer;
 
 		var allParts = GetComponentsInChildren<VehiclePart>(true).ToList();
 		foreach (var vp in allParts)
