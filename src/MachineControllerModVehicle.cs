@@ -82,12 +82,12 @@ public class MachineControllerModVehicle : BusSimulator.Vehicle.MachineControlle
 			pause.pause = false;
 		}
 
-		vehicle.engine.isEgnitionOn = true;
+		vehicle.engine.isIgnitionOn = true;
 		StartFuelCalculation();
 	}
 
 	public override void StopEngine()
 	{
-		vehicle.engine.isEgnitionOn = false;
+		vehicle.engine.isIgnitionOn = false;
 	}
 }

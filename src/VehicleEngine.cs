@@ -34,7 +34,7 @@ public class VehicleEngine : VehiclePart
 
     public Vector3 moveDirection;
 
-    public bool isEgnitionOn;
+    public bool isIgnitionOn;
 
     bool _isStarterRunning;
     bool _isEngineRunning;
@@ -50,7 +50,7 @@ public class VehicleEngine : VehiclePart
 
         while (true)
         {
-            if (isEgnitionOn && !_isStarterRunning)
+            if (isIgnitionOn && !_isStarterRunning)
             {
                 _isStarterRunning = true;
                 // Waiting one frame first lets isStarterRunning be seen as true for at least one
@@ -59,11 +59,11 @@ public class VehicleEngine : VehiclePart
                 yield return new WaitForSeconds(VehicleSettings.I.starterRunningTime);
                 _isStarterRunning = false;
             }
-            if (isEgnitionOn)
+            if (isIgnitionOn)
             {
                 _isEngineRunning = true;
 
-                while (isEgnitionOn)
+                while (isIgnitionOn)
                 {
                     yield return null;
                 }

@@ -376,7 +376,7 @@ public class DrivingTests
         Assert.True(v.lights.near.enabled && v.doors.opened && v.wipers.isOn);
         Assert.InRange(Controller.speed, 0f, 1.5f);
         World.Run("key O", "frames 10");
-        Assert.False(v.engine.isEgnitionOn || v.engine.isEngineRunning);
+        Assert.False(v.engine.isIgnitionOn || v.engine.isEngineRunning);
         World.Run("key O", "key B", "frames 200", "key P", "frames 5");
         Assert.True(v.engine.isEngineRunning && Gc.playerBus.GetComponent<BUSSIDRigidbodyPause>().PausedState);
     }
