@@ -174,12 +174,12 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		if (this.Type != BUSSIDTrafficCar.CarType.BUS)
 		{
 			this.flares = new GameObject[5];
-			this.flares[1] = this.headLight.transform.GetChild(0).gameObject;
-			this.flares[2] = this.leftSignal.transform.GetChild(0).gameObject;
-			this.flares[3] = this.rightSignal.transform.GetChild(0).gameObject;
+			this.flares[(int)BUSSIDTrafficCar.LightType.Head] = this.headLight.transform.GetChild(0).gameObject;
+			this.flares[(int)BUSSIDTrafficCar.LightType.LeftSignal] = this.leftSignal.transform.GetChild(0).gameObject;
+			this.flares[(int)BUSSIDTrafficCar.LightType.RightSignal] = this.rightSignal.transform.GetChild(0).gameObject;
 			if (this.sirenLight != null)
 			{
-				this.flares[4] = this.sirenLight.transform.GetChild(0).gameObject;
+				this.flares[(int)BUSSIDTrafficCar.LightType.Siren] = this.sirenLight.transform.GetChild(0).gameObject;
 			}
 		}
 	}
@@ -476,7 +476,7 @@ public class BUSSIDTrafficCar : MonoBehaviour
 		}
 		if (Application.isEditor && found)
 		{
-			Debug.DrawRay(this.DimRayStartPos.position, direction * this.DetectPlayerFrontDistance, new Color(0f, 0f, 1f));
+			Debug.DrawRay(this.DimRayStartPos.position, direction * this.DetectPlayerFrontDistance, Color.blue);
 		}
 		return found;
 	}
