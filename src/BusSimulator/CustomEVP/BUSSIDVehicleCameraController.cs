@@ -82,11 +82,11 @@ namespace BusSimulator.CustomEVP
                 m_cameraModes[i].Initialize(m_transform);
             }
 
-            AdquireTarget();
+            AcquireTarget();
 
             ComputeTargetOffset();
             // The same ordering applies here: m_prevTarget must hold the target as replaced by
-            // AdquireTarget.
+            // AcquireTarget.
             m_prevTarget = target;
 
             m_cameraModes[(int)mode].OnEnable(m_transform, target, m_targetOffset);
@@ -123,8 +123,8 @@ namespace BusSimulator.CustomEVP
         {
             if (target != m_prevTarget)
             {
-                AdquireTarget();
-                // This is assigned after AdquireTarget because that call may swap target to the
+                AcquireTarget();
+                // This is assigned after AcquireTarget because that call may swap target to the
                 // lookAtPoint. Assigning it before would make the next frame see a change and
                 // acquire the target again.
                 m_prevTarget = target;
@@ -237,7 +237,7 @@ namespace BusSimulator.CustomEVP
             }
         }
 
-        private void AdquireTarget()
+        private void AcquireTarget()
         {
             if (target != null)
             {
