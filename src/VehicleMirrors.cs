@@ -210,24 +210,24 @@ public class VehicleMirrors : MonoBehaviour
         // the NORLANIAVehicle component.
         NORLANIAVehicle norlaniaVehicle = transform.root.GetComponent<NORLANIAVehicle>();
 
-        GameObject cam = new GameObject(mirrorSurfaceObject.name + "_mirror");
-        cam.transform.SetParent(norlaniaVehicle.transform, false);
+        GameObject cameraObject = new GameObject(mirrorSurfaceObject.name + "_mirror");
+        cameraObject.transform.SetParent(norlaniaVehicle.transform, false);
 
-        Camera c = cam.AddComponent<Camera>();
+        Camera mirrorCamera = cameraObject.AddComponent<Camera>();
 
-        c.cullingMask = VehicleSettings.I.cameraCullingMask;
+        mirrorCamera.cullingMask = VehicleSettings.I.cameraCullingMask;
 
-        c.fieldOfView = VehicleSettings.I.cameraFOV;
-        c.nearClipPlane = VehicleSettings.I.cameraNear;
-        c.farClipPlane = VehicleSettings.I.cameraFar;
+        mirrorCamera.fieldOfView = VehicleSettings.I.cameraFOV;
+        mirrorCamera.nearClipPlane = VehicleSettings.I.cameraNear;
+        mirrorCamera.farClipPlane = VehicleSettings.I.cameraFar;
         // HDR, MSAA and occlusion culling are turned off to keep these small offscreen renders
         // cheap.
-        c.allowHDR = false;
-        c.allowMSAA = false;
+        mirrorCamera.allowHDR = false;
+        mirrorCamera.allowMSAA = false;
 
-        c.useOcclusionCulling = false;
+        mirrorCamera.useOcclusionCulling = false;
 
-        return c;
+        return mirrorCamera;
     }
 
     private void OnDestroy()

@@ -176,10 +176,10 @@ public class VehicleWipers : VehiclePart
                 rainDropMaterialCopy.SetFloat("_DryForce", dryForce);
 
                 // A random offset each time makes drops land in different places.
-                Vector4 mv = new Vector4(
+                Vector4 shift = new Vector4(
                         Random.value, Random.value, 0, 0);
 
-                rainDropMaterialCopy.SetVector("_RainTexShift", mv);
+                rainDropMaterialCopy.SetVector("_RainTexShift", shift);
 
                 Graphics.Blit(
                     null, VehicleSettings.I.rainDropsBuffer,
