@@ -479,14 +479,14 @@ namespace BusSimulator.Vehicle
 					outofFuelParam.actions.Add(popupGetFuel);
 				}
 
-                string freeString = string.Empty;
+                string priceString = string.Empty;
 
                 if (_gc.gameMode.IsPayFuelExchange())
-                    freeString = "Rp " + string.Format(new CultureInfo("id-ID"),"{0:N0}", Database.GetTransactionData("ExchangeEmptyFuel").Value);
+                    priceString = "Rp " + string.Format(new CultureInfo("id-ID"),"{0:N0}", Database.GetTransactionData("ExchangeEmptyFuel").Value);
                 else
-                    freeString = GameController.Instance.GetLanguage("popup_paymentalt_free");
+                    priceString = GameController.Instance.GetLanguage("popup_paymentalt_free");
 				
-				string popupPayString = GameController.Instance.GetLanguage("popup_paymentalt_money") +"\n(" + freeString + ")";
+				string popupPayString = GameController.Instance.GetLanguage("popup_paymentalt_money") +"\n(" + priceString + ")";
 					PopupAction popupPayForFuel = new PopupAction(popupPayString, () => ExchangeEmptyFuel(), false, false, null, null, false);
 				outofFuelParam.actions.Add(popupPayForFuel);
 
