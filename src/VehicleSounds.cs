@@ -36,8 +36,8 @@ public class VehicleSounds : VehiclePart
     
     // change detector
     ChangedTriggerBool
-        starterIsOnStateChaged  = new ChangedTriggerBool(false),
-        engineIsOnStateChaged   = new ChangedTriggerBool(false);
+        starterIsOnStateChanged  = new ChangedTriggerBool(false),
+        engineIsOnStateChanged   = new ChangedTriggerBool(false);
 
     Bounds vehicleBounds;
     MeshCollider vehicleCollider;
@@ -93,7 +93,7 @@ public class VehicleSounds : VehiclePart
         bool starterIsOn    = vehicle.engine.isStarterRunning;
 
         // starter
-        if (starterIsOnStateChaged.ThisFrame(starterIsOn))
+        if (starterIsOnStateChanged.ThisFrame(starterIsOn))
         {
             Util.DestroyIfNotNull(starterSound);
 
@@ -103,7 +103,7 @@ public class VehicleSounds : VehiclePart
         }
 
         // engine
-        if (engineIsOnStateChaged.ThisFrame(engineIsOn))
+        if (engineIsOnStateChanged.ThisFrame(engineIsOn))
         {
             if (!engineIsOn)
                 DisableEngineSound();
