@@ -36,8 +36,8 @@ public class VehicleSounds : VehiclePart
     
     // change detector
     ChangedTriggerBool
-        starterIsOnStateChaged  = new ChangedTriggerBool(false),
-        engineIsOnStateChaged   = new ChangedTriggerBool(false);
+        starterIsOnStateChanged  = new ChangedTriggerBool(false),
+        engineIsOnStateChanged   = new ChangedTriggerBool(false);
 
     Bounds vehicleBounds;
     MeshCollider vehicleCollider;
@@ -48,9 +48,9 @@ public class VehicleSounds : VehiclePart
 
         // A vehicle without a ColliderVehiclePart leaves vehicleCollider null, and
         // UpdateEngineSound then counts the camera as outside.
-        var vpColider = vehicle.GetComponentInChildren<ColliderVehiclePart>();
-        if (vpColider)
-            vehicleCollider = vpColider.GetComponent<MeshCollider>();
+        var colliderPart = vehicle.GetComponentInChildren<ColliderVehiclePart>();
+        if (colliderPart)
+            vehicleCollider = colliderPart.GetComponent<MeshCollider>();
 
         AssignSoundPrefabsFromNames();
         // Sounds start silent; they are turned on from Update only while the engine is running.
@@ -72,7 +72,7 @@ public class VehicleSounds : VehiclePart
         }
 
         var prefab = VehicleSettings.I.GetEngineSoundPrefabByName(name, false);
-        var prefabGI = VehicleSettings.I.GetEngineSoundPrefabByName(name, true);
+        var interiorPrefab = VehicleSettings.I.GetEngineSoundPrefabByName(name, true);
 
         if (prefab)
         {
@@ -80,9 +80,9 @@ public class VehicleSounds : VehiclePart
             res = resGO.GetComponent<RealisticEngineSound>();
         }
 
-        if (prefabGI)
+        if (interiorPrefab)
         {
-            var resGO = Instantiate(prefabGI, transform);
+            var resGO = Instantiate(interiorPrefab, transform);
             resInt = resGO.GetComponent<RealisticEngineSound>();
         }
     }
@@ -93,7 +93,7 @@ public class VehicleSounds : VehiclePart
         bool starterIsOn    = vehicle.engine.isStarterRunning;
 
         // starter
-        if (starterIsOnStateChaged.ThisFrame(starterIsOn))
+        if (starterIsOnStateChanged.ThisFrame(starterIsOn))
         {
             Util.DestroyIfNotNull(starterSound);
 
@@ -103,7 +103,7 @@ public class VehicleSounds : VehiclePart
         }
 
         // engine
-        if (engineIsOnStateChaged.ThisFrame(engineIsOn))
+        if (engineIsOnStateChanged.ThisFrame(engineIsOn))
         {
             if (!engineIsOn)
                 DisableEngineSound();
@@ -156,8 +156,8 @@ public class VehicleSounds : VehiclePart
                 // Which transmission is read depends on the vehicle's manual flag, not on
                 // VehicleTransmission.automatic.
                 VehicleTransmission trans = (vehicle.IsManualTransmission ?
-                    (VehicleTransmission)vehicle.manualTransmission :
-                    (VehicleTransmission)vehicle.autoTransmission);
+                    vehicle.manualTransmission :
+                    vehicle.autoTransmission);
 
                 currentRES.isShifting = trans.isShifting;
             }
