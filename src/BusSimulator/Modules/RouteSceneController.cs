@@ -507,7 +507,7 @@ namespace BusSimulator.Modules
 
         private Coroutine SetupActiveSceneRoutine;
         int mapLoadingCounter = 0;
-        private void SetupActiveScene(Scene sceneName, LoadSceneMode mode)
+        private void SetupActiveScene(Scene scene, LoadSceneMode mode)
         {
             // Only one setup coroutine runs at a time. A newer scene load stops the previous one.
             if (SetupActiveSceneRoutine != null)
@@ -515,11 +515,11 @@ namespace BusSimulator.Modules
                 StopCoroutine(SetupActiveSceneRoutine);
             }
 
-            SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(sceneName, mode));
+            SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(scene, mode));
             _gc.greedyManager.SetupNativeObjectForAdmob();
         }
 
-        private IEnumerator IESetupActiveScene(Scene sceneName, LoadSceneMode mode)
+        private IEnumerator IESetupActiveScene(Scene scene, LoadSceneMode mode)
         {
             SceneManager.sceneLoaded -= SetupActiveScene;
 
@@ -646,7 +646,7 @@ namespace BusSimulator.Modules
             _gc.isPlayerInCounty = _currentSceneData.sceneType == RouteSceneData.SceneType.GENERAL ? true : false;
             isPrevious = false;
 
-            EventManager.TriggerEvent(new GameplayEvent.SceneLoaded(sceneName.name));
+            EventManager.TriggerEvent(new GameplayEvent.SceneLoaded(scene.name));
 
             //Do the async stuff here
             if (_gc.gameMode == GameMode.MULTIPLAYER_MODE)
@@ -709,7 +709,7 @@ namespace BusSimulator.Modules
                 gate.portal = to.portal;
 
                 //scale width
-                float widthtoDivider = to.roadWidth / from.roadWidth;
+                float widthScale = to.roadWidth / from.roadWidth;
                 //deadzone multiplier
                 float deadZoneMultiplier = to.deadZone / to.roadWidth;
 
@@ -718,15 +718,15 @@ namespace BusSimulator.Modules
                 // Turns the offset by the heading difference between the two gates. Example: from
                 // y=90 and to y=180 gives 90 degrees about the up axis.
                 float originalAngle = Mathf.DeltaAngle(from.activeEulerAngles.y, to.activeEulerAngles.y);
-                Quaternion r = Quaternion.AngleAxis(originalAngle, Vector3.up);
-                Vector3 t = r * offset;
-                Vector3 scaled = t * widthtoDivider;
+                Quaternion turn = Quaternion.AngleAxis(originalAngle, Vector3.up);
+                Vector3 turned = turn * offset;
+                Vector3 scaled = turned * widthScale;
 
                 // The scaled offset is widened again by the dead-zone ratio. For the numbers
                 // above, that is a factor of 1.2, for a total of 2.4 times the original offset.
-                Vector3 method2 = scaled + deadZoneMultiplier * scaled;
+                Vector3 widened = scaled + deadZoneMultiplier * scaled;
 
-                gate.position = to.position + method2;
+                gate.position = to.position + widened;
                 // Height always comes from the destination gate, so a height difference between
                 // sections never carries over.
                 gate.position.y = to.position.y;
