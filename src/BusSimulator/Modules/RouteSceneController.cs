@@ -319,7 +319,7 @@ namespace BusSimulator.Modules
             else
             {
                 StopGameplayOnSwitchScene();
-                AskAndDisplayAdd(indexToUnload);
+                AskAndDisplayAd(indexToUnload);
                 loadingListener.FullScreenBar = inBetweenLoadingBar;
                 loadingListener.FullScreenLoading = inBetweenLoadingScreen;
             }
@@ -330,20 +330,19 @@ namespace BusSimulator.Modules
         /// been counted yet or the ad setting allows one at this count. ChangeScene increments the
         /// count before a gate-driven load.
         /// </summary>
-        private void AskAndDisplayAdd(int indexToUnload)
+        private void AskAndDisplayAd(int indexToUnload)
         {
             bool isConnected = Application.internetReachability != NetworkReachability.NotReachable;
             bool isNotInMulti = _gc.gameMode != GameMode.MULTIPLAYER_MODE;
-            bool isFirstAdd = mapLoadingCounter == 0 || TapdaqController.ShouldShowAd(_gc.database.adSetting.inGameMapLoadMode, mapLoadingCounter);
+            bool adDue = mapLoadingCounter == 0 || TapdaqController.ShouldShowAd(_gc.database.adSetting.inGameMapLoadMode, mapLoadingCounter);
 
-            bool requireAdd = isConnected && isNotInMulti && isFirstAdd;
-            if (requireAdd)
+            if (isConnected && isNotInMulti && adDue)
             {
                 // The fade and load wait for the popup's callback, so nothing unloads until it is
                 // answered.
                 Popups.SimplePopup(PopupMode.Notification, "popup_add_between_scenes_title", "popup_add_between_scenes_text", () =>
                 {
-                    DisplayAdd();
+                    DisplayAd();
                     SetupFadeIn(indexToUnload);
                 });
             }
@@ -353,7 +352,7 @@ namespace BusSimulator.Modules
             }
         }
 
-        void DisplayAdd()
+        void DisplayAd()
         {
             TapdaqController.ShowAd(TDAdType.VIDEO, string.Empty);
         }
