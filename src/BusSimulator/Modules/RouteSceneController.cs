@@ -1032,12 +1032,10 @@ namespace BusSimulator.Modules
         //---------------LICENSE PLATE START---------------
         private string GetCurrentCityLabel()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.Label;
+                return track.Label;
             }
             else
             {
@@ -1047,10 +1045,8 @@ namespace BusSimulator.Modules
 
         private string GetCurrentTrackLabel()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            return _current.Label;
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            return track.Label;
         }
 
         /// <summary>
@@ -1061,10 +1057,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1075,10 +1071,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1087,12 +1083,10 @@ namespace BusSimulator.Modules
 
         private string GetCurrentCityName()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.Name;
+                return track.Name;
             }
             else
             {
@@ -1105,12 +1099,10 @@ namespace BusSimulator.Modules
         /// </summary>
         private AreaType GetCurrentAreaType()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.AreaType;
+                return track.AreaType;
             }
             else
             {
@@ -1122,10 +1114,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Name;
+                    return track.Name;
                 }
             }
 
@@ -1136,10 +1128,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Name;
+                    return track.Name;
                 }
             }
 
@@ -1154,8 +1146,8 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
                     return Mathf.Abs(i - _activeTrackIndex);
                 }
@@ -1168,8 +1160,8 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
                     return Mathf.Abs(_activeTrackIndex - i);
                 }
@@ -1182,10 +1174,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (_current.AreaType == AreaType.TOLL)
+                MapTrack track = _currentTracks[i];
+                if (track.AreaType == AreaType.TOLL)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1196,10 +1188,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (_current.AreaType == AreaType.TOLL)
+                MapTrack track = _currentTracks[i];
+                if (track.AreaType == AreaType.TOLL)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1208,8 +1200,8 @@ namespace BusSimulator.Modules
 
         private string GetCurrentStationLabel()
         {
-            MapTrack _current = _currentTracks[_activeTrackIndex];
-            return _current.StationName;
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            return track.StationName;
         }
 
         private void SetupLicensePlates()
