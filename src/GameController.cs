@@ -227,9 +227,9 @@ public class GameController : MonoBehaviour
         {
             checkState = false;
             string oldGameState = string.Empty;
-            foreach(var item in GameState._olds)
+            foreach(var state in GameState._olds)
             {
-                oldGameState += item.GetType().Name + "-";
+                oldGameState += state.GetType().Name + "-";
             }
 
             Debug.Log("GameState:" + oldGameState);
@@ -422,8 +422,8 @@ public class GameController : MonoBehaviour
             //Passenger controller
             if (gameMode == GameMode.CAREER_MODE)
             {
-                GameObject psgManager = new GameObject("PassengerController");
-                passengerController = psgManager.AddComponent<PassengerController>();
+                GameObject controllerObject = new GameObject("PassengerController");
+                passengerController = controllerObject.AddComponent<PassengerController>();
                 passengerController.Init(playerBus);
             }
 
@@ -454,11 +454,11 @@ public class GameController : MonoBehaviour
             playerBus.transform.localPosition = Vector3.zero;
             playerBus.transform.localRotation = Quaternion.identity;
 
-            BoxCollider boxC = playerBus.GetComponentInChildren<GreedyNativeTrigger>().gameObject.GetComponent<BoxCollider>();
+            BoxCollider triggerBox = playerBus.GetComponentInChildren<GreedyNativeTrigger>().gameObject.GetComponent<BoxCollider>();
 
             // The ad trigger box takes its width and depth from the configured radius, and its
             // height is fixed at 3.
-            boxC.size = new Vector3((float)database.adSetting.greedygame.radius, 3, (float)database.adSetting.greedygame.radius);
+            triggerBox.size = new Vector3(database.adSetting.greedygame.radius, 3, database.adSetting.greedygame.radius);
 
             NetworkCar networkCar = null;
             // The bus is attached only if a network car is already registered under the local
@@ -492,9 +492,9 @@ public class GameController : MonoBehaviour
             GreedyNativeTrigger greedyTrigger = playerBus.GetComponentInChildren<GreedyNativeTrigger>();
             if (greedyTrigger)
             {
-                BoxCollider boxC = greedyTrigger.gameObject.GetComponent<BoxCollider>();
+                BoxCollider triggerBox = greedyTrigger.gameObject.GetComponent<BoxCollider>();
 
-                boxC.size = new Vector3((float)database.adSetting.greedygame.radius, 3, (float)database.adSetting.greedygame.radius);
+                triggerBox.size = new Vector3(database.adSetting.greedygame.radius, 3, database.adSetting.greedygame.radius);
             }
 
             sceneController.OnPlayerLoaded.Invoke();
@@ -502,16 +502,16 @@ public class GameController : MonoBehaviour
             todController.rainManager.OnPlayerLoaded.Invoke();
 
             //destroy network car component to prevent mirror
-            NetworkCar networkC = playerBus.GetComponent<NetworkCar>();
-            PhotonView pv = playerBus.GetComponent<PhotonView>();
-            Destroy(networkC);
-            Destroy(pv);
+            NetworkCar networkCar = playerBus.GetComponent<NetworkCar>();
+            PhotonView photonView = playerBus.GetComponent<PhotonView>();
+            Destroy(networkCar);
+            Destroy(photonView);
 
-            VehicleAccessoryController myAcc = playerBus.GetComponentInChildren<VehicleAccessoryController>();
+            VehicleAccessoryController accessories = playerBus.GetComponentInChildren<VehicleAccessoryController>();
 
-            if (myAcc != null)
+            if (accessories != null)
             {
-                myAcc.SetBusAccessories();
+                accessories.SetBusAccessories();
             }
         }
 
@@ -563,27 +563,27 @@ public class GameController : MonoBehaviour
             language.Clear();
         }
 
-        TextAsset t = Resources.Load("Lang/" + lang) as TextAsset;
-        string t_text = string.Empty;
+        TextAsset langAsset = Resources.Load("Lang/" + lang) as TextAsset;
+        string text = string.Empty;
 
-        if (t == null)
+        if (langAsset == null)
         {
-            t = Resources.Load("Lang/" + SystemLanguage.English) as TextAsset;
+            langAsset = Resources.Load("Lang/" + SystemLanguage.English) as TextAsset;
         }
-        t_text = t.text;
+        text = langAsset.text;
 
         // Handles both CRLF and LF line endings. Empty lines contain no "=" and are skipped.
-        string[] t_split = t_text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        string[] lines = text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
-        for (int i = 0; i < t_split.Length; i++)
+        for (int i = 0; i < lines.Length; i++)
         {
-            if (t_split[i].IndexOf("=") >= 0 && !t_split[i].StartsWith("#"))
+            if (lines[i].IndexOf("=") >= 0 && !lines[i].StartsWith("#"))
             {
-                string key = t_split[i].Substring(0, t_split[i].IndexOf("="));
+                string key = lines[i].Substring(0, lines[i].IndexOf("="));
                 // The line is split at the first "=", so the value may itself contain "=". An
                 // escaped "\n" becomes a real newline. For example, a="x=y" gives key "a" and
                 // value "x=y".
-                string value = t_split[i].Substring(t_split[i].IndexOf("=") + 1, t_split[i].Length - t_split[i].IndexOf("=") - 1).Replace("\\n", Environment.NewLine);
+                string value = lines[i].Substring(lines[i].IndexOf("=") + 1, lines[i].Length - lines[i].IndexOf("=") - 1).Replace("\\n", Environment.NewLine);
                 if (language.ContainsKey(key) == false)
                 {
                     language.Add(key, value);
