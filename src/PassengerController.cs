@@ -64,31 +64,31 @@ public class PassengerController : MonoBehaviour
 
 	void LoadSavedPassengers()
 	{
-		List<JsonDatabase.PassengerState> passState = _gc.gameMode.LastPassengerData.passengerStates;
-		for(int i = 0; i < passState.Count; i++)
+		List<JsonDatabase.PassengerState> savedPassengers = _gc.gameMode.LastPassengerData.passengerStates;
+		for(int i = 0; i < savedPassengers.Count; i++)
 		{
-			GameObject _psg = Instantiate(Resources.Load("Passenger/" + passState[i].passengerName)) as GameObject;
-			PassengerAI _passAI = _psg.GetComponent<PassengerAI>();
-			_passAI.SourceCity = passState[i].sourceCity;
-			_passAI.DestinationCity = passState[i].destinationCity;
-			_passAI.passController = this;
-			_psg.name = passState[i].passengerName;
-			_psg.SetActive(false);
-			_psg.transform.SetParent(containers[_passAI.DestinationCity].transform);
-			passengerOnBus.Add(_passAI);
-			tripInfo.RecordPassengerData(_passAI);
+			GameObject passenger = Instantiate(Resources.Load("Passenger/" + savedPassengers[i].passengerName)) as GameObject;
+			PassengerAI passengerAI = passenger.GetComponent<PassengerAI>();
+			passengerAI.SourceCity = savedPassengers[i].sourceCity;
+			passengerAI.DestinationCity = savedPassengers[i].destinationCity;
+			passengerAI.passController = this;
+			passenger.name = savedPassengers[i].passengerName;
+			passenger.SetActive(false);
+			passenger.transform.SetParent(containers[passengerAI.DestinationCity].transform);
+			passengerOnBus.Add(passengerAI);
+			tripInfo.RecordPassengerData(passengerAI);
 		}
 	}
 
 	void LoadPassengerSpawnersState()
 	{
-		List<JsonDatabase.PassengerSpawnerState> pss = _gc.gameMode.LastPassengerData.passengerSpawnerStates;
-		for(int i = 0; i < pss.Count; i++)
+		List<JsonDatabase.PassengerSpawnerState> spawnerStates = _gc.gameMode.LastPassengerData.passengerSpawnerStates;
+		for(int i = 0; i < spawnerStates.Count; i++)
 		{
-			JsonDatabase.PassengerSpawnerState _state = pss[i];
+			JsonDatabase.PassengerSpawnerState spawnerState = spawnerStates[i];
 			// Dictionary.Add throws on a duplicate trackID. The same applies to duplicate city
 			// keys in LoadDroppedPassengers and CreatePassengerContainer.
-			passengerSpawnerState.Add(_state.trackID, _state.spawnerInfo);
+			passengerSpawnerState.Add(spawnerState.trackID, spawnerState.spawnerInfo);
 		}
 	}
 
@@ -140,11 +140,11 @@ public class PassengerController : MonoBehaviour
 	public void Init(GameObject targetBus)
 	{
 		this.targetBus = targetBus;
-		BUSSIDVehicleVisualEffects bSIDVehicleVisualEffects = targetBus.GetComponent<BUSSIDVehicleVisualEffects>();
-		frontBusDoor = bSIDVehicleVisualEffects.frontDoorPoint;
-		frontBusStairs = bSIDVehicleVisualEffects.frontStairPoint;
-		rearBusDoor = bSIDVehicleVisualEffects.rearDoorPoint;
-		rearBusStairs = bSIDVehicleVisualEffects.rearStairsPoint;
+		BUSSIDVehicleVisualEffects effects = targetBus.GetComponent<BUSSIDVehicleVisualEffects>();
+		frontBusDoor = effects.frontDoorPoint;
+		frontBusStairs = effects.frontStairPoint;
+		rearBusDoor = effects.rearDoorPoint;
+		rearBusStairs = effects.rearStairsPoint;
 		_machine = targetBus.GetComponent<MachineController>();
 		_vehicleCon = targetBus.GetComponent<EVP.VehicleController>();
 	}
@@ -164,15 +164,15 @@ public class PassengerController : MonoBehaviour
 
 	void UpdateSpawnerState(string trackID, PassengerSpawner spawner, PassengerAI passenger)
 	{
-		if(passengerSpawnerState.TryGetValue(trackID, out List<PassengerSpawnerInfo> value)) // the key is exists
+		if(passengerSpawnerState.TryGetValue(trackID, out List<PassengerSpawnerInfo> spawnerInfos)) // the key is exists
 		{
-			for(int i = 0; i < value.Count; i++)
+			for(int i = 0; i < spawnerInfos.Count; i++)
 			{
-				if(value[i].name == spawner.name)
+				if(spawnerInfos[i].name == spawner.name)
 				{
 					// Removes one occurrence of the destination, from the first spawner entry with
 					// a matching name.
-					value[i].passengerDestinations.Remove(passenger.DestinationCity);
+					spawnerInfos[i].passengerDestinations.Remove(passenger.DestinationCity);
 					break;
 				}
 			}
@@ -389,8 +389,8 @@ public class PassengerController : MonoBehaviour
 		// threshold is negative, so all 6 are dequeued. Each call handles at most one passenger.
 		if (dropOffQueue.Count > totalPassengerToDrop - maximumPassengerDroppedAnim && dropOffQueue.Count > 0)
 		{
-			PassengerAI psg = dropOffQueue.Dequeue();
-			psg.PrepareToLeaveBus(dropOffQueue.Count);
+			PassengerAI passenger = dropOffQueue.Dequeue();
+			passenger.PrepareToLeaveBus(dropOffQueue.Count);
 		}
 		else
 		{
@@ -413,7 +413,7 @@ public class PassengerController : MonoBehaviour
 		{
 			// Accepting pays without the bonus and restores control. The ad option leads to
 			// OnVideoRewarded instead. The cast throws if gameMode is not CareerMode.
-			EventManager.TriggerEvent<UIEvent.ShowIncomePopupUI>(new UIEvent.ShowIncomePopupUI(_gc.sceneController.CurrentScene.StationName, totalPassengerToDrop, totalFare, () => {bonusTaken = false; string _careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken; ReceivePayment(tripRecords, bonusTaken, _careerToken); ReturnToNormalState(); }, WatchRewardedAd));
+			EventManager.TriggerEvent<UIEvent.ShowIncomePopupUI>(new UIEvent.ShowIncomePopupUI(_gc.sceneController.CurrentScene.StationName, totalPassengerToDrop, totalFare, () => {bonusTaken = false; string careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken; ReceivePayment(tripRecords, bonusTaken, careerToken); ReturnToNormalState(); }, WatchRewardedAd));
 		}
 	}
 
@@ -438,18 +438,18 @@ public class PassengerController : MonoBehaviour
 			station = Database.GetCity(cities[i]).station;
 			name = Database.GetCity(cities[i]).name;
 			string info = string.Empty;
-			int psgRecv = 0;
-			int totalPsgRecv = 0;
+			int passengerCount = 0;
+			int income = 0;
 			if (passengerDroppedInfo.TryGetValue(cities[i], out info))
 			{
 				// Parses the "passengers|fare" string written in ReceivePayment. int.Parse throws
 				// if an entry is malformed.
 				string[] data = info.Split('|');
-				psgRecv = int.Parse(data[0]);
-				totalPsgRecv = int.Parse(data[1]);
+				passengerCount = int.Parse(data[0]);
+				income = int.Parse(data[1]);
 			}
 
-			stats.Add(new CareerStatistics(station, name, psgRecv, totalPsgRecv));
+			stats.Add(new CareerStatistics(station, name, passengerCount, income));
 		}
 
 		EventManager.TriggerEvent<UIEvent.ShowCareerCompletePopupUI>(new UIEvent.ShowCareerCompletePopupUI(stats));
@@ -466,8 +466,8 @@ public class PassengerController : MonoBehaviour
 
 	void RetryReceivePayment()
 	{
-		string _careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken;
-		ReceivePayment(tripRecords, bonusTaken, _careerToken);
+		string careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken;
+		ReceivePayment(tripRecords, bonusTaken, careerToken);
 	}
 
 	void ReceivePayment(Dictionary<TripDetail, int> tripRecords, bool bonusTaken, string careerToken)
@@ -546,16 +546,16 @@ public class PassengerController : MonoBehaviour
     {
 		for (int i = 0; i < passengerNumber; i++)
         {
-			GameObject _psg = Instantiate(Resources.Load("Passenger/psg_pljr1")) as GameObject;
-			PassengerAI _passAI = _psg.GetComponent<PassengerAI>();
-			_passAI.SourceCity = sourceCity;
-			_passAI.DestinationCity = destinationCity;
-			_passAI.passController = this;
-			_psg.name = "psg_pljr1";
-			_psg.SetActive(false);
-			_psg.transform.SetParent(containers[_passAI.DestinationCity].transform);
-			passengerOnBus.Add(_passAI);
-			tripInfo.RecordPassengerData(_passAI);
+			GameObject passenger = Instantiate(Resources.Load("Passenger/psg_pljr1")) as GameObject;
+			PassengerAI passengerAI = passenger.GetComponent<PassengerAI>();
+			passengerAI.SourceCity = sourceCity;
+			passengerAI.DestinationCity = destinationCity;
+			passengerAI.passController = this;
+			passenger.name = "psg_pljr1";
+			passenger.SetActive(false);
+			passenger.transform.SetParent(containers[passengerAI.DestinationCity].transform);
+			passengerOnBus.Add(passengerAI);
+			tripInfo.RecordPassengerData(passengerAI);
 		}
 	}
 
@@ -699,8 +699,8 @@ public class PassengerController : MonoBehaviour
 		TapdaqController.OnRewarded -= OnVideoRewarded;
 		RemoveTapdaqDelegates();
 		bonusTaken = true;
-		string _careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken;
-		ReceivePayment(tripRecords, bonusTaken, _careerToken);
+		string careerToken = ((CareerMode)_gc.gameMode).LastPassengerData.careerToken;
+		ReceivePayment(tripRecords, bonusTaken, careerToken);
 		EventManager.TriggerEvent<UIEvent.ShowIncomePopupUI>(new UIEvent.ShowIncomePopupUI(false));
 	}
 }
