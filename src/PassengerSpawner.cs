@@ -138,13 +138,13 @@ public class PassengerSpawner : MonoBehaviour
     /// </summary>
     private string GetDestinationCity(string srcCity)
     {
-        JsonDatabase.PassengerDestination[] sceneData = GameController.Instance.gameMode.LastPassengerData.passengerDestination;
-        for (int i = 0; i < sceneData.Length; i++)
+        JsonDatabase.PassengerDestination[] destinations = GameController.Instance.gameMode.LastPassengerData.passengerDestination;
+        for (int i = 0; i < destinations.Length; i++)
         {
-            if (sceneData[i].source == srcCity && sceneData[i].currentAmount > 0)
+            if (destinations[i].source == srcCity && destinations[i].currentAmount > 0)
             {
-                sceneData[i].currentAmount--;
-                return sceneData[i].destination;
+                destinations[i].currentAmount--;
+                return destinations[i].destination;
             }
         }
         return null;
@@ -158,20 +158,20 @@ public class PassengerSpawner : MonoBehaviour
 
         // Halving gives the local point center + r * size / 2, which lies inside the box. For
         // example, center.x 1, size.x 4 and r 0.5 give (2 + 2) * 0.5 = 2.
-        float xRand = transform.TransformPoint(spawnPos * 0.5f).x;
+        float x = transform.TransformPoint(spawnPos * 0.5f).x;
         // Passengers stand at the floor of the collider's world bounds.
-        float yRand = bounds.bounds.min.y;
-        float zRand = transform.TransformPoint(spawnPos * 0.5f).z;
+        float y = bounds.bounds.min.y;
+        float z = transform.TransformPoint(spawnPos * 0.5f).z;
 
-        Vector3 randomVec = new Vector3(xRand, yRand, zRand);
+        Vector3 point = new Vector3(x, y, z);
 
         // Draws a fresh random point until none of detectLayers lies within minDistPassengers; in an
         // area too crowded for that, the point of the 100th redraw is taken.
-        Collider[] passengerCollider = Physics.OverlapSphere(randomVec, minDistPassengers, detectLayers);
-        if (passengerCollider.Length > 0 && tries < 100)
+        Collider[] nearby = Physics.OverlapSphere(point, minDistPassengers, detectLayers);
+        if (nearby.Length > 0 && tries < 100)
             return GetSpawnPosition(prevPos, tries + 1);
 
-        return randomVec;
+        return point;
     }
 
     /// <summary>
