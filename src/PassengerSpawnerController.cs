@@ -140,13 +140,13 @@ public class PassengerSpawnerController : MonoBehaviour
         }
 
         // Counts every kept track except the source itself.
-        int passengerPerTrack = playerTracks.Count - 1;
+        int destinationCount = playerTracks.Count - 1;
 
         //Evenly divides passsenger into corresponding cities
         int totalPassengerFromCurrentCity = GetTotalPassengerFrom(srcCity);
 
         // Rounds up. For example, 10 passengers over 3 tracks gives ceil(3.33) = 4 per city.
-        int passengerPerCity =  Mathf.CeilToInt((float) totalPassengerFromCurrentCity / (float)passengerPerTrack);
+        int passengerPerCity =  Mathf.CeilToInt((float) totalPassengerFromCurrentCity / destinationCount);
 
         List<PassengerSpawnerInfo> passengerSpawnerState = null;
         string key = string.Concat(curIndex, GameController.Instance.sceneController.CurrentScene.Name);
@@ -189,12 +189,12 @@ public class PassengerSpawnerController : MonoBehaviour
     private int GetTotalPassengerFrom(string city)
     {
         int total = 0;
-        JsonDatabase.PassengerDestination[] sceneData = GameController.Instance.gameMode.LastPassengerData.passengerDestination;
-        for (int i = 0; i < sceneData.Length; i++)
+        JsonDatabase.PassengerDestination[] destinations = GameController.Instance.gameMode.LastPassengerData.passengerDestination;
+        for (int i = 0; i < destinations.Length; i++)
         {
-            if (sceneData[i].source == city)
+            if (destinations[i].source == city)
             {
-                total += sceneData[i].amount;
+                total += destinations[i].amount;
             }
         }
 
@@ -221,8 +221,8 @@ public class PassengerSpawnerController : MonoBehaviour
             return;
 
         // Sets how many street spawners are requested. For example, 7 passengers / 2 gives 4.
-        int minPassengerGroup = Mathf.CeilToInt((float)passengerPerTrack / (float)minPassengerSpawned);
-        PassengerSpawner[] passengerSpawners = ChooseSet(minPassengerGroup);
+        int spawnerCount = Mathf.CeilToInt((float)passengerPerTrack / minPassengerSpawned);
+        PassengerSpawner[] passengerSpawners = ChooseSet(spawnerCount);
 
         int totalPassenger = passengerPerTrack;
         if (stationSpawner != null)
@@ -265,7 +265,7 @@ public class PassengerSpawnerController : MonoBehaviour
 
         for (int len = streetSpawners.Count; len > 0; len--)
         {
-            float probability = (float)toBeChosen / (float)len;
+            float probability = (float)toBeChosen / len;
             if (Random.value <= probability)
             {
                 toBeChosen--;
