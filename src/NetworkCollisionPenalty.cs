@@ -9,7 +9,7 @@ public class NetworkCollisionPenalty : MonoBehaviour
 {
     private Rigidbody m_rigidBody;
 
-    private float lastCollisionCount;
+    private float collisionTime;
     private const float MAX_COLLISION_TIME = 5f;
 
     private float penaltyTime;
@@ -91,14 +91,14 @@ public class NetworkCollisionPenalty : MonoBehaviour
 
         // Accumulates about one frame time per physics contact callback. Once past 5 seconds it
         // re-applies the penalty on each further call.
-        if (lastCollisionCount > MAX_COLLISION_TIME)
+        if (collisionTime > MAX_COLLISION_TIME)
         {
             ReinstateUntouchables();
             isPenaltied = true;
         }
         else
         {
-            lastCollisionCount += Time.deltaTime;
+            collisionTime += Time.deltaTime;
         }
     }
 
@@ -110,7 +110,7 @@ public class NetworkCollisionPenalty : MonoBehaviour
 
         // Resetting the accumulated contact time means a fresh 5 seconds of contact is needed
         // before the next penalty.
-        lastCollisionCount = 0f;
+        collisionTime = 0f;
         m_rigidBody.isKinematic = false;
     }
 
