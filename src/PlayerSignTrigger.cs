@@ -22,10 +22,10 @@ public class PlayerSignTrigger : MonoBehaviour
         // Searching parents means a hit on any child collider reports the owning car, so a car
         // with several colliders can fire once per collider. Colliders with no car above them are
         // ignored.
-        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
-        if (bUSSIDTrafficCar != null && OnCarTriggerEnter != null)
+        BUSSIDTrafficCar car = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (car != null && OnCarTriggerEnter != null)
         {
-            OnCarTriggerEnter(bUSSIDTrafficCar);
+            OnCarTriggerEnter(car);
         }
     }
 
@@ -34,19 +34,19 @@ public class PlayerSignTrigger : MonoBehaviour
     /// </summary>
     public void OnTriggerStay(Collider other)
     {
-        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
-        if (bUSSIDTrafficCar != null && OnCarTriggerStay != null)
+        BUSSIDTrafficCar car = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (car != null && OnCarTriggerStay != null)
         {
-            OnCarTriggerStay(bUSSIDTrafficCar);
+            OnCarTriggerStay(car);
         }
     }
 
     public void OnTriggerExit(Collider other)
     {
-        BUSSIDTrafficCar bUSSIDTrafficCar = other.GetComponentInParent<BUSSIDTrafficCar>();
-        if (bUSSIDTrafficCar != null && OnCarTriggerExit != null)
+        BUSSIDTrafficCar car = other.GetComponentInParent<BUSSIDTrafficCar>();
+        if (car != null && OnCarTriggerExit != null)
         {
-            OnCarTriggerExit(bUSSIDTrafficCar);
+            OnCarTriggerExit(car);
         }
     }
 
