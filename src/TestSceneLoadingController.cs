@@ -22,9 +22,9 @@ public class TestSceneLoadingController : MonoBehaviour
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        SceneName.text = arg0.name;
+        SceneName.text = scene.name;
     }
 
     // Update is called once per frame
