@@ -683,24 +683,24 @@ public class GameController : MonoBehaviour
     /// </summary>
     public static List<string> GetAllBuses(HashSet<string> purchasedBusList = null)
     {
-        var busDbList = Database.GetAllBus();
+        var buses = Database.GetAllBus();
 
-        List<string> list = null;
+        List<string> busIds = null;
         
         if (purchasedBusList != null)
         {
-            list = busDbList.Where((Bus db) => purchasedBusList.Contains(db.id)).Select((Bus db) => db.id).ToList();
+            busIds = buses.Where((Bus bus) => purchasedBusList.Contains(bus.id)).Select((Bus bus) => bus.id).ToList();
         }
         else
         {
-            list = busDbList.Select((Bus db) => db.id).ToList();
+            busIds = buses.Select((Bus bus) => bus.id).ToList();
         }
         ModSystem.LoadInstalledVehicleNames();
         foreach (ModSystem.InstalledVehicle v in ModSystem.I.installedVehicles)
         {
-            list.Add("MOD_" + v.fileName);
+            busIds.Add("MOD_" + v.fileName);
         }
-        list.Sort();
-        return list;
+        busIds.Sort();
+        return busIds;
     }
 }
