@@ -124,9 +124,9 @@ public class PassengerController : MonoBehaviour
 		// throw KeyNotFoundException.
 		for(int i = 0; i < cities.Count-1; i++)
 		{
-			GameObject obj = new GameObject(cities[i]);
-			obj.transform.SetParent(transform);
-			containers.Add(cities[i], obj);
+			GameObject container = new GameObject(cities[i]);
+			container.transform.SetParent(transform);
+			containers.Add(cities[i], container);
 		}
 	}
 
