@@ -109,7 +109,7 @@ public class CareerInfoMenuContainer : MonoBehaviour
             totalIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { e.totalIncome.ToString("n0", new CultureInfo("id-ID")) });
             oldIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { e.totalIncome.ToString("n0", new CultureInfo("id-ID")) });
             // The bonus offer shows double the income, e.g. 50000 becomes "100.000".
-            newIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { (e.totalIncome * 2).ToString("n0", new CultureInfo("id-ID")) });
+            newIncomeText.GetComponent<MultilanguageText>().SetLanguageParam(new string[] { (e.totalIncome * Database.bonusMultiplier).ToString("n0", new CultureInfo("id-ID")) });
 
             // The station visit is recorded and saved when the popup shows.
             GameController.Instance.gameMode.LastRoute.VisitStation(GameController.Instance.sceneController.CurrentScene.Name);
