@@ -642,7 +642,7 @@ namespace BusSimulator.Modules
                 _trafficController.GetiTSManager();
             }
 
-            _gc.isPlayerInCounty = _currentSceneData.sceneType == RouteSceneData.SceneType.GENERAL ? true : false;
+            _gc.isPlayerInCounty = _currentSceneData.sceneType == RouteSceneData.SceneType.GENERAL;
             isPrevious = false;
 
             EventManager.TriggerEvent(new GameplayEvent.SceneLoaded(scene.name));
