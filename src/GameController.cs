@@ -227,7 +227,7 @@ public class GameController : MonoBehaviour
         {
             checkState = false;
             string oldGameState = string.Empty;
-            foreach(var state in GameState._olds)
+            foreach(var state in GameState.history)
             {
                 oldGameState += state.GetType().Name + "-";
             }

@@ -5,7 +5,7 @@ namespace BusSimulator.Modules
 {
     /// <summary>
     /// The state of play, one shared instance per state. Entering a state records it in the history
-    /// (_olds), so Back() can return the state before it: a paused state pauses the bus, an ongoing one
+    /// (history), so Back() can return the state before it: a paused state pauses the bus, an ongoing one
     /// runs it and shows the driving HUD. Running again releases only a pause that a state made, so a
     /// bus that the route holds while it switches sections (or that the player paused) stays held.
     /// </summary>
@@ -19,7 +19,7 @@ namespace BusSimulator.Modules
         /// <summary>
         /// The states entered, oldest first; the last one is the current state.
         /// </summary>
-        public static List<GameState> _olds = new List<GameState>();
+        public static List<GameState> history = new List<GameState>();
 
         // The bus that a paused or loading state paused, for the ongoing state to run again.
         private static BUSSIDRigidbodyPause _pausedBus;
@@ -30,7 +30,7 @@ namespace BusSimulator.Modules
         /// </summary>
         public void Enter(UIController ui, BUSSIDRigidbodyPause rigidbodyPause)
         {
-            _olds.Add(this);
+            history.Add(this);
             Apply(ui, rigidbodyPause);
         }
 
@@ -51,14 +51,14 @@ namespace BusSimulator.Modules
         /// </summary>
         public GameState Back()
         {
-            int last = _olds.LastIndexOf(this);
+            int last = history.LastIndexOf(this);
             if (last < 1)
             {
                 return this;
             }
 
-            GameState previous = _olds[last - 1];
-            _olds.RemoveRange(last - 1, _olds.Count - (last - 1));
+            GameState previous = history[last - 1];
+            history.RemoveRange(last - 1, history.Count - (last - 1));
             return previous;
         }
 
