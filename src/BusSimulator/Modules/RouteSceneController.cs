@@ -716,8 +716,8 @@ namespace BusSimulator.Modules
 
                 // Turns the offset by the heading difference between the two gates. Example: from
                 // y=90 and to y=180 gives 90 degrees about the up axis.
-                float originalAngle = Mathf.DeltaAngle(from.activeEulerAngles.y, to.activeEulerAngles.y);
-                Quaternion turn = Quaternion.AngleAxis(originalAngle, Vector3.up);
+                float headingDelta = Mathf.DeltaAngle(from.activeEulerAngles.y, to.activeEulerAngles.y);
+                Quaternion turn = Quaternion.AngleAxis(headingDelta, Vector3.up);
                 Vector3 turned = turn * offset;
                 Vector3 scaled = turned * widthScale;
 
@@ -734,8 +734,8 @@ namespace BusSimulator.Modules
 
                 // Keeps the bus's yaw relative to the gate. Example: a gate at 90 with the bus at
                 // 100 gives +10, so with the new gate at 180 the bus faces 190.
-                float playerOriginalAngle = Mathf.DeltaAngle(from.activeEulerAngles.y, player.eulerAngles.y);
-                gate.activeEulerAngles.y = to.activeEulerAngles.y + playerOriginalAngle;
+                float busYawToGate = Mathf.DeltaAngle(from.activeEulerAngles.y, player.eulerAngles.y);
+                gate.activeEulerAngles.y = to.activeEulerAngles.y + busYawToGate;
                 gate.activeEulerAngles.x = to.activeEulerAngles.x;
             }
             else
