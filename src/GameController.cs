@@ -401,7 +401,7 @@ public class GameController : MonoBehaviour
             //daynight handle by masterclient
 
             todController = Instantiate(todControllerPrefab).GetComponent<DayNightController>();
-            BOGameObjectHandler.Instance.SpawnTimeOfDayController();
+            BOGameObjectHandler.Instance.SyncTimeOfDay();
 
             SpawnPlayer(true);
         }

@@ -111,7 +111,7 @@ namespace BusSimulator.Online
         /// Day and night follow the master client: the master publishes its time of day in the room, the other
         /// players take it over.
         /// </summary>
-        public void SpawnTimeOfDayController()
+        public void SyncTimeOfDay()
         {
             DayNightController tod = GameController.Instance.todController;
 
