@@ -319,7 +319,7 @@ namespace BusSimulator.Modules
             else
             {
                 StopGameplayOnSwitchScene();
-                AskAndDisplayAdd(indexToUnload);
+                AskAndDisplayAd(indexToUnload);
                 loadingListener.FullScreenBar = inBetweenLoadingBar;
                 loadingListener.FullScreenLoading = inBetweenLoadingScreen;
             }
@@ -330,20 +330,19 @@ namespace BusSimulator.Modules
         /// been counted yet or the ad setting allows one at this count. ChangeScene increments the
         /// count before a gate-driven load.
         /// </summary>
-        private void AskAndDisplayAdd(int indexToUnload)
+        private void AskAndDisplayAd(int indexToUnload)
         {
             bool isConnected = Application.internetReachability != NetworkReachability.NotReachable;
             bool isNotInMulti = _gc.gameMode != GameMode.MULTIPLAYER_MODE;
-            bool isFirstAdd = mapLoadingCounter == 0 || TapdaqController.ShouldShowAd(_gc.database.adSetting.inGameMapLoadMode, mapLoadingCounter);
+            bool adDue = mapLoadingCounter == 0 || TapdaqController.ShouldShowAd(_gc.database.adSetting.inGameMapLoadMode, mapLoadingCounter);
 
-            bool requireAdd = isConnected && isNotInMulti && isFirstAdd;
-            if (requireAdd)
+            if (isConnected && isNotInMulti && adDue)
             {
                 // The fade and load wait for the popup's callback, so nothing unloads until it is
                 // answered.
                 Popups.SimplePopup(PopupMode.Notification, "popup_add_between_scenes_title", "popup_add_between_scenes_text", () =>
                 {
-                    DisplayAdd();
+                    DisplayAd();
                     SetupFadeIn(indexToUnload);
                 });
             }
@@ -353,7 +352,7 @@ namespace BusSimulator.Modules
             }
         }
 
-        void DisplayAdd()
+        void DisplayAd()
         {
             TapdaqController.ShowAd(TDAdType.VIDEO, string.Empty);
         }
@@ -507,7 +506,7 @@ namespace BusSimulator.Modules
 
         private Coroutine SetupActiveSceneRoutine;
         int mapLoadingCounter = 0;
-        private void SetupActiveScene(Scene sceneName, LoadSceneMode mode)
+        private void SetupActiveScene(Scene scene, LoadSceneMode mode)
         {
             // Only one setup coroutine runs at a time. A newer scene load stops the previous one.
             if (SetupActiveSceneRoutine != null)
@@ -515,11 +514,11 @@ namespace BusSimulator.Modules
                 StopCoroutine(SetupActiveSceneRoutine);
             }
 
-            SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(sceneName, mode));
+            SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(scene, mode));
             _gc.greedyManager.SetupNativeObjectForAdmob();
         }
 
-        private IEnumerator IESetupActiveScene(Scene sceneName, LoadSceneMode mode)
+        private IEnumerator IESetupActiveScene(Scene scene, LoadSceneMode mode)
         {
             SceneManager.sceneLoaded -= SetupActiveScene;
 
@@ -643,10 +642,10 @@ namespace BusSimulator.Modules
                 _trafficController.GetiTSManager();
             }
 
-            _gc.isPlayerInCounty = _currentSceneData.sceneType == RouteSceneData.SceneType.GENERAL ? true : false;
+            _gc.isPlayerInCounty = _currentSceneData.sceneType == RouteSceneData.SceneType.GENERAL;
             isPrevious = false;
 
-            EventManager.TriggerEvent(new GameplayEvent.SceneLoaded(sceneName.name));
+            EventManager.TriggerEvent(new GameplayEvent.SceneLoaded(scene.name));
 
             //Do the async stuff here
             if (_gc.gameMode == GameMode.MULTIPLAYER_MODE)
@@ -709,7 +708,7 @@ namespace BusSimulator.Modules
                 gate.portal = to.portal;
 
                 //scale width
-                float widthtoDivider = to.roadWidth / from.roadWidth;
+                float widthScale = to.roadWidth / from.roadWidth;
                 //deadzone multiplier
                 float deadZoneMultiplier = to.deadZone / to.roadWidth;
 
@@ -717,16 +716,16 @@ namespace BusSimulator.Modules
 
                 // Turns the offset by the heading difference between the two gates. Example: from
                 // y=90 and to y=180 gives 90 degrees about the up axis.
-                float originalAngle = Mathf.DeltaAngle(from.activeEulerAngles.y, to.activeEulerAngles.y);
-                Quaternion r = Quaternion.AngleAxis(originalAngle, Vector3.up);
-                Vector3 t = r * offset;
-                Vector3 scaled = t * widthtoDivider;
+                float headingDelta = Mathf.DeltaAngle(from.activeEulerAngles.y, to.activeEulerAngles.y);
+                Quaternion turn = Quaternion.AngleAxis(headingDelta, Vector3.up);
+                Vector3 turned = turn * offset;
+                Vector3 scaled = turned * widthScale;
 
                 // The scaled offset is widened again by the dead-zone ratio. For the numbers
                 // above, that is a factor of 1.2, for a total of 2.4 times the original offset.
-                Vector3 method2 = scaled + deadZoneMultiplier * scaled;
+                Vector3 widened = scaled + deadZoneMultiplier * scaled;
 
-                gate.position = to.position + method2;
+                gate.position = to.position + widened;
                 // Height always comes from the destination gate, so a height difference between
                 // sections never carries over.
                 gate.position.y = to.position.y;
@@ -735,8 +734,8 @@ namespace BusSimulator.Modules
 
                 // Keeps the bus's yaw relative to the gate. Example: a gate at 90 with the bus at
                 // 100 gives +10, so with the new gate at 180 the bus faces 190.
-                float playerOriginalAngle = Mathf.DeltaAngle(from.activeEulerAngles.y, player.eulerAngles.y);
-                gate.activeEulerAngles.y = to.activeEulerAngles.y + playerOriginalAngle;
+                float busYawToGate = Mathf.DeltaAngle(from.activeEulerAngles.y, player.eulerAngles.y);
+                gate.activeEulerAngles.y = to.activeEulerAngles.y + busYawToGate;
                 gate.activeEulerAngles.x = to.activeEulerAngles.x;
             }
             else
@@ -1033,12 +1032,10 @@ namespace BusSimulator.Modules
         //---------------LICENSE PLATE START---------------
         private string GetCurrentCityLabel()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.Label;
+                return track.Label;
             }
             else
             {
@@ -1048,10 +1045,8 @@ namespace BusSimulator.Modules
 
         private string GetCurrentTrackLabel()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            return _current.Label;
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            return track.Label;
         }
 
         /// <summary>
@@ -1062,10 +1057,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1076,10 +1071,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1088,12 +1083,10 @@ namespace BusSimulator.Modules
 
         private string GetCurrentCityName()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.Name;
+                return track.Name;
             }
             else
             {
@@ -1106,12 +1099,10 @@ namespace BusSimulator.Modules
         /// </summary>
         private AreaType GetCurrentAreaType()
         {
-            int idx = _activeTrackIndex;
-
-            MapTrack _current = _currentTracks[idx];
-            if (!_current.IsInBetween)
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            if (!track.IsInBetween)
             {
-                return _current.AreaType;
+                return track.AreaType;
             }
             else
             {
@@ -1123,10 +1114,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Name;
+                    return track.Name;
                 }
             }
 
@@ -1137,10 +1128,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
-                    return _current.Name;
+                    return track.Name;
                 }
             }
 
@@ -1155,8 +1146,8 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
                     return Mathf.Abs(i - _activeTrackIndex);
                 }
@@ -1169,8 +1160,8 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (!_current.IsInBetween)
+                MapTrack track = _currentTracks[i];
+                if (!track.IsInBetween)
                 {
                     return Mathf.Abs(_activeTrackIndex - i);
                 }
@@ -1183,10 +1174,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex - 1; i >= 0; i--)
             {
-                MapTrack _current = _currentTracks[i];
-                if (_current.AreaType == AreaType.TOLL)
+                MapTrack track = _currentTracks[i];
+                if (track.AreaType == AreaType.TOLL)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1197,10 +1188,10 @@ namespace BusSimulator.Modules
         {
             for (int i = _activeTrackIndex + 1; i < _currentTracks.Count; i++)
             {
-                MapTrack _current = _currentTracks[i];
-                if (_current.AreaType == AreaType.TOLL)
+                MapTrack track = _currentTracks[i];
+                if (track.AreaType == AreaType.TOLL)
                 {
-                    return _current.Label;
+                    return track.Label;
                 }
             }
 
@@ -1209,8 +1200,8 @@ namespace BusSimulator.Modules
 
         private string GetCurrentStationLabel()
         {
-            MapTrack _current = _currentTracks[_activeTrackIndex];
-            return _current.StationName;
+            MapTrack track = _currentTracks[_activeTrackIndex];
+            return track.StationName;
         }
 
         private void SetupLicensePlates()
