@@ -122,30 +122,30 @@ public class GarageSubMenu : MenuController
         FileBrowser_UI.Instance.AddFilterList();
 
         // Special folders are visible only while browsing. The coroutine hides them again.
-        foreach (GameObject objs in specialFolders)
+        foreach (GameObject folder in specialFolders)
         {
-            objs.SetActive(true);
+            folder.SetActive(true);
         }
 
         // Set the app based folders here in runtime.
-        foreach (AppBasedFolder boi in appBasedFolder)
+        foreach (AppBasedFolder appFolder in appBasedFolder)
         {
-            var link = Database.GetExternalLink(boi.name);
+            var link = Database.GetExternalLink(appFolder.name);
             Debug.Log("picker - bundle id " + link.BundleId);
 
             // An app-based folder is shown only when the package named by its link's BundleId is
             // installed. Its path is the external storage directory joined with the folder's name.
             if (AGDeviceInfo.IsPackageInstalled(link.BundleId))
             {
-                BUSSID_SpecialFolderButton button = boi.folder.GetComponent<BUSSID_SpecialFolderButton>();
+                BUSSID_SpecialFolderButton button = appFolder.folder.GetComponent<BUSSID_SpecialFolderButton>();
 
                 if (button != null)
                 {
-                    button.customPath = System.IO.Path.Combine(AGEnvironment.ExternalStorageDirectoryPath, boi.name);
+                    button.customPath = System.IO.Path.Combine(AGEnvironment.ExternalStorageDirectoryPath, appFolder.name);
                     Debug.Log("picker - custom path " + button.customPath);
                 }
 
-                boi.folder.SetActive(true);
+                appFolder.folder.SetActive(true);
             }
         }
 
@@ -169,14 +169,14 @@ public class GarageSubMenu : MenuController
             yield return null;
         }
         
-        foreach (GameObject objs in specialFolders)
+        foreach (GameObject folder in specialFolders)
         {
-            objs.SetActive(false);
+            folder.SetActive(false);
         }
 
-        foreach (AppBasedFolder boi in appBasedFolder)
+        foreach (AppBasedFolder appFolder in appBasedFolder)
         {
-            boi.folder.SetActive(false);
+            appFolder.folder.SetActive(false);
         }
 
         TitleScreenController.Instance.LoadBus.gameObject.SetActive(true);
