@@ -152,7 +152,7 @@ public class AccessorySubMenu : GarageSubMenu
     {
         // Throws if the bus has no entry, so every selectable bus must be registered in
         // ContainerIDListDictionaryByBusID.
-        var containerIDListDictionaryByBusID = loadBus.ContainerIDListDictionaryByBusID[playerBusID];
+        var containerIDListByType = loadBus.ContainerIDListDictionaryByBusID[playerBusID];
         
         for (int i = 0; i < database.accessoryList.accessoryList.Count; i++)
         {
@@ -161,7 +161,7 @@ public class AccessorySubMenu : GarageSubMenu
             if (!AccessoryTypes.Contains(accessory.type))
                 continue;
             
-            if (containerIDListDictionaryByBusID.TryGetValue(accessory.type, out List<string> containerIDList))
+            if (containerIDListByType.TryGetValue(accessory.type, out List<string> containerIDList))
             {
                 for (int j = 0; j < containerIDList.Count; j++)
                 {
@@ -214,15 +214,15 @@ public class AccessorySubMenu : GarageSubMenu
     /// </summary>
     private void ResetPurchaseToggle()
     {
-        foreach (var itemview in accessoryItemViewsByContainerID)
+        foreach (var entry in accessoryItemViewsByContainerID)
         {
-            foreach (var accessoryItemView in itemview.Value)
+            foreach (var accessoryItemView in entry.Value)
             {
                 accessoryItemView.PurchaseToggle.onValueChanged.RemoveAllListeners();
                 accessoryItemView.TogglePurchaseButton(false);
             }
             
-            AddToggleListeners(itemview.Key);
+            AddToggleListeners(entry.Key);
         }
     }
     
@@ -251,9 +251,9 @@ public class AccessorySubMenu : GarageSubMenu
 
     private void DestroyItemListView()
     {
-        foreach (var toggle in accessoryItemViewsByContainerID)
+        foreach (var entry in accessoryItemViewsByContainerID)
         {
-            foreach (var item in toggle.Value)
+            foreach (var item in entry.Value)
             {
                 item.RemoveListeners();
                 Destroy(item.gameObject);
