@@ -178,7 +178,7 @@ public class AccessorySubMenu : GarageSubMenu
                     itemView.AddListeners();
                     itemView.Set(accessory, containerID, accessory.icon, Database.GetAccessoryPrice(accessory.priceID));
                     
-                    var container = loadBus._accessoryController.ContainerByID[containerID];
+                    var container = loadBus.AccessoryController.ContainerByID[containerID];
 
                     itemView.PurchaseToggle.onValueChanged.AddListener(isOn =>
                     {
@@ -239,7 +239,7 @@ public class AccessorySubMenu : GarageSubMenu
                 var index = i;
                 var accessory = database.accessoryList.GetAccessory(itemViews[i].associatedAccessory.id);
                 
-                var container = loadBus._accessoryController.ContainerByID[containerID];
+                var container = loadBus.AccessoryController.ContainerByID[containerID];
                 
                 itemViews[i].PurchaseToggle.onValueChanged.AddListener(isOn =>
                 {

@@ -17,7 +17,7 @@ public class LoadBusModel : MonoBehaviour
     /// accessory tabs work on the selected bus); null for a model without mounting spots or before
     /// that bus has been shown.
     /// </summary>
-    public VehicleAccessoryController _accessoryController
+    public VehicleAccessoryController AccessoryController
     {
         get
         {
