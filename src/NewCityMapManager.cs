@@ -143,12 +143,12 @@ public class NewCityMapManager : MonoBehaviour
         myCanvasTopClamp = 0.77f * myCanvasRect.rect.height;
 
         //In the next step the button y position is calculate in the correct ratio
-        buttonPosY = (((RectTransform)target).position.y / Screen.height) * myCanvasRect.rect.height;
+        buttonPosY = (target.position.y / Screen.height) * myCanvasRect.rect.height;
 
         // --- Now we check where the button should be positioned at this time --- //
 
         //Case: left screen position
-        if (((RectTransform)target).position.x <= 0)
+        if (target.position.x <= 0)
         {
             // The button is anchored to the left edge and pushed inward by 60% of its width, so
             // its centre sits just inside the screen.
@@ -156,7 +156,7 @@ public class NewCityMapManager : MonoBehaviour
             anchorX = 0f;
         }
         //Case: right screen position
-        else if (((RectTransform)target).position.x >= screenRect.width)
+        else if (target.position.x >= screenRect.width)
         {
             // This is the mirror of the left case: anchored to the right edge, shifted inward, and
             // with the arrow and text padding flipped.
@@ -201,7 +201,7 @@ public class NewCityMapManager : MonoBehaviour
     {
         // Only x and y are tested against screenRect. A city under the top 12% bar counts as not
         // visible.
-        if (screenRect.Contains(((RectTransform)target).position))
+        if (screenRect.Contains(target.position))
         {
             return true;
         }
