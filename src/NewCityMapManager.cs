@@ -14,7 +14,7 @@ public class NewCityMapManager : MonoBehaviour
 
     //Gameobject to which the button should scroll to
     RectTransform target;
-    RectTransform contentSize;
+    RectTransform contentRect;
     RectTransform buttonRect;
     ScrollRect petaScroller;
     Rect screenRect;
@@ -22,7 +22,7 @@ public class NewCityMapManager : MonoBehaviour
     RectTransform arrowRect;
     RectTransform textRect;
 
-    Coroutine co;
+    Coroutine visibilityRoutine;
 
     // Use this for initialization
     void Awake()
@@ -47,9 +47,9 @@ public class NewCityMapManager : MonoBehaviour
         // Without a city name, target stays null and Play never starts the check.
         if (newCity != string.Empty)
         {
-            GameObject newCityTitle = mapMenu.citiesLookup[newCity].title.transform.parent.gameObject;
-            target = newCityTitle.GetComponent<RectTransform>();
-            contentSize = mapMenu.mapContent.GetComponent<RectTransform>();
+            GameObject newCityMarker = mapMenu.citiesLookup[newCity].title.transform.parent.gameObject;
+            target = newCityMarker.GetComponent<RectTransform>();
+            contentRect = mapMenu.mapContent.GetComponent<RectTransform>();
 
             // Add listener:
             Button myButton = button.GetComponent<Button>();
@@ -72,7 +72,7 @@ public class NewCityMapManager : MonoBehaviour
         {
             // A new coroutine starts on every enable. Unity stops coroutines when the object is
             // deactivated, so they do not pile up. Before Init, target is null and nothing runs.
-            co = StartCoroutine(CheckVisibility());
+            visibilityRoutine = StartCoroutine(CheckVisibility());
         }
     }
 
@@ -247,8 +247,8 @@ public class NewCityMapManager : MonoBehaviour
         Vector2 pos;
 
         // The target's anchored position becomes a fraction of the content size, limited to 0..1.
-        pos.x = Mathf.Clamp01((target.anchoredPosition.x) / contentSize.rect.width);
-        pos.y = Mathf.Clamp01((target.anchoredPosition.y) / contentSize.rect.height);
+        pos.x = Mathf.Clamp01((target.anchoredPosition.x) / contentRect.rect.width);
+        pos.y = Mathf.Clamp01((target.anchoredPosition.y) / contentRect.rect.height);
 
         //As the PetaMap Id's (which determinates the Order of content size) start up from the center,
         //the map has to scroll to the middle
