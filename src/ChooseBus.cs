@@ -110,10 +110,10 @@ public class ChooseBus : MonoBehaviour
         if (buses.Contains(selectedBusId))
         {
             // Wraps past the end: with 3 buses, index 2 goes to 0.
-            int temp = buses.IndexOf(selectedBusId) + 1;
-            if (temp > (buses.Count - 1))
-                temp = 0;
-            selectedBusId = buses[temp];
+            int nextIndex = buses.IndexOf(selectedBusId) + 1;
+            if (nextIndex > (buses.Count - 1))
+                nextIndex = 0;
+            selectedBusId = buses[nextIndex];
         }
         else
         {
@@ -133,10 +133,10 @@ public class ChooseBus : MonoBehaviour
         if (buses.Contains(selectedBusId))
         {
             // Wraps before the start: with 3 buses, index 0 goes to 2.
-            int temp = buses.IndexOf(selectedBusId) - 1;
-            if (temp < 0)
-                temp = buses.Count - 1;
-            selectedBusId = buses[temp];
+            int previousIndex = buses.IndexOf(selectedBusId) - 1;
+            if (previousIndex < 0)
+                previousIndex = buses.Count - 1;
+            selectedBusId = buses[previousIndex];
         }
         else
         {
