@@ -67,7 +67,7 @@ public class GarageMenu : MenuController {
 
         List<ItemInstance> playerInventory = GameController.Instance.player.inventory;
         // IDs of every item the player owns, used as the set of buses the chooser may show.
-        HashSet<string> buyableBuses = Util.ToHashSet(playerInventory.Select(i => i.ItemId));
+        HashSet<string> ownedBuses = Util.ToHashSet(playerInventory.Select(i => i.ItemId));
 
         ShopBusModel builtinBusModel = _database.GetBusModel(selectedBusId);
         var isModVehicleId = ModSystem.IsModVehicleId(selectedBusId);
@@ -76,12 +76,12 @@ public class GarageMenu : MenuController {
         // first owned item. First() throws on an empty inventory.
         if(builtinBusModel != null) {
             print("::: Show current BUILTIN selected bus");
-            ChooseBusMenu.SetBuses(buyableBuses, builtinBusModel.BusId);
+            ChooseBusMenu.SetBuses(ownedBuses, builtinBusModel.BusId);
         } else if(isModVehicleId) {
             print("::: Show current MOD selected bus");
-            ChooseBusMenu.SetBuses(buyableBuses, selectedBusId);
+            ChooseBusMenu.SetBuses(ownedBuses, selectedBusId);
         } else {
-            ChooseBusMenu.SetBuses(buyableBuses, buyableBuses.First());
+            ChooseBusMenu.SetBuses(ownedBuses, ownedBuses.First());
         }
     }
 
