@@ -44,7 +44,7 @@ namespace TMPro.Examples
         {
             // The coroutine loops without end and reads the text component that Awake has already
             // fetched.
-            StartCoroutine(AnimateVertexColors());
+            StartCoroutine(AnimateVertexPositions());
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace TMPro.Examples
         /// Method to animate vertex positions of a TMP Text object.
         /// </summary>
 
-        IEnumerator AnimateVertexColors()
+        IEnumerator AnimateVertexPositions()
         {
             // Forces generation so textInfo holds current mesh and character data before the first
             // read.
@@ -173,13 +173,12 @@ namespace TMPro.Examples
 
                         // First shift first to 0,0 to apply line rotation
                         
-                        var characterMid = avgCharPosition;
                         // Subtracting the line centre makes the rotation pivot there instead of at
                         // the mesh origin.
-                        copyOfVertices[meshIndex][vertexIndex + 0] -= characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 1] -= characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 2] -= characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 3] -= characterMid;
+                        copyOfVertices[meshIndex][vertexIndex + 0] -= avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 1] -= avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 2] -= avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 3] -= avgCharPosition;
 
                         matrix = Matrix4x4.TRS(Vector3.one, lineRotation, Vector3.one);
 
@@ -189,10 +188,10 @@ namespace TMPro.Examples
                         copyOfVertices[meshIndex][vertexIndex + 3] = matrix.MultiplyPoint3x4(copyOfVertices[meshIndex][vertexIndex + 3]);
 
                         // Shift back to place
-                        copyOfVertices[meshIndex][vertexIndex + 0] += characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 1] += characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 2] += characterMid;
-                        copyOfVertices[meshIndex][vertexIndex + 3] += characterMid;
+                        copyOfVertices[meshIndex][vertexIndex + 0] += avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 1] += avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 2] += avgCharPosition;
+                        copyOfVertices[meshIndex][vertexIndex + 3] += avgCharPosition;
 
                     }
 
