@@ -15,18 +15,18 @@ public class DisplayPicture : MonoBehaviour
     private void OnEnable()
     {
         EventManager.AddListener<UIEvent.SetProfilePictureFromFB>(SetDisplayPicture);
-        EventManager.AddListener<UIEvent.LoadUI>(SetUIListener);
+        EventManager.AddListener<UIEvent.LoadUI>(OnLoadUI);
         CheckProfilePicture();
     }
     
     private void OnDisable()
     {
         EventManager.RemoveListener<UIEvent.SetProfilePictureFromFB>(SetDisplayPicture);
-        EventManager.RemoveListener<UIEvent.LoadUI>(SetUIListener);
+        EventManager.RemoveListener<UIEvent.LoadUI>(OnLoadUI);
 
     }
 
-    void SetUIListener(UIEvent.LoadUI e)
+    void OnLoadUI(UIEvent.LoadUI e)
     {
         CheckProfilePicture();
     }
