@@ -62,8 +62,8 @@ public class BusData : ScriptableObject {
 
 		if (defaultPurchaseID != null) {
 			for (int i = 0; i < defaultPurchaseID.Length; i++) {
-				string[] IDS = defaultPurchaseID[i].Split('-');
-				if (IDS[IDS.Length - 1] == containerID) {
+				string[] ids = defaultPurchaseID[i].Split('-');
+				if (ids[ids.Length - 1] == containerID) {
 					return defaultPurchaseID[i];
 				}
 			}
