@@ -36,7 +36,7 @@ public class GreedyManager : MonoBehaviour
         }
 
         _refreshTimer += Time.deltaTime;
-        if (_refreshTimer >= (float)gc.database.adSetting.greedygame.refreshDelay)
+        if (_refreshTimer >= gc.database.adSetting.greedygame.refreshDelay)
         {
             GreedyGameAgent.Instance.startEventRefresh();
             ResetRefreshTimer();
@@ -109,7 +109,7 @@ public class GreedyManager : MonoBehaviour
     /// <summary>
     /// Fetches the native units for the objects of a section just loaded.
     /// </summary>
-    public void SetupNativeObjectForAdmob()
+    public void FetchNativeUnits()
     {
         foreach (Unit unit in units)
         {

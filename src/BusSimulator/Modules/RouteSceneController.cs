@@ -516,7 +516,7 @@ namespace BusSimulator.Modules
             }
 
             SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(sceneName, mode));
-            _gc.greedyManager.SetupNativeObjectForAdmob();
+            _gc.greedyManager.FetchNativeUnits();
         }
 
         private IEnumerator IESetupActiveScene(Scene sceneName, LoadSceneMode mode)
