@@ -66,11 +66,11 @@ public class ModSystem : ScriptableObject
             VehicleData vehicleData = ByteSeriliazer.Deseriliaze<VehicleData>(vehicleBytes);
             MFModel model = ByteSeriliazer.Deseriliaze<MFModel>(modelBytes);
 
-            HashSet<string> shadersNames = model.GetShadersNames();
+            HashSet<string> shaderNames = model.GetShadersNames();
             Dictionary<string, Shader> shaders = MFModelCreator.CreateShaderOverrideSettings();
 
             Shader defaultShader = Shader.Find("Standard");
-            foreach(string shaderName in shadersNames)
+            foreach(string shaderName in shaderNames)
             {
                 Shader shader = Shader.Find(shaderName);
                 if(shader == null)
@@ -97,21 +97,21 @@ public class ModSystem : ScriptableObject
             
             content.vehicleData = vehicleData;
 
-            var allindexMeshRenderers = content.prefab.GetComponentsInChildren<MeshRenderer>(true);
-            foreach (var meshRendererItm in allindexMeshRenderers)
+            var meshRenderers = content.prefab.GetComponentsInChildren<MeshRenderer>(true);
+            foreach (var meshRenderer in meshRenderers)
             {
-                meshRendererItm.receiveShadows = false;
+                meshRenderer.receiveShadows = false;
             }
 
             if(!forGameplay)
             {
-                var previewObjjj = NORLANIAVehicle.CreatePreview(content);
-                var modveh = previewObjjj.AddComponent<BusTextureModVehicle>();
+                var preview = NORLANIAVehicle.CreatePreview(content);
+                var liveryTexture = preview.AddComponent<BusTextureModVehicle>();
                 if (vehicleData.parts.ContainsKey("_LiveryTexture"))
                 {
-                    vehicleData.parts["_LiveryTexture"].LoadObjectFields(modveh);
+                    vehicleData.parts["_LiveryTexture"].LoadObjectFields(liveryTexture);
                 }
-                return previewObjjj;
+                return preview;
             }
 
             NORLANIAVehicle vehicleInScene = NORLANIAVehicle.Create(content);
