@@ -33,10 +33,10 @@ namespace ModelFile
             submeshes = new Submesh[mesh.subMeshCount];
             for (int i = 0; i < mesh.subMeshCount; i++)
             {
-                int[] ts = mesh.GetIndices(i);
+                int[] indices = mesh.GetIndices(i);
                 submeshes[i] = new Submesh()
                 {
-                    triangles = ts,
+                    triangles = indices,
                 };
             }
         }

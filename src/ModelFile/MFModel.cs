@@ -14,9 +14,9 @@ namespace ModelFile
 
         public MFGameObject AddGameObject(GameObject go)
         {
-            var d = CreateGameObjectDataRecursive(go);
-            gameObjects.Add(go.GetInstanceID(), d);
-            return d;
+            var data = CreateGameObjectDataRecursive(go);
+            gameObjects.Add(go.GetInstanceID(), data);
+            return data;
         }
 
         private MFGameObject CreateGameObjectDataRecursive(GameObject go, MFGameObject parent = null)
@@ -49,13 +49,13 @@ namespace ModelFile
                 dgo.meshId = meshId;
 
                 //Save materials
-                Material[] fakeMatrials = (from m in mr.sharedMaterials where m != null select m).ToArray();
-                if (fakeMatrials.Length > 0)
+                Material[] usedMaterials = (from m in mr.sharedMaterials where m != null select m).ToArray();
+                if (usedMaterials.Length > 0)
                 {
-                    dgo.materialsIds = new int[fakeMatrials.Length];
-                    for (int i = 0; i < fakeMatrials.Length; i++)
+                    dgo.materialsIds = new int[usedMaterials.Length];
+                    for (int i = 0; i < usedMaterials.Length; i++)
                     {
-                        Material mat = fakeMatrials[i];
+                        Material mat = usedMaterials[i];
                         int matId = mat.GetInstanceID();
                         MFMaterial dmat = FindMaterial(matId);
                         if (dmat == null)

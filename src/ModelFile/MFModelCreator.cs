@@ -75,9 +75,9 @@ namespace ModelFile
                 meshes.Add(meshPair.Key, meshPair.Value.CreateMesh());
             }
 
-            foreach (var dpgo in sceneData.gameObjects)
+            foreach (var goPair in sceneData.gameObjects)
             {
-                gameObjects.Add(dpgo.Key, CreateGameObject(dpgo.Value));
+                gameObjects.Add(goPair.Key, CreateGameObject(goPair.Value));
             }
         }
 
