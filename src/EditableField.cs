@@ -26,26 +26,26 @@ public class EditableField : Attribute
 	/// </summary>
 	public static List<EditableFieldInfo> GetFields(object owner)
 	{
-		List<EditableFieldInfo> list = new List<EditableFieldInfo>();
+		List<EditableFieldInfo> infos = new List<EditableFieldInfo>();
 		FieldInfo[] fields = owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		foreach (FieldInfo fieldInfo in fields)
 		{
 			object[] customAttributes = fieldInfo.GetCustomAttributes(typeof(EditableField), inherit: false);
 			if (customAttributes.Length > 0)
 			{
-				list.Add(new EditableFieldInfo(owner, fieldInfo, customAttributes[0] as EditableField));
+				infos.Add(new EditableFieldInfo(owner, fieldInfo, customAttributes[0] as EditableField));
 			}
 		}
 		PropertyInfo[] properties = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		foreach (PropertyInfo propertyInfo in properties)
 		{
-			object[] customAttributes2 = propertyInfo.GetCustomAttributes(typeof(EditableField), inherit: false);
-			if (customAttributes2.Length > 0)
+			object[] customAttributes = propertyInfo.GetCustomAttributes(typeof(EditableField), inherit: false);
+			if (customAttributes.Length > 0)
 			{
-				list.Add(new EditableFieldInfo(owner, propertyInfo, customAttributes2[0] as EditableField));
+				infos.Add(new EditableFieldInfo(owner, propertyInfo, customAttributes[0] as EditableField));
 			}
 		}
-		return list;
+		return infos;
 	}
 
 	/// <summary>
@@ -66,10 +66,10 @@ public class EditableField : Attribute
 		PropertyInfo propertyInfo = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault((PropertyInfo sf) => sf.Name == fieldName);
 		if (propertyInfo != null)
 		{
-			object[] customAttributes2 = propertyInfo.GetCustomAttributes(typeof(EditableField), inherit: false);
-			if (customAttributes2.Length > 0)
+			object[] customAttributes = propertyInfo.GetCustomAttributes(typeof(EditableField), inherit: false);
+			if (customAttributes.Length > 0)
 			{
-				return new EditableFieldInfo(owner, propertyInfo, customAttributes2[0] as EditableField);
+				return new EditableFieldInfo(owner, propertyInfo, customAttributes[0] as EditableField);
 			}
 		}
 		return null;

@@ -38,18 +38,18 @@ public class EditableFieldGroup
 			{
 				// Only arrays of reference types cast to object[]. Null or empty arrays are not
 				// stored, so loading leaves such a member unchanged.
-				object[] array = (object[])item.GetValue();
-				if (array != null && array.Length > 0)
+				object[] elements = (object[])item.GetValue();
+				if (elements != null && elements.Length > 0)
 				{
-					EditableFieldGroup[] array2 = new EditableFieldGroup[array.Length];
-					for (int i = 0; i < array.Length; i++)
+					EditableFieldGroup[] groups = new EditableFieldGroup[elements.Length];
+					for (int i = 0; i < elements.Length; i++)
 					{
-						array2[i] = new EditableFieldGroup();
+						groups[i] = new EditableFieldGroup();
 						// Each element recurses into its own group, so nesting follows the object
 						// graph.
-						array2[i].AddObjectFields(array[i]);
+						groups[i].AddObjectFields(elements[i]);
 					}
-					objArrays.Add(item.GetName(), array2);
+					objArrays.Add(item.GetName(), groups);
 				}
 			}
 			else if (item.isEnum)
@@ -108,15 +108,15 @@ public class EditableFieldGroup
 				{
 					continue;
 				}
-				EditableFieldGroup[] array = objArrays[item.GetName()];
+				EditableFieldGroup[] groups = objArrays[item.GetName()];
 				// The new array takes the stored length. Each element is built with a
 				// parameterless constructor, so element types need one.
-				object[] value = Activator.CreateInstance(item.type, array.Length) as object[];
+				object[] value = Activator.CreateInstance(item.type, groups.Length) as object[];
 				for (int i = 0; i < value.Length; i++)
 				{
-					object obj = Activator.CreateInstance(item.type.GetElementType());
-					array[i].LoadObjectFields(obj);
-					value[i] = obj;
+					object element = Activator.CreateInstance(item.type.GetElementType());
+					groups[i].LoadObjectFields(element);
+					value[i] = element;
 				}
 				item.SetValue(value);
 			}
@@ -126,11 +126,11 @@ public class EditableFieldGroup
 				{
 					continue;
 				}
-				string text = enums[item.GetName()];
+				string enumName = enums[item.GetName()];
 				// Names no longer defined in the enum are ignored instead of throwing.
-				if (Enum.IsDefined(item.type, text))
+				if (Enum.IsDefined(item.type, enumName))
 				{
-					item.SetValue(Enum.Parse(item.type, text));
+					item.SetValue(Enum.Parse(item.type, enumName));
 				}
 			}
 			else
@@ -179,13 +179,13 @@ public class EditableFieldGroup
 				{
 					return;
 				}
-				EditableFieldGroup[] array = objArrays[field.GetName()];
-				object[] value = Activator.CreateInstance(field.type, array.Length) as object[];
+				EditableFieldGroup[] groups = objArrays[field.GetName()];
+				object[] value = Activator.CreateInstance(field.type, groups.Length) as object[];
 				for (int i = 0; i < value.Length; i++)
 				{
-					object obj = Activator.CreateInstance(field.type.GetElementType());
-					array[i].LoadObjectFields(obj);
-					value[i] = obj;
+					object element = Activator.CreateInstance(field.type.GetElementType());
+					groups[i].LoadObjectFields(element);
+					value[i] = element;
 				}
 				field.SetValue(value);
 			}
@@ -195,10 +195,10 @@ public class EditableFieldGroup
 				{
 					return;
 				}
-				string text = enums[field.GetName()];
-				if (Enum.IsDefined(field.type, text))
+				string enumName = enums[field.GetName()];
+				if (Enum.IsDefined(field.type, enumName))
 				{
-					field.SetValue(Enum.Parse(field.type, text));
+					field.SetValue(Enum.Parse(field.type, enumName));
 				}
 			}
 			else
