@@ -10,14 +10,14 @@ public class BadWordChecker {
 	public static bool CheckBad(string input) {
 		// Matches are collected across domain, capitals, punctuation and the full manager set, so
 		// a hit from any of them blocks the chat text.
-		List<string> list = BWFManager.GetAll(input, ManagerMask.Domain | ManagerMask.Capitals | ManagerMask.Punctuation | ManagerMask.All);
-		if(list.Count>0) {
+		List<string> badWords = BWFManager.GetAll(input, ManagerMask.Domain | ManagerMask.Capitals | ManagerMask.Punctuation | ManagerMask.All);
+		if(badWords.Count>0) {
 			// Only the first match is shown in the popup; the caller gets true and decides what to
 			// do with the input.
 			EventManager.TriggerEvent(new UIEvent.ShowPopup(new PopupParam() {
 				mode = PopupMode.Error,
 				title = "multiplayer_popup_error_title",
-				message = string.Format(GameController.Instance.GetLanguage("multiplayer_popup_badword"), list[0]),
+				message = string.Format(GameController.Instance.GetLanguage("multiplayer_popup_badword"), badWords[0]),
 				actions = new List<PopupAction>() {
 					new PopupAction("OK", null, false, false, null, null, true),
 				}
@@ -29,12 +29,12 @@ public class BadWordChecker {
 
 	public static bool CheckBadUsername(string input) {
 		// Usernames are checked only against the domain manager, unlike chat text.
-		List<string> list = BWFManager.GetAll(input, ManagerMask.Domain);
-		if(list.Count>0) {
+		List<string> badWords = BWFManager.GetAll(input, ManagerMask.Domain);
+		if(badWords.Count>0) {
 			EventManager.TriggerEvent(new UIEvent.ShowPopup(new PopupParam() {
 				mode = PopupMode.Error,
 				title = "multiplayer_popup_error_title",
-				message = string.Format(GameController.Instance.GetLanguage("multiplayer_popup_badword"), list[0]),
+				message = string.Format(GameController.Instance.GetLanguage("multiplayer_popup_badword"), badWords[0]),
 				actions = new List<PopupAction>() {
 					new PopupAction("OK", null, false, false, null, null, true),
 				}
@@ -45,10 +45,8 @@ public class BadWordChecker {
 	}
 
 	public static string FilterBad(string input) {
-		string str = string.Empty;
 		// Only the bad-word manager marks text; each match is wrapped in bold red rich-text tags.
-		str = BWFManager.MarkAll(input, true, "<b><color=red>", "</color></b>", ManagerMask.BadWord);
-		return str;
+		return BWFManager.MarkAll(input, true, "<b><color=red>", "</color></b>", ManagerMask.BadWord);
 	}
 
 }
