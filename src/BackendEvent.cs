@@ -72,10 +72,10 @@ public class BackendEvent
         /// The first argument sets LoadTempName, ahead of CreateAccount, so the parameters do not
         /// follow the field order. Five bools in a row are easy to swap at a call site.
         /// </summary>
-        public FacebookLogin(bool loadtempName,  bool CreateAccount, bool LoadFBProfile, bool LinkDeviceID, bool LoadData,
+        public FacebookLogin(bool loadTempName,  bool CreateAccount, bool LoadFBProfile, bool LinkDeviceID, bool LoadData,
             Action<LoginResultCode> OnComplete, Action OnError)
         {
-            LoadTempName = loadtempName;
+            LoadTempName = loadTempName;
             this.CreateAccount = CreateAccount;
             this.LoadFBProfile = LoadFBProfile;
             this.LinkDeviceID = LinkDeviceID;

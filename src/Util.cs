@@ -96,10 +96,10 @@ public static class Util
     /// </summary>
     public static Vector3 Raycast(this Plane p, Ray ray)
     {
-        float deltaDistance;
-        if (p.Raycast(ray, out deltaDistance))
+        float distance;
+        if (p.Raycast(ray, out distance))
         {
-            return ray.GetPoint(deltaDistance);
+            return ray.GetPoint(distance);
         }
 
         return Vector3.zero;
