@@ -146,8 +146,8 @@ public class NormalsFromConvexCollider : MonoBehaviour
         {
             float bestDist = float.PositiveInfinity;
             Vector3 best = pos;
-            Vector3 deltaNormal = Vector3.up;
-            Vector3 deltaNormal1 = Vector3.up;
+            Vector3 olderNormal = Vector3.up;
+            Vector3 previousNormal = Vector3.up;
 
             foreach (Triangle tri in triangles)
             {
@@ -157,8 +157,8 @@ public class NormalsFromConvexCollider : MonoBehaviour
                 if (dsqr < bestDist)
                 {
                     best = point;
-                    deltaNormal = deltaNormal1;
-                    deltaNormal1 = closestNormal;
+                    olderNormal = previousNormal;
+                    previousNormal = closestNormal;
                     closestNormal = tri.n;
                     bestDist = dsqr;
                 }
@@ -166,7 +166,7 @@ public class NormalsFromConvexCollider : MonoBehaviour
 
             // closestNormal ends as the normalised sum of the last three improving triangles'
             // normals. With fewer improvements, the previous call's value and Vector3.up fill in.
-            closestNormal += deltaNormal1 + deltaNormal;
+            closestNormal += previousNormal + olderNormal;
             closestNormal.Normalize();
             
             return best;
@@ -212,7 +212,7 @@ public class NormalsFromConvexCollider : MonoBehaviour
         {
             for (int i = 0; i < colors.Length; i++)
             {
-                colors[i] = new Color(1, 1, 1, 1);
+                colors[i] = Color.white;
             }
 
             meshFilter.sharedMesh.colors = colors;
@@ -271,21 +271,21 @@ public class NormalsFromConvexCollider : MonoBehaviour
         // are written for every vertex.
         int[] mesh_triangles = mesh.GetTriangles(materialId);
 
-        bool[] mesh_trianled = new bool[mesh_vertices.Length];
-        for (int i = 0; i < mesh_trianled.Length; i++)
+        bool[] usedByTriangles = new bool[mesh_vertices.Length];
+        for (int i = 0; i < usedByTriangles.Length; i++)
         {
-            mesh_trianled[i] = false;
+            usedByTriangles[i] = false;
         }
 
         for (int i = 0; i < mesh_triangles.Length; i++)
         {
-            mesh_trianled[mesh_triangles[i]] = true;
+            usedByTriangles[mesh_triangles[i]] = true;
         }
 
         List<UsedVertex> vertices = new List<UsedVertex>();
         for (int i = 0; i < mesh_vertices.Length; i++)
         {
-            if (mesh_trianled[i])
+            if (usedByTriangles[i])
             {
                 UsedVertex v = new UsedVertex();
                 v.pos = mesh_vertices[i];
@@ -296,11 +296,11 @@ public class NormalsFromConvexCollider : MonoBehaviour
         }
 
 
-        ConvexHull<DefaultVertex, DefaultConvexFace<DefaultVertex>> hull = ConvexHull.Create(vertices.Select(v => new double[3] { v.pos.x, v.pos.y, v.pos.z }).ToArray(), 1e-10);
-        List<DefaultConvexFace<DefaultVertex>> face = hull.Faces.ToList();
+        ConvexHull<DefaultVertex, DefaultConvexFace<DefaultVertex>> convexHull = ConvexHull.Create(vertices.Select(v => new double[3] { v.pos.x, v.pos.y, v.pos.z }).ToArray(), 1e-10);
+        List<DefaultConvexFace<DefaultVertex>> faces = convexHull.Faces.ToList();
 
-        Hull h = new Hull();
-        foreach (var f in face)
+        Hull hull = new Hull();
+        foreach (var f in faces)
         {
             Hull.Triangle tri = new Hull.Triangle();
             tri.va.x = (float)f.Vertices[0].Position[0];
@@ -322,25 +322,25 @@ public class NormalsFromConvexCollider : MonoBehaviour
             // Faces are pushed 0.5 units out along their normals. Hull vertices lie on the hull,
             // so without this their closest point would be themselves and the direction below
             // would be zero.
-            Vector3 fix = tri.n.normalized*0.5f;
-            tri.va += fix;
-            tri.vb += fix;
-            tri.vc += fix;
+            Vector3 offset = tri.n.normalized*0.5f;
+            tri.va += offset;
+            tri.vb += offset;
+            tri.vc += offset;
 
-            h.triangles.Add(tri);
+            hull.triangles.Add(tri);
         }
 
-        Vector3 up_inverted = transform.InverseTransformVector(Vector3.up);
+        Vector3 localUp = transform.InverseTransformVector(Vector3.up);
 
         for (int i = 0; i < vertices.Count; i++)
         {
-            UsedVertex u = vertices[i];
-            Vector3 sample = u.pos;
-            Vector3 vertex = h.Closest(sample);
+            UsedVertex usedVertex = vertices[i];
+            Vector3 sample = usedVertex.pos;
+            Vector3 closest = hull.Closest(sample);
 
             // Direction to the nearest inflated-hull point, averaged with object-space up: (1,0,0)
             // plus (0,1,0) gives about (0.71,0.71,0).
-            mesh_normals[u.index] = ((vertex - sample).normalized + up_inverted).normalized;
+            mesh_normals[usedVertex.index] = ((closest - sample).normalized + localUp).normalized;
         }
         mesh.normals = mesh_normals;
         var mesh_colors = mesh.colors;
