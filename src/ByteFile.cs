@@ -91,19 +91,19 @@ public class ByteFile
         byte[] fileHeaderSizeData = new byte[4];
         fs.Read(fileHeaderSizeData, 0, 4);
 
-        int headerSize = BitConverter.ToInt32(fileHeaderSizeData, 0);
+        int fileHeaderSize = BitConverter.ToInt32(fileHeaderSizeData, 0);
 
         // Rejects a prefix outside 1..200 bytes or longer than the rest of the file before
         // allocating for it.
-        if (headerSize <= 0 || headerSize > 200 || headerSize > fs.Length - fs.Position)
+        if (fileHeaderSize <= 0 || fileHeaderSize > 200 || fileHeaderSize > fs.Length - fs.Position)
         {
             fs.Close();
             resultCallback(ReadResult.FileTypeNotSupported, null, null, null);
             return;
         }
 
-        byte[] fileHeaderData = new byte[headerSize];
-        fs.Read(fileHeaderData, 0, headerSize);
+        byte[] fileHeaderData = new byte[fileHeaderSize];
+        fs.Read(fileHeaderData, 0, fileHeaderSize);
 
         FileHeader fileHeader = ByteSeriliazer.Deseriliaze<FileHeader>(fileHeaderData);
 
