@@ -11,8 +11,8 @@ namespace Fabric.Answers.Internal
 		/// </summary>
 		public AnswersSharedInstanceJavaObject()
 		{
-			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.crashlytics.android.answers.Answers");
-			javaObject = androidJavaClass.CallStatic<AndroidJavaObject>("getInstance", new object[0]);
+			AndroidJavaClass answersClass = new AndroidJavaClass("com.crashlytics.android.answers.Answers");
+			javaObject = answersClass.CallStatic<AndroidJavaObject>("getInstance", new object[0]);
 		}
 
 		/// <summary>
