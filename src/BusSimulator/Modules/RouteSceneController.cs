@@ -515,7 +515,7 @@ namespace BusSimulator.Modules
             }
 
             SetupActiveSceneRoutine = StartCoroutine(IESetupActiveScene(scene, mode));
-            _gc.greedyManager.SetupNativeObjectForAdmob();
+            _gc.greedyManager.FetchNativeUnits();
         }
 
         private IEnumerator IESetupActiveScene(Scene scene, LoadSceneMode mode)
