@@ -4,8 +4,8 @@ using BusSimulator.CustomEVP;
 namespace BusSimulator.Modules
 {
     /// <summary>
-    /// The state of play, one shared instance per state. Entering a state records it in the history
-    /// (history), so Back() can return the state before it: a paused state pauses the bus, an ongoing one
+    /// The state of play, one shared instance per state. Entering a state records it in history,
+    /// so Back() can return the state before it: a paused state pauses the bus, an ongoing one
     /// runs it and shows the driving HUD. Running again releases only a pause that a state made, so a
     /// bus that the route holds while it switches sections (or that the player paused) stays held.
     /// </summary>
